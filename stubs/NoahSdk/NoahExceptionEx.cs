@@ -1,0 +1,23 @@
+// Stand-in for the Noah SDK's NoahDataInterfaces.NoahExceptionEx (the SDK is not served by any registry):
+// only the members this code base calls.
+using System;
+
+namespace NoahDataInterfaces
+{
+    public enum NoahExceptionType
+    {
+        IllegalToken,
+        MissingToken
+    }
+
+    public class NoahExceptionEx : Exception
+    {
+        public NoahExceptionType ExceptionType { get; private set; }
+
+        public NoahExceptionEx(NoahExceptionType type, string message)
+            : base(message)
+        {
+            ExceptionType = type;
+        }
+    }
+}
