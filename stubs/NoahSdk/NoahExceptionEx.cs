@@ -12,12 +12,9 @@ namespace NoahDataInterfaces
 
     public class NoahExceptionEx : Exception
     {
-        public NoahExceptionType ExceptionType { get; private set; }
-
         public NoahExceptionEx(NoahExceptionType type, string message)
             : base(message)
         {
-            ExceptionType = type;
         }
     }
 }
