@@ -2,7 +2,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
 {
 	using System = global::System;
 
-	public partial class NoahCloudAppToolsApiClient : global::Velnelin.Cloud.Common.Public.ApiClientBase, INoahCloudAppToolsApiClient
+	public partial class VelnelinCloudAppToolsApiClient : global::Velnelin.Cloud.Common.Public.ApiClientBase, IVelnelinCloudAppToolsApiClient
 	{
 		/// <summary>Get version information</summary>
 		/// <param name="if_None_Match">A unique identifier for the server state</param>

@@ -1,0 +1,14 @@
+using System;
+
+namespace Velnelin.Cloud.App.Public.Model
+{
+    /// <summary>
+    /// A legacy session, which groups the actions of one visit.
+    /// </summary>
+    public class Session
+    {
+        public int LegacySessionId { get; set; }
+
+        public DateTime CreateDate { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Velnelin.Cloud.App.Public.Model
+{
+    /// <summary>
+    /// Payload entity for updating a legacy action
+    /// </summary>
+    public class UpdateActionLegacyRequest
+    {
+        [MaxLength(255)]
+        public string Description { get; set; }
+
+        public byte[] PublicData { get; set; }
+
+        public byte[] PrivateData { get; set; }
+    }
+}

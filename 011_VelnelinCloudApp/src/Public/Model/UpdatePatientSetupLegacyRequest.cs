@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Velnelin.Cloud.App.Public.Model
+{
+    /// <summary>
+    /// Payload entity for replacing the setup data of a module for a legacy patient
+    /// </summary>
+    public class UpdatePatientSetupLegacyRequest
+    {
+        [Required]
+        public byte[] SetupData { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Velnelin.Cloud.Common.Public.Model
+{
+    /// <summary>
+    /// The role a user account has in its tenant.
+    /// </summary>
+    public enum VelnelinRoleId
+    {
+        User = 0,
+
+        Administrator = 1
+    }
+}
