@@ -76,12 +76,12 @@ namespace App.Licensing
         // the check succeeds.
         if (AppDomainResolver.dhz(
                 AppDomainResolver.lsb((IPluginData)InstanceHolder242.isw(this)),
-                (FlagType)BasicResourceStore.crw(0), InstanceHolder009.hdc(),
+                (FlagType)BasicResourceStore.GetInt32(0), InstanceHolder009.hdc(),
                 VersionComparer.kks(this), FontMetrics.ktu(this),
-                BasicResourceStore.crw(4) != 0, BasicResourceStore.crw(8) != 0,
-                BasicResourceStore.crw(12) != 0, ref error) == ReturnCode.Ok)
+                BasicResourceStore.GetInt32(4) != 0, BasicResourceStore.GetInt32(8) != 0,
+                BasicResourceStore.GetInt32(12) != 0, ref error) == ReturnCode.Ok)
         {
-            return (ReturnCode)BasicResourceStore.crw(16);
+            return (ReturnCode)BasicResourceStore.GetInt32(16);
         }
         else
         {
@@ -94,7 +94,7 @@ namespace App.Licensing
                 interpreter, (IPluginData)InstanceHolder242.isw(
                 this), result);
 
-            return (ReturnCode)BasicResourceStore.crw(20);
+            return (ReturnCode)BasicResourceStore.GetInt32(20);
         }
     }
     #endregion

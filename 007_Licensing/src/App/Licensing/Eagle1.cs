@@ -344,7 +344,7 @@ namespace App.Licensing
     }
 
     [Eagle._Attributes.ObjectId("a4e84389-8903-4ced-861d-a0e18226b2f1")]
-    internal static class BootstrapTypeTable
+    internal static partial class BootstrapTypeTable
     {
         private static global::Licensing.Components.Private.BootstrapType[] types;
 

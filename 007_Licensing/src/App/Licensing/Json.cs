@@ -182,6 +182,7 @@ namespace App.Licensing
         byte[] Salt { get; set; }
         uint Magic { get; set; }
         uint BitLength { get; set; }
+        byte[] PublicBytes { get; }
         #endregion
 
         ///////////////////////////////////////////////////////////////////////

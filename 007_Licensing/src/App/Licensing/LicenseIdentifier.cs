@@ -16,7 +16,7 @@ namespace App.Licensing
     /// anything looks the type up by it.
     /// </summary>
     [_Attributes.ObjectId("8b4c2ba5-3a56-4b83-b335-dcdced10b3f8")]
-    internal sealed class LicenseIdentifier : LicenseObjectBase, _Interfaces.Public.IIdentifier, _Interfaces.Public.IIdentifierBase, _Interfaces.Public.IIdentifierName, _Interfaces.Public.IHaveClientData, _Interfaces.Public.IGetClientData, _Interfaces.Public.ISetClientData
+    internal sealed partial class LicenseIdentifier : LicenseObjectBase, _Interfaces.Public.IIdentifier, _Interfaces.Public.IIdentifierBase, _Interfaces.Public.IIdentifierName, _Interfaces.Public.IHaveClientData, _Interfaces.Public.IGetClientData, _Interfaces.Public.ISetClientData
     {
         private readonly object syncRoot;
         private Dictionary<long, SandboxHandle> handles;
@@ -92,8 +92,8 @@ namespace App.Licensing
                 // freshly built object and a disposed one therefore hold the same container state.
                 triplets = TripletListHolder.Triplets;
                 strings = StringListHolder.Strings;
-                objects = ObjectDictionaryHolder.Objects;
-                settings = EmptyStringDictionary.Value;
+                objects = ObjectSettingsHolder.ObjectSettings;
+                settings = EmptyStringDictionary.StringSettings;
                 callFrame = CallFrameHolder.CallFrame;
                 sequence = 0;
                 finished = false;
@@ -1038,9 +1038,9 @@ namespace App.Licensing
             if (plugin != null)
                 list.Add("Plugin", plugin.ToString());
 
-            // This line is reached whenever targetType differs from TypeHolder.Type. If targetType
+            // This line is reached whenever targetType differs from TypeHolder.CachedType. If targetType
             // is null at that point, the ToString call on it throws.
-            if (targetType != TypeHolder.Type)
+            if (targetType != TypeHolder.CachedType)
                 list.Add("CommandType", targetType.ToString());
 
             // The same rule applies to both version fields. A value that differs from the product
@@ -1225,11 +1225,11 @@ namespace App.Licensing
                                 ids = LongListHolder.Values;
                             }
 
-                            context = SelectorHolder.Selector;
+                            context = PluginDataSelectorHolder.BgHandler;
                             // Rule cleanup goes through DisposeRules rather than assigning the
                             // field directly. Its effect on rules is defined by that helper.
                             this.DisposeRules();
-                            targetType = TypeHolder.Type;
+                            targetType = TypeHolder.CachedType;
                             // Both version bounds go back to SharedHolder083.ProductVersion.
                             // ToString compares against that same value, so after reset neither
                             // version appears in the summary.
@@ -1275,7 +1275,7 @@ namespace App.Licensing
                             if (handles != null)
                             {
                                 SharedHolder002.DisposeHandles(handles);
-                                handles = HandleMapHolder.Handles;
+                                handles = HandleTableHolder.BhByIdTable;
                             }
 
                             if (triplets != null)
@@ -1293,13 +1293,13 @@ namespace App.Licensing
                             if (objects != null)
                             {
                                 SharedHolder112.Dispose(objects);
-                                objects = ObjectDictionaryHolder.Objects;
+                                objects = ObjectSettingsHolder.ObjectSettings;
                             }
 
                             if (settings != null)
                             {
                                 StringDictionaryCleaner.Clear(settings);
-                                settings = EmptyStringDictionary.Value;
+                                settings = EmptyStringDictionary.StringSettings;
                             }
 
                             callFrame = CallFrameHolder.CallFrame;

@@ -300,6 +300,8 @@ namespace App.Licensing
   
   internal sealed class StringListHolder {
     internal static Dictionary<string, StringList> StringListsByName = default(Dictionary<string, StringList>);
+    
+    internal static StringList Strings = default(StringList);
   }
   
   internal sealed class RuleSetHolder {

@@ -24,7 +24,7 @@ namespace App.Licensing
                 // Only as many decoded bytes as ben.isr reports are turned into the resource name.
                 resourceName = Encoding.UTF8.GetString(nameBytes, 0, (int)ben.isr(nameBytes));
                 Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-                EmbeddedData = StreamBuffers.csn(97L, stream);
+                EmbeddedData = StreamBuffers.ReadAll(97L, stream);
                 OffsetMap = new Dictionary<int, int>();
                 using (BinaryReader reader = new BinaryReader(new MemoryStream(EmbeddedData, false)))
                 {
@@ -68,7 +68,7 @@ namespace App.Licensing
                 while (index < (int)alf.hju(fields))
                 {
                     FieldInfo field = fields[index];
-                    OpCode opCode = cgg.ksg(field.GetValue(EmptyObjects.fea));
+                    OpCode opCode = cgg.ksg(field.GetValue(EmptyObjects.Value));
                     ushort value = (ushort)opCode.Value;
                     // Values below 256 are one-byte opcodes. Two-byte opcodes start with 0xFE and
                     // are stored by their second byte; for example, 0xFE01 goes in slot 1.

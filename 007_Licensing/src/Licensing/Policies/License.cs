@@ -20,16 +20,16 @@ namespace Licensing.Policies
         /// Every policy setting is read from the embedded resource store when the class is first
         /// used, so changing a value at run time lasts only until the process restarts.
         /// </summary>
-        public static ExecutionPolicy CurrentPolicy = (ExecutionPolicy)BasicResourceStore.lna(14180);
+        public static ExecutionPolicy CurrentPolicy = (ExecutionPolicy)BasicResourceStore.GetInt64(14180);
         public static string KeyName = StringHolder.Text;
         public static string KeyRingName = StringHolder.Text;
-        public static ScriptFlags ScriptFlags = (ScriptFlags)BasicResourceStore.lna(14188);
-        public static PathFlags PathFlags = (PathFlags)BasicResourceStore.crw(14196);
-        public static NetworkFlags NetworkFlags = (NetworkFlags)(uint)BasicResourceStore.crw(14200);
+        public static ScriptFlags ScriptFlags = (ScriptFlags)BasicResourceStore.GetInt64(14188);
+        public static PathFlags PathFlags = (PathFlags)BasicResourceStore.GetInt32(14196);
+        public static NetworkFlags NetworkFlags = (NetworkFlags)(uint)BasicResourceStore.GetInt32(14200);
         public static RenewCallback RenewCallback = RenewCallbackHolder.RenewCallback;
         public static IPluginData PluginData = PluginDataHolder.PluginData;
         public static ICertificate Certificate = SharedHolder165.Certificate;
-        public static Assembly Assembly = AssemblyLocator.dav();
+        public static Assembly Assembly = AssemblyLocator.GetAssembly();
         #endregion
 
         #region Public Methods
@@ -43,7 +43,7 @@ namespace Licensing.Policies
         {
             // The interpreter, client data and arguments are ignored, and result is left
             // untouched; the return code comes only from the resource store.
-            return (ReturnCode)BasicResourceStore.crw(14176);
+            return (ReturnCode)BasicResourceStore.GetInt32(14176);
         }
         #endregion
     }

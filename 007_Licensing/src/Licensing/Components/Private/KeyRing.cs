@@ -203,8 +203,8 @@ namespace Licensing.Components.Private
                     error = String.Format(
                         "public key {1} already exists with name {2}",
                         FormatOps.WrapOrNull(name),
-                        FlagConverter.dbc(keyPair.PublicBytes,
-                            BasicResourceStore.crw(13200) != 0),
+                        FlagConverter.ToHexadecimalString(keyPair.PublicBytes,
+                            BasicResourceStore.GetInt32(13200) != 0),
                         FormatOps.WrapOrNull(existingName));
 
                     return false;
@@ -464,16 +464,16 @@ namespace Licensing.Components.Private
             ref Result error            /* out */
             )
         {
-            Dictionary<string, IKeyFile> localKeyPairs = Empty2.CiByName;
+            Dictionary<string, IKeyFile> localKeyPairs = KeyFileTableHolder.CiByName;
 
             // Loading through csp runs without holding syncRoot. Other threads may change the ring
             // before the merge below.
             ReturnCode code = BootstrapTypeTable.csp(
                 interpreter, policy, group, cultureInfo,
-                BasicResourceStore.crw(13332) != 0, null,
-                BasicResourceStore.crw(13336) != 0,
-                BasicResourceStore.crw(13340) != 0, duplicate,
-                BasicResourceStore.crw(13344) != 0, ref localKeyPairs,
+                BasicResourceStore.GetInt32(13332) != 0, null,
+                BasicResourceStore.GetInt32(13336) != 0,
+                BasicResourceStore.GetInt32(13340) != 0, duplicate,
+                BasicResourceStore.GetInt32(13344) != 0, ref localKeyPairs,
                 ref error);
 
             if (code != ReturnCode.Ok)
@@ -542,7 +542,7 @@ namespace Licensing.Components.Private
 
                     localKeyPairs = PluginLookupRunner.dce(
                         ringKeyPairs.Values, publicBytes,
-                        BasicResourceStore.crw(13368) != 0,
+                        BasicResourceStore.GetInt32(13368) != 0,
                         ref localError);
 
                     // Failure is reported only when dce returns null and also sets an error. A
@@ -580,7 +580,7 @@ namespace Licensing.Components.Private
                     // noCase instead of public bytes.
                     localKeyPairs = PluginLookupRunner.dce(
                         ringKeyPairs.Values, pattern, noCase,
-                        BasicResourceStore.crw(13384) != 0,
+                        BasicResourceStore.GetInt32(13384) != 0,
                         ref localError);
 
                     if ((localKeyPairs == null) && (localError != null))

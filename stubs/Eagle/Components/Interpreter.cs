@@ -1,0 +1,262 @@
+/*
+ * Interpreter.cs --
+ *
+ * Stand-in for the script engine's interpreter (Eagle._Components.Public), written from the add-on's use of it:
+ * a culture, a table of variables, a table of commands, and evaluation of a script into the Execute calls of its
+ * commands. It has no built-in commands and only the plain script syntax (Eagle._Components.Private.Parser). Not
+ * the engine itself.
+ */
+
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Eagle._Components.Private;
+using Eagle._Components.Public.Delegates;
+using Eagle._Containers.Public;
+using Eagle._Interfaces.Public;
+
+namespace Eagle._Components.Public
+{
+    public sealed class Interpreter
+    {
+        #region Private Data
+        private readonly object syncRoot = new object();
+        private readonly Dictionary<string, string> variables = new Dictionary<string, string>(StringComparer.Ordinal);
+        private readonly Dictionary<string, CommandEntry> commands = new Dictionary<string, CommandEntry>(StringComparer.Ordinal);
+        private CultureInfo cultureInfo = CultureInfo.InvariantCulture;
+        #endregion
+
+        ///////////////////////////////////////////////////////////////////////
+
+        #region Public Properties
+        public CultureInfo CultureInfo
+        {
+            get { lock (syncRoot) { return cultureInfo; } }
+            set { lock (syncRoot) { cultureInfo = value; } }
+        }
+        #endregion
+
+        ///////////////////////////////////////////////////////////////////////
+
+        #region Variables
+        /// <summary>
+        /// Variables are global; a leading "::" names the same variable.
+        /// </summary>
+        private static string GetVariableName(string name)
+        {
+            return ((name != null) && name.StartsWith("::", StringComparison.Ordinal)) ? name.Substring(2) : name;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public ReturnCode SetVariableValue(VariableFlags flags, string name, string value, ref Result error)
+        {
+            name = GetVariableName(name);
+
+            if (String.IsNullOrEmpty(name))
+            {
+                error = "invalid variable name";
+                return ReturnCode.Error;
+            }
+
+            lock (syncRoot)
+            {
+                string oldValue;
+
+                if (((flags & VariableFlags.AppendValue) == VariableFlags.AppendValue) &&
+                    variables.TryGetValue(name, out oldValue) && !String.IsNullOrEmpty(oldValue))
+                {
+                    if ((flags & VariableFlags.ListValue) == VariableFlags.ListValue)
+                        value = oldValue + " " + StringList.FormatElement(value);
+                    else
+                        value = oldValue + value;
+                }
+                else if ((flags & VariableFlags.ListValue) == VariableFlags.ListValue)
+                {
+                    value = StringList.FormatElement(value);
+                }
+
+                variables[name] = value;
+                return ReturnCode.Ok;
+            }
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public ReturnCode GetVariableValue(VariableFlags flags, string name, ref Result value, ref Result error)
+        {
+            string localValue;
+
+            lock (syncRoot)
+            {
+                if ((name != null) && variables.TryGetValue(GetVariableName(name), out localValue))
+                {
+                    value = localValue;
+                    return ReturnCode.Ok;
+                }
+            }
+
+            error = String.Format("can't read \"{0}\": no such variable", name);
+            return ReturnCode.Error;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public ReturnCode UnsetVariable(VariableFlags flags, string name, ref Result error)
+        {
+            lock (syncRoot)
+            {
+                if ((name != null) && variables.Remove(GetVariableName(name)))
+                    return ReturnCode.Ok;
+            }
+
+            error = String.Format("can't unset \"{0}\": no such variable", name);
+            return ReturnCode.Error;
+        }
+        #endregion
+
+        ///////////////////////////////////////////////////////////////////////
+
+        #region Commands
+        private sealed class CommandEntry
+        {
+            public IExecute Execute;
+            public ExecuteCallback Callback;
+            public IClientData ClientData;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        private ReturnCode AddCommand(string name, CommandEntry entry, ref Result error)
+        {
+            if (String.IsNullOrEmpty(name))
+            {
+                error = "invalid command name";
+                return ReturnCode.Error;
+            }
+
+            lock (syncRoot)
+            {
+                if (commands.ContainsKey(name))
+                {
+                    error = String.Format("can't add \"{0}\": command already exists", name);
+                    return ReturnCode.Error;
+                }
+
+                commands.Add(name, entry);
+                return ReturnCode.Ok;
+            }
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Adds a command object, such as a subclass of Eagle._Commands.Default; it is called with the client data
+        /// given here.
+        /// </summary>
+        public ReturnCode AddCommand(string name, IExecute execute, IClientData clientData, ref Result error)
+        {
+            if (execute == null)
+            {
+                error = "invalid command";
+                return ReturnCode.Error;
+            }
+
+            CommandEntry entry = new CommandEntry();
+
+            entry.Execute = execute;
+            entry.ClientData = clientData;
+
+            return AddCommand(name, entry, ref error);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Adds a method with the command signature as a command.
+        /// </summary>
+        public ReturnCode AddCommand(string name, ExecuteCallback callback, IClientData clientData, ref Result error)
+        {
+            if (callback == null)
+            {
+                error = "invalid command callback";
+                return ReturnCode.Error;
+            }
+
+            CommandEntry entry = new CommandEntry();
+
+            entry.Callback = callback;
+            entry.ClientData = clientData;
+
+            return AddCommand(name, entry, ref error);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public ReturnCode RemoveCommand(string name, ref Result error)
+        {
+            lock (syncRoot)
+            {
+                if ((name != null) && commands.Remove(name))
+                    return ReturnCode.Ok;
+            }
+
+            error = String.Format("can't remove \"{0}\": command doesn't exist", name);
+            return ReturnCode.Error;
+        }
+        #endregion
+
+        ///////////////////////////////////////////////////////////////////////
+
+        #region Evaluation
+        /// <summary>
+        /// Runs one command: the first word names it, and all the words go to its Execute.
+        /// </summary>
+        internal ReturnCode Execute(ArgumentList arguments, ref Result result)
+        {
+            string name = arguments[0];
+            CommandEntry entry;
+
+            lock (syncRoot)
+            {
+                if (!commands.TryGetValue(name, out entry))
+                {
+                    result = String.Format("invalid command name \"{0}\"", name);
+                    return ReturnCode.Error;
+                }
+            }
+
+            Result localResult = null;
+            ReturnCode code;
+
+            try
+            {
+                code = (entry.Callback != null) ?
+                    entry.Callback(this, entry.ClientData, arguments, ref localResult) :
+                    entry.Execute.Execute(this, entry.ClientData, arguments, ref localResult);
+            }
+            catch (Exception e)
+            {
+                localResult = e;
+                code = ReturnCode.Error;
+            }
+
+            result = (localResult != null) ? localResult : (Result)String.Empty;
+            return code;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Evaluates the commands of a script in order; the result is that of the last one, or of the first that
+        /// does not return Ok.
+        /// </summary>
+        public ReturnCode EvaluateScript(string text, ref Result result)
+        {
+            int index = 0;
+
+            return Parser.Evaluate(this, text ?? String.Empty, ref index, false, ref result);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,141 @@
+/*
+ * Ops.cs --
+ *
+ * Stand-in for the script engine's helper classes (Eagle._Components.Public), written from the add-on's calls:
+ * only the members it calls, each doing the plain work its name and callers show. Not the engine itself.
+ */
+
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using Eagle._Containers.Public;
+using Eagle._Interfaces.Public;
+
+namespace Eagle._Components.Public
+{
+    public static class Utility
+    {
+        public static void DebugTrace(string message, string category, TracePriority priority)
+        {
+            Trace.WriteLine(message, category);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public static string FormatWrapOrNull(object value)
+        {
+            return FormatOps.WrapOrNull(value);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// The folder that holds the engine's binaries.
+        /// </summary>
+        public static string GetBinaryPath()
+        {
+            return Path.GetDirectoryName(typeof(Utility).Assembly.Location);
+        }
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    public static class FormatOps
+    {
+        public static string WrapOrNull(object value)
+        {
+            return (value != null) ? "{" + EncodeOps.ToString(value) + "}" : "<null>";
+        }
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    public static class EncodeOps
+    {
+        public static string ToString(object value)
+        {
+            IFormattable formattable = value as IFormattable;
+
+            if (formattable != null)
+                return formattable.ToString(null, CultureInfo.InvariantCulture);
+
+            return (value != null) ? value.ToString() : null;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public static string ToStringBase64(byte[] value, bool noPad)
+        {
+            string text = Convert.ToBase64String(value);
+
+            return noPad ? text.TrimEnd('=') : text;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Appends the text of each value to a string list, which is created when null.
+        /// </summary>
+        public static void Serialize(object value1, object value2, ref IStringList list)
+        {
+            if (list == null)
+                list = new StringList();
+
+            StringList strings = list as StringList;
+
+            if (strings == null)
+                throw new ArgumentException("not a string list", "list");
+
+            strings.Add(ToString(value1));
+            strings.Add(ToString(value2));
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Appends the bytes of each value (UTF-8 for text) to a list, which is created when null.
+        /// </summary>
+        public static void Serialize(object value1, object value2, ref IList<byte[]> list)
+        {
+            if (list == null)
+                list = new List<byte[]>();
+
+            foreach (object value in new object[] { value1, value2 })
+            {
+                byte[] bytes = value as byte[];
+
+                list.Add(((bytes != null) || (value == null)) ? bytes : Encoding.UTF8.GetBytes(ToString(value)));
+            }
+        }
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    public static class MarshalOps
+    {
+        public static bool SequenceEqual(byte[] left, byte[] right)
+        {
+            if ((left == null) || (right == null))
+                return (left == null) && (right == null);
+
+            if (left.Length != right.Length)
+                return false;
+
+            for (int index = 0; index < left.Length; index++)
+                if (left[index] != right[index])
+                    return false;
+
+            return true;
+        }
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    public static class GlobalState
+    {
+        public static readonly string EmptyString = String.Empty;
+    }
+}
