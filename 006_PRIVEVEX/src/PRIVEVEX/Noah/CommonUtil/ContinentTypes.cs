@@ -11,6 +11,17 @@ using System.Web.Script.Serialization;
 
 namespace PRIVEVEX.Noah.CommonUtil
 {
+    public enum Continent
+    {
+        Europe,
+        Asia,
+        NorthAmerica,
+        Africa,
+        Antarctica,
+        SouthAmerica,
+        AustraliaOceania
+    }
+
     /// <summary>
     /// Target of the JSON deserialization; property names must match the keys in the service reply,
     /// or those values stay null.

@@ -247,9 +247,10 @@ namespace PRIVEVEX.Noah.CommonUtil
         public static string GetTempPathAllUsers()
         {
             // The machine-level variables are read, not the user's, so services and users resolve
-            // the same folder.
+            // the same folder. Where the machine has none (Mono keeps no machine-level variables),
+            // the process's temp path is used.
             string tmp  = Environment.GetEnvironmentVariable("TMP", EnvironmentVariableTarget.Machine);
-            return !string.IsNullOrEmpty(tmp) ? tmp : Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.Machine);
+            return !string.IsNullOrEmpty(tmp) ? tmp : Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.Machine) ?? Path.GetTempPath();
         }
 
         public static string GetNoahDataPath()
@@ -1029,12 +1030,12 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// Caller must be an executable signed with the PRIVEVEX certificate
         /// </summary>
         /// <returns></returns>
-        static private bool ValidateCaller()
+        static internal bool ValidateCaller()
         {
             // GetEntryAssembly is null when called from unmanaged hosts, and this line would then
             // throw.
             var pkEntryAssambly = Assembly.GetEntryAssembly().GetName().GetPublicKeyToken();
-            if (pkEntryAssambly == null) return false; //unsigned gets a null key
+            if (pkEntryAssambly == null || pkEntryAssambly.Length == 0) return false; //unsigned gets an empty key
 
             var pkExecutingAssembly = Assembly.GetExecutingAssembly().GetName().GetPublicKeyToken();
             // The caller counts as valid only if the entry executable has the same public key
