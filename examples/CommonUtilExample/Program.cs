@@ -75,9 +75,17 @@ namespace CommonUtilExample
 
         static int Update(string zipPath)
         {
+            byte[] update = File.ReadAllBytes(zipPath);
+            int installed = SystemUpdateHelper.Instance.GetCurrentExternalVersion();
+            if (SystemUpdateHelper.Instance.SchemaFilesFromByteArrayVersion(update) <= installed)
+            {
+                Console.Error.WriteLine("The system update is not newer than the installed version {0}", installed);
+                return 1;
+            }
+
             var updated = new ManualResetEventSlim();
             ActionConvert.Updated += (sender, e) => updated.Set();
-            SystemUpdateHelper.Instance.PutSystemUpdateFile(File.ReadAllBytes(zipPath));
+            SystemUpdateHelper.Instance.PutSystemUpdateFile(update);
             if (!updated.Wait(TimeSpan.FromSeconds(60)))
             {
                 Console.Error.WriteLine("The action converters were not reloaded");
