@@ -52,7 +52,10 @@ namespace EVDERIA.Com
         // Singleton
         private static Tools _instance = new Tools();
 
-        public bool ImplantableDialogEnabled { get; private set; }
+        public bool ImplantableDialogEnabled
+        {
+            get { return _allowImplantableHearingDialog; }
+        }
 
         bool _randomOutputFileName = false;
         bool _skipLocale = false;
@@ -110,7 +113,7 @@ namespace EVDERIA.Com
             try
             { System.Globalization.CultureInfo.CreateSpecificCulture(_locale); }
             catch
-            { return EVDERIA.Common.Config.DefaultLocale; }
+            { _locale = EVDERIA.Common.Config.DefaultLocale; }
 
             return _locale;
         }
@@ -1081,7 +1084,7 @@ namespace EVDERIA.Com
                         ClientNoahDbLite db = new ClientNoahDbLite();
                         DashboardAlertSearchOptions options = new DashboardAlertSearchOptions()
                         {
-                            Assignee = AlertAssignee.NoahLocal
+                            Assignee = AlertAssignee.Any
                         };
 
                         current = AddElement(nodeClient, "DashBoards", null);
@@ -1277,6 +1280,7 @@ namespace EVDERIA.Com
                                                                    new Triplet("Physician", "Alpha 3", DbType.String, 255),
                                                                    new Triplet("Referral", "Alpha 4", DbType.String, 255),
                                                                    new Triplet("CreatedBy", "Alpha 5", DbType.String),
+                                                                   new Triplet("Comments", "Comments", DbType.String),
                                                                    new Triplet("PatientGuid", "PatientGuid", DbType.String)
                                                                   );
                     clientId = int.Parse(element.SelectSingleNode("ClientID").InnerText);
@@ -1334,10 +1338,10 @@ namespace EVDERIA.Com
                         context.Add(new Field("SessionID", sessionId, DbType.Int32));
 
                         // Each session's actions are inserted in order of their exported ActionID
-                        // text. The OriginalActionID remap below only finds an original that was
-                        // already inserted earlier in this run.
+                        // number, so an original (a lower ID) is inserted before the actions that
+                        // name it, and the OriginalActionID remap below finds it.
                         foreach (XmlNode node in from XmlNode n in nodeSession.SelectNodes("Actions/Action[count(Dummy)=0]")
-                                                 let actionId = n.SelectSingleNode("ActionID").InnerText
+                                                 let actionId = int.Parse(n.SelectSingleNode("ActionID").InnerText)
                                                  orderby actionId
                                                  select n)
                         {
@@ -1351,8 +1355,7 @@ namespace EVDERIA.Com
                             int aid = 0;
                             // OriginalActionID is carried through context rather than the triplet
                             // list, so it holds the new ActionID of the original and not the
-                            // exported one. Once added, the context entry is reused for later
-                            // actions of the same session.
+                            // exported one. An action without a known original gets none.
                             if (niRefs.ContainsKey(oActId))
                             {
                                 aid = niRefs[oActId];
@@ -1366,6 +1369,8 @@ namespace EVDERIA.Com
                                     context.Add(new Field("OriginalActionID", aid, DbType.Int32));
                                 }
                             }
+                            else
+                                context.RemoveAll((f1) => { return f1.Name == "OriginalActionID"; });
                             InsertIntoDB(cn, node, "[Action]", context,
                                                                     new Triplet("CreateDate", "CreateDate", System.Data.DbType.DateTime),
                                                                     new Triplet("LastModifiedDate", "LastModifiedDate", System.Data.DbType.DateTime),
@@ -1379,6 +1384,7 @@ namespace EVDERIA.Com
                                                                     new Triplet("PrivateData", "PrivateData", System.Data.DbType.Binary),
                                                                     new Triplet("Removed", "Removed", System.Data.DbType.Boolean),
                                                                     new Triplet("Hidden", "Hidden", System.Data.DbType.Boolean),
+                                                                    new Triplet("Archived", "IsArchived", System.Data.DbType.Boolean),
                                                                     new Triplet("ActionGroup", "ActionGroup", System.Data.DbType.DateTime),
                                                                     new Triplet("ActionGuid", "ActionGuid", System.Data.DbType.String),
                                                                     new Triplet("ActionGroupGuid", "ActionGroupGuid", System.Data.DbType.String)
@@ -1811,10 +1817,10 @@ namespace EVDERIA.Com
             }
             else if (value is DateTime)
             {
-                // Year 9999 is the "unknown date" marker (see ReadDemographicsFromLegacyXML). It
-                // is written as "0000-00-00", which InsertIntoDB turns back into the Access zero
-                // date.
-                if (((DateTime)value).Year == 9999)
+                // Year 9999 (see ReadDemographicsFromLegacyXML) and the Access zero date that
+                // InsertIntoDB stores for "0000-00-00" are the "unknown date" markers. Both are
+                // written as "0000-00-00".
+                if (((DateTime)value).Year == 9999 || (DateTime)value == new DateTime(1899, 12, 30))
                 {
                     add.InnerText = "0000-00-00";
                 }
@@ -1929,8 +1935,8 @@ namespace EVDERIA.Com
 
         /// <summary>
         /// Dashboard fields are written with the same element names and value forms
-        /// FillDBFromXmlFile reads back. Null ints and Group become empty elements, and IsRead goes
-        /// through value.ToString().
+        /// FillDBFromXmlFile reads back. Null ints and Group become empty elements, and IsRead is
+        /// written "T" or "F".
         /// </summary>
         private void InsertDashboardsIntoXml(DashboardAlert[] alerts, XmlNode parent, string element)
         {
@@ -1952,7 +1958,7 @@ namespace EVDERIA.Com
                 AddElement(nodeResult, "Category", alert.Category);
                 AddElement(nodeResult, "NotificationActionId", alert.NotificationActionID);
                 AddElement(nodeResult, "AssigneeUserId", alert.AssigneeUserID);
-                AddElement(nodeResult, "IsRead", alert.IsRead);
+                AddElement(nodeResult, "IsRead", alert.IsRead ? "T" : "F");
                 AddElement(nodeResult, "Group", alert.Group);
                 // Priority is written as its numeric value so the importer can cast it back.
                 AddElement(nodeResult, "Priority", (int)alert.Priority);
