@@ -218,18 +218,27 @@ namespace System.Data.OleDb
             if (Transaction != null)
                 command.Transaction = Transaction.Inner;
             foreach (OleDbParameter p in _parameters)
-                command.Parameters.Add(new SqliteParameter(p.DbType, p.Value));
+            {
+                SqliteParameter parameter = new SqliteParameter();
+                if (p.HasDbType)
+                    parameter.DbType = p.DbType;
+                parameter.Value = p.Value;
+                command.Parameters.Add(parameter);
+            }
             return command;
         }
     }
 
+    /// <summary>
+    /// Without a DbType set, the value's own type decides how it binds, as in OleDb.
+    /// </summary>
     public sealed class OleDbParameter : DbParameter
     {
         private OleDbType _oleDbType;
+        private DbType? _dbType;
 
         public OleDbParameter()
         {
-            DbType = DbType.String;
             Direction = ParameterDirection.Input;
             SourceVersion = DataRowVersion.Current;
         }
@@ -239,8 +248,6 @@ namespace System.Data.OleDb
         {
             ParameterName = name;
             Value = value;
-            if (value is DateTime)
-                DbType = DbType.DateTime;
         }
 
         /// <summary>
@@ -252,7 +259,16 @@ namespace System.Data.OleDb
             set { _oleDbType = value; DbType = DbType.DateTime; }
         }
 
-        public override DbType DbType { get; set; }
+        public override DbType DbType
+        {
+            get { return _dbType ?? DbType.String; }
+            set { _dbType = value; }
+        }
+
+        internal bool HasDbType
+        {
+            get { return _dbType.HasValue; }
+        }
         public override ParameterDirection Direction { get; set; }
         public override bool IsNullable { get; set; }
         public override string ParameterName { get; set; }
@@ -264,7 +280,7 @@ namespace System.Data.OleDb
 
         public override void ResetDbType()
         {
-            DbType = DbType.String;
+            _dbType = null;
         }
     }
 
