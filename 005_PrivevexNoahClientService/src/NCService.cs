@@ -173,7 +173,7 @@ namespace Privevex.Noah.ClientService
 							string LogPrefix = "C34Resume";
 							// The write lock is held for the resume steps, and finally always
 							// releases it, even when Resume throws.
-							Lock.dl.EnterWriteLock(0, LogPrefix, out WriteLock, -1, null);
+							Lock.dl.EnterWriteLock(InstanceID, LogPrefix, out WriteLock, -1, null);
 							try
 							{
 								if (Global.g_Root != null)

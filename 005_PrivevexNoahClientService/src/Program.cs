@@ -10,6 +10,7 @@ namespace Privevex.Noah.ClientService
 		static private string NoahClientMutexName;
 		static private bool Locked;
 		static private System.Threading.Mutex mutex;
+		static private System.Threading.ManualResetEvent ConsoleStop;
 
 		/// <summary>
 		///  互斥量的内核对象名，必须是以'\'字符分割的两个部分。
@@ -27,16 +28,35 @@ namespace Privevex.Noah.ClientService
 			NoahClientMutexName = "Global\\MutexNoahClient";
 			Locked = false;
 			mutex = null;
+			ConsoleStop = new System.Threading.ManualResetEvent(false);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		static void CtrlCHandler(object sender, ConsoleCancelEventArgs args)
 		{
+			// Ctrl+C does not end the process here: RunAsConsoleProgram stops the client first.
+			args.Cancel = true;
+			ConsoleStop.Set();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		static int RunAsConsoleProgram(string[] args)
 		{
+			ClientApp nc = new ClientApp();
+			Privevex.Noah.ClientIF.INoahClient iclient;
+			int instanceID;
+			if (!nc.Start(args, out iclient, out instanceID))
+			{
+				LogError("ClientApp.Start failed in console mode");
+				return 1;
+			}
+
+			Console.CancelKeyPress += CtrlCHandler;
+			LogInfo(string.Format("Console mode instance:{0}, Ctrl+C stops it", instanceID));
+			ConsoleStop.WaitOne();
+
+			nc.Stop();
+			LogInfo("Console mode stopped");
 			return 0;
 		}
 
@@ -65,24 +85,52 @@ namespace Privevex.Noah.ClientService
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		static private bool IsNoahClientRunning()
 		{
-			return true;
+			bool createdNew;
+			System.Threading.Mutex m = MutexSessionIndepend(true, NoahClientMutexName, out createdNew);
+			if (!createdNew)
+			{
+				m.Close();
+				return true;
+			}
+
+			mutex = m;
+			Locked = true;
+			return false;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		static void Cleanup()
 		{
+			if (mutex == null)
+				return;
+
+			if (Locked)
+				mutex.ReleaseMutex();
+			mutex.Close();
+			mutex = null;
+			Locked = false;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void LogInfo(string s) { }
+		internal static void LogInfo(string s) { log4net.l.log.Info(s); }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void LogError(string s) { }
+		internal static void LogError(string s) { log4net.l.log.Error(s); }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void LogError(string s, System.Exception err) { }
+		internal static void LogError(string s, System.Exception err) { log4net.l.log.Error(s, err); }
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void LoadConfigFile()
 		{
+			// The client's config file is its application config, NoahClient.exe.config (mono-service
+			// gives the service's domain the same file). Configured once; the file is watched.
+			if (log4net.LogManager.GetRepository().Configured)
+				return;
+
+			System.IO.FileInfo config = new System.IO.FileInfo(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+			if (config.Exists)
+				log4net.Config.XmlConfigurator.ConfigureAndWatch(config);
+			else
+				log4net.Config.BasicConfigurator.Configure();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -94,7 +142,30 @@ namespace Privevex.Noah.ClientService
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		static int Main2(string[] args)
 		{
-			return 0;
+			LoadConfigFile();
+
+			// Under Mono named mutexes are per process: this refuses a second start in the same
+			// process only. mono-service's lock file (-l:) refuses a second service.
+			if (IsNoahClientRunning())
+			{
+				LogError("NoahClient is already running: this start is refused");
+				return 1;
+			}
+
+			try
+			{
+				// Console mode is asked for by the switch -console (Environment.UserInteractive
+				// cannot tell: under Mono it is false even in a terminal).
+				if (Array.Exists(args, a => string.Equals(a, "-console", StringComparison.OrdinalIgnoreCase)))
+					return RunAsConsoleProgram(args);
+
+				ServiceBase.Run(new NCService());
+				return 0;
+			}
+			finally
+			{
+				Cleanup();
+			}
 		}
 	}
 }
