@@ -266,7 +266,7 @@ namespace BRIVAVIK.Installer
                 }
                 catch (OperationCanceledException ex)
                 {
-                    RaiseStatusChanges(LocalizedStringTable.Installer_Status_Noah4_Uninstall_Component, true, LocalizedStringTable.Installer_Status_Noah4_Install_Aborted, ex);
+                    RaiseStatusChanges(LocalizedStringTable.Installer_Status_Noah4_Uninstall_Component, true, LocalizedStringTable.Installer_Status_Noah4_Uninstall_Aborted, ex);
                 }
                 return false;
             }
@@ -386,7 +386,7 @@ namespace BRIVAVIK.Installer
             }
             catch (OperationCanceledException ex)
             {
-                RaiseStatusChanges(LocalizedStringTable.Installer_Status_BRIVAVIK_Uninstall_Component, true, LocalizedStringTable.Installer_Status_BRIVAVIK_Install_Aborted, ex);
+                RaiseStatusChanges(LocalizedStringTable.Installer_Status_BRIVAVIK_Uninstall_Component, true, LocalizedStringTable.Installer_Status_BRIVAVIK_Uninstall_Aborted, ex);
             }
 
             return true;
