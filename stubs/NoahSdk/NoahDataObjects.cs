@@ -1,6 +1,7 @@
 // Stand-in for the Noah SDK's NoahDataObjects (the SDK is not served by any registry): the data
-// objects that the EVDERIA tools (013) and the database layer (015) use, with the members they call.
-// The patient, action, session and setup objects get their members with the Noah 4 data layer.
+// objects that the EVDERIA tools (013), the database layer (015) and the Noah 4 export (016) use, with
+// the members they call. The patient, action, session and setup objects carry the columns of the local
+// database that the Noah 4 data layer (015 IxdaviaOleDB) reads and writes.
 using System;
 
 namespace NoahDataObjects
@@ -76,39 +77,94 @@ namespace NoahDataObjects
 
     public class Patient
     {
+        public int ID { get; set; }
         public Guid PatientGUID { get; set; }
+        public string PatientNo { get; set; }
+        public DateTime CreateDate { get; set; }
+        public string FirstName { get; set; }
+        public string MiddleName { get; set; }
+        public string LastName { get; set; }
+        public int Gender { get; set; }
+        public DateTime BirthDate { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string Province { get; set; }
+        public string Zip { get; set; }
+        public string City { get; set; }
+        public string HomePhone { get; set; }
+        public string WorkPhone { get; set; }
+        public string Insurance1 { get; set; }
+        public string Insurance2 { get; set; }
+        public string Physician { get; set; }
+        public string Referral { get; set; }
     }
 
+    /// <summary>
+    /// An action without its data blocks, which go separately (PutAction, GetActionData).
+    /// </summary>
     public class Action
     {
+        public int ID { get; set; }
+        public Guid ActionGUID { get; set; }
+        public int SessionID { get; set; }
+        public int UserID { get; set; }
+        public int ModuleID { get; set; }
+        public DateTime CreateDate { get; set; }
+        public DateTime LastModifiedDate { get; set; }
+        public int DevTypeCode { get; set; }
+        public int DataTypeCode { get; set; }
+        public int DataFmtCodeStd { get; set; }
+        public int DataFmtCodePriv { get; set; }
+        public string Description { get; set; }
+        public bool Hidden { get; set; }
+        public bool Removed { get; set; }
     }
 
-    public class ActionEx
+    /// <summary>
+    /// An action with the patient it belongs to.
+    /// </summary>
+    public class ActionEx : Action
     {
+        public int PatientID { get; set; }
     }
 
+    /// <summary>
+    /// Which of a patient's actions to return; no data types given means all.
+    /// </summary>
     public class ActionFilter
     {
+        public int[] DataTypes { get; set; }
     }
 
     public class Session
     {
+        public int ID { get; set; }
+        public int PatientID { get; set; }
+        public DateTime CreateDate { get; set; }
     }
 
     public class PatientSetup
     {
+        public int PatientID { get; set; }
+        public int ModuleID { get; set; }
+        public byte[] SetupData { get; set; }
     }
 
     public class ManufacturerSetup
     {
+        public int ManufacturerID { get; set; }
+        public string Key { get; set; }
+        public byte[] SetupData { get; set; }
     }
 
     public class FastView
     {
+        public byte[] Data { get; set; }
     }
 
     public class UserPrivilege
     {
+        public int Rights { get; set; }
     }
 
     public class NoahMobileInfo
