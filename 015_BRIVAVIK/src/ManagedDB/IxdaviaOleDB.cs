@@ -437,7 +437,7 @@ namespace BRIVAVIK.DB.Common.ManagedDB
             return new Patient
             {
                 ID = Int(dr["ClientID"]),
-                PatientGUID = dr["PatientGuid"] is string ? new Guid((string)dr["PatientGuid"]) : Guid.Empty,
+                PatientGUID = ToGuid(dr["PatientGuid"]),
                 PatientNo = dr["ClientNo"] as string,
                 CreateDate = Date(dr["CreateDate"]),
                 FirstName = dr["FirstName"] as string,
@@ -467,7 +467,7 @@ namespace BRIVAVIK.DB.Common.ManagedDB
         private static T FillAction<T>(T action, OleDbDataReader dr) where T : Action
         {
             action.ID = Int(dr["ActionID"]);
-            action.ActionGUID = dr["ActionGuid"] is string ? new Guid((string)dr["ActionGuid"]) : Guid.Empty;
+            action.ActionGUID = ToGuid(dr["ActionGuid"]);
             action.SessionID = Int(dr["SessionID"]);
             action.UserID = Int(dr["UserID"]);
             action.ModuleID = Int(dr["ModuleID"]);
@@ -506,6 +506,16 @@ namespace BRIVAVIK.DB.Common.ManagedDB
         private static DateTime Date(object value)
         {
             return value is DBNull ? default(DateTime) : (DateTime)value;
+        }
+
+        /// <summary>
+        /// The GUID columns are text that the tools fill from the download as it comes (also empty): what is
+        /// no GUID reads as none.
+        /// </summary>
+        private static Guid ToGuid(object value)
+        {
+            Guid guid;
+            return Guid.TryParse(value as string, out guid) ? guid : Guid.Empty;
         }
 
         private int Number(string sql, params object[] values)
