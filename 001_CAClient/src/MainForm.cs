@@ -2057,7 +2057,7 @@ namespace CAClient
             // 
             // CertificatesGridImageList
             // 
-            this.CertificatesGridImageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("CertificatesGridImageList.ImageStream")));
+            this.CertificatesGridImageList.Images.AddStrip(global::CAClient.Properties.Resources.CertificatesGridImages);
             this.CertificatesGridImageList.TransparentColor = System.Drawing.Color.Transparent;
             this.CertificatesGridImageList.Images.SetKeyName(0, "email_go.png");
             this.CertificatesGridImageList.Images.SetKeyName(1, "key.png");
@@ -2090,7 +2090,7 @@ namespace CAClient
             // 
             // IsCertificateWrittenToSmartCardImageList
             // 
-            this.IsCertificateWrittenToSmartCardImageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("IsCertificateWrittenToSmartCardImageList.ImageStream")));
+            this.IsCertificateWrittenToSmartCardImageList.Images.AddStrip(global::CAClient.Properties.Resources.IsCertificateWrittenToSmartCardImages);
             this.IsCertificateWrittenToSmartCardImageList.TransparentColor = System.Drawing.Color.Transparent;
             this.IsCertificateWrittenToSmartCardImageList.Images.SetKeyName(0, "save.bmp");
             // 

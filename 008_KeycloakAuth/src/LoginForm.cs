@@ -1,4 +1,3 @@
-using DevExpress.XtraSplashScreen;
 using CommonLib;
 using CommonLib.Common;
 using HtmlAgilityPack;
@@ -13,7 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Web;
 using KeycloakAuth;
-using CAClient;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 
 namespace KeycloakAuth
 {
@@ -601,7 +600,7 @@ namespace KeycloakAuth
             // Cookies always come from the auth-page response, whatever source is passed. These
             // are the session cookies set by the first GET, and they tie every later post to the
             // same sign-in flow.
-            foreach (var cookie in _pageResponse.Cookies)
+            foreach (System.Net.Cookie cookie in _pageResponse.Cookies)
             {
                 targetRequest.AddCookie(cookie.Name, cookie.Value, cookie.Path, cookie.Domain);
             }

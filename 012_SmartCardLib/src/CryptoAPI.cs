@@ -15,6 +15,7 @@ using CommonLib;
 using System.Security.Cryptography.X509Certificates;
 using CommonLib.CommonObject;
 using CommonLib.Enums;
+using static CommonLib.Common.CommonObject;
 
 namespace SmartCardLib
 {

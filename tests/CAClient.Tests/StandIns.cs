@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using KeycloakAuth;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CAClient.Tests
+{
+    /// <summary>
+    /// Starts the sign-in and CA server stand-ins at the addresses of the tests' app.config, the CA server
+    /// with its data.json where CAClient's newest version is 1.1.0.0; stops them at the end.
+    /// </summary>
+    public sealed class StandIns : IDisposable
+    {
+        public const int TokenLifetimeSeconds = 10;
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "caclient-test-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> _keycloakOutput = new List<string>();
+        private readonly Process _keycloak;
+        private readonly Process _caServer;
+
+        public StandIns()
+        {
+            var settings = ConfigurationManager.AppSettings;
+            Keycloak = new KeycloakSettings
+            {
+                BaseUrl = settings["KeycloakBaseUrl"],
+                Realm = settings["KeycloakRealm"],
+                Client = settings["KeycloakClient"],
+                SuccessPageUrl = settings["KeycloakSuccessPageUrl"]
+            };
+            Directory.CreateDirectory(_folder);
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            var data = JObject.Parse(File.ReadAllText(Path.Combine(bin, "data.json")));
+            data["SoftVersions"][0]["Version"] = "1.1.0.0";
+            string dataFile = Path.Combine(_folder, "data.json");
+            File.WriteAllText(dataFile, data.ToString());
+            _keycloak = Start(Path.Combine(bin, "KeycloakServer.exe"), $"--url {Keycloak.BaseUrl}/ --users \"{Path.Combine(bin, "users.txt")}\" --token-lifetime {TokenLifetimeSeconds}", _keycloakOutput);
+            _caServer = Start(Path.Combine(bin, "CAServer.exe"), $"--url {settings["CaApiUrl"]} --data \"{dataFile}\" --keycloak {Keycloak.BaseUrl}/realms/{Keycloak.Realm}", new List<string>());
+        }
+
+        public KeycloakSettings Keycloak { get; }
+
+        /// <summary>How many access codes the sign-in stand-in has sent to the user.</summary>
+        public int AccessCodeCount(string user)
+        {
+            return AccessCodes(user).Count;
+        }
+
+        /// <summary>The access code sent to the user after the first previousCount ones (waits for it).</summary>
+        public string WaitAccessCode(string user, int previousCount)
+        {
+            Ui.Pump(() => AccessCodeCount(user) > previousCount);
+            return AccessCodes(user).Last();
+        }
+
+        private List<string> AccessCodes(string user)
+        {
+            lock (_keycloakOutput)
+            {
+                string prefix = $"Access code for {user}: ";
+                return _keycloakOutput.Where(x => x.StartsWith(prefix)).Select(x => x.Substring(prefix.Length, 6)).ToList();
+            }
+        }
+
+        private static Process Start(string exe, string arguments, List<string> output)
+        {
+            var process = new Process { StartInfo = new ProcessStartInfo("mono", $"\"{exe}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true } };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
+            process.Start();
+            process.BeginOutputReadLine();
+            Ui.Pump(() => { lock (output) return output.Any(x => x.Contains("listening")); });
+            return process;
+        }
+
+        public void Dispose()
+        {
+            foreach (var process in new[] { _keycloak, _caServer })
+            {
+                if (process != null && !process.HasExited) process.Kill();
+            }
+            Directory.Delete(_folder, true);
+        }
+    }
+
+    [CollectionDefinition("StandIns")]
+    public class StandInsCollection : ICollectionFixture<StandIns>
+    {
+    }
+}
