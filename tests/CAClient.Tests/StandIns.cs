@@ -4,6 +4,7 @@ using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using KeycloakAuth;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -24,6 +25,13 @@ namespace CAClient.Tests
 
         public StandIns()
         {
+            // Mono's System.Web, first used in an AppDomain other than the default one (xunit runs tests in
+            // one), swaps the configuration system for a web one without the appSettings. Let it swap now and
+            // put the application's back, so the code under test keeps reading the tests' app.config.
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object appConfigSystem = configSystem.GetValue(null);
+            System.Web.HttpUtility.ParseQueryString("a=b");
+            configSystem.SetValue(null, appConfigSystem);
             var settings = ConfigurationManager.AppSettings;
             Keycloak = new KeycloakSettings
             {
