@@ -116,6 +116,7 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonControl()
         {
             GripStyle = ToolStripGripStyle.Hidden;
+            LayoutStyle = ToolStripLayoutStyle.Flow;
         }
 
         public BarItem ExpandCollapseItem { get; } = new BarButtonItem();

@@ -79,6 +79,7 @@ namespace KeycloakServer
             var form = request.HasEntityBody ? HttpUtility.ParseQueryString(new StreamReader(request.InputStream).ReadToEnd()) : new System.Collections.Specialized.NameValueCollection();
             string action = path.Length >= 3 && path[0] == "realms" ? string.Join("/", path.Skip(2)) : string.Join("/", path);
             string realm = path.Length >= 2 ? path[1] : null;
+            Console.WriteLine(request.HttpMethod + " " + request.Url.AbsolutePath);
 
             if (request.HttpMethod == "GET" && action == "protocol/openid-connect/auth")
             {
