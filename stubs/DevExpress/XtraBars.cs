@@ -13,12 +13,6 @@ namespace DevExpress.XtraBars
 
     public class ItemClickEventArgs : EventArgs
     {
-        public ItemClickEventArgs(BarItem item)
-        {
-            Item = item;
-        }
-
-        public BarItem Item { get; }
     }
 
     public class BarItemImageOptions
@@ -53,7 +47,7 @@ namespace DevExpress.XtraBars
                 Enabled = _enabled,
                 TextImageRelation = TextImageRelation.ImageAboveText
             };
-            button.Click += (s, e) => ItemClick?.Invoke(this, new ItemClickEventArgs(this));
+            button.Click += (s, e) => ItemClick?.Invoke(this, new ItemClickEventArgs());
             _links.Add(button);
             return button;
         }

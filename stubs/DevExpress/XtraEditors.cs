@@ -224,25 +224,20 @@ namespace DevExpress.XtraEditors.Controls
     {
         public EditorButton(ButtonPredefines kind)
         {
-            Kind = kind;
         }
-
-        public ButtonPredefines Kind { get; set; }
     }
 
-    /// <summary>One value of an image combo box, shown by its description (and image).</summary>
+    /// <summary>One value of an image combo box, shown by its description (the image is not drawn).</summary>
     public class ImageComboBoxItem
     {
         public ImageComboBoxItem(string description, object value, int imageIndex)
         {
             Description = description;
             Value = value;
-            ImageIndex = imageIndex;
         }
 
-        public string Description { get; set; }
-        public object Value { get; set; }
-        public int ImageIndex { get; set; }
+        public string Description { get; }
+        public object Value { get; }
     }
 }
 

@@ -108,14 +108,6 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class FocusedRowChangedEventArgs : EventArgs
     {
-        public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle)
-        {
-            PrevFocusedRowHandle = prevFocusedRowHandle;
-            FocusedRowHandle = focusedRowHandle;
-        }
-
-        public int PrevFocusedRowHandle { get; }
-        public int FocusedRowHandle { get; }
     }
 
     public class BaseView : Component, ISupportInitialize
@@ -327,10 +319,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         private void OnCurrentRowChanged()
         {
             if (_populating) return;
-            int handle = _gridControl.CurrentRow?.Index ?? InvalidRowHandle;
-            int previous = _focusedRowHandle;
-            _focusedRowHandle = handle;
-            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(previous, handle));
+            _focusedRowHandle = _gridControl.CurrentRow?.Index ?? InvalidRowHandle;
+            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs());
         }
 
         /// <summary>Image combo box columns show the description of the item whose value the cell holds.</summary>
