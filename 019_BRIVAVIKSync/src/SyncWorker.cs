@@ -196,9 +196,10 @@ namespace BRIVAVIK.Sync
             if (File.Exists(newName))
             { // in order to avoid being overwritten
 
-                // The name is lowercased before replacing, so only a ".xml" extension in any
+                // The file name alone is lowercased before replacing (the folders keep their case,
+                // which a case-sensitive file system tells apart), so only a ".xml" extension in any
                 // casing gets the suffix; other extensions keep the same name and this move fails.
-                File.Move(newName, newName.ToLower().Replace(".xml", "_" + System.Guid.NewGuid().ToString().Replace("-", "") + ".xml"));
+                File.Move(newName, Path.Combine(Config.SyncServiceBackupFolderFullPath, Path.GetFileName(newName).ToLower().Replace(".xml", "_" + System.Guid.NewGuid().ToString().Replace("-", "") + ".xml")));
             }
             File.Move(file, newName);
             this.VerboseLog("Backing up " + file);
