@@ -32,6 +32,12 @@ namespace Eagle._Commands
         public IClientData ClientData { get; private set; }
         public IPlugin Plugin { get; private set; }
 
+        /// <summary>
+        /// For an ensemble command: its sub-commands, and those allowed where the command is restricted.
+        /// </summary>
+        public virtual EnsembleDictionary SubCommands { get; set; }
+        public virtual EnsembleDictionary AllowedSubCommands { get; set; }
+
         ///////////////////////////////////////////////////////////////////////
 
         public virtual ReturnCode Execute(Interpreter interpreter, IClientData clientData, ArgumentList arguments, ref Result result)

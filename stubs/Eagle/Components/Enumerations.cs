@@ -56,7 +56,21 @@ namespace Eagle._Components.Public
     {
         None = 0x0,
         AppendValue = 0x1,
-        ListValue = 0x2
+        ListValue = 0x2,
+        NoError = 0x4,              /* a missing variable reads as empty */
+        GlobalOnly = 0x8,
+        NoNamespace = 0x10,
+        NoArrayName = 0x20,
+        NoElement = 0x40,
+        NoConvert = 0x80,
+        GlobalOnlyMask = GlobalOnly,
+        GlobalNamespaceMask = GlobalOnly | NoNamespace,
+        DefinedOnlyNoErrorMask = NoError,
+        UnsetNoErrorMask = NoError,
+        ApplicationMask = NoError | GlobalOnly,
+        AppDomainMask = GlobalOnly,
+        ErrorMask = NoError,
+        NoConvertMask = NoConvert
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -65,7 +79,15 @@ namespace Eagle._Components.Public
     {
         None = 0x0,
         Medium = 0x2,
-        High = 0x4
+        High = 0x4,
+        CommandDebug3 = 0x10,
+        CommandDebug4 = 0x20,
+        LicenseDebug = 0x40,
+        VendorDebug = 0x80,
+        LicenseError = 0x100,
+        CleanupError = 0x200,
+        DatabaseError = 0x400,
+        SelfSecurityWarning = 0x800
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -73,14 +95,18 @@ namespace Eagle._Components.Public
     [Flags()]
     public enum PolicyType : ulong
     {
-        None = 0x0
+        None = 0x0,
+        Identity = 0x1
     }
 
     ///////////////////////////////////////////////////////////////////////////
 
     public enum ExecutionPolicy : ulong
     {
-        None = 0x0
+        None = 0x0,
+        Denied = 0x1,
+        Interactive = 0x2,
+        Mask = 0xFF
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -135,4 +161,48 @@ namespace Eagle._Components.Public
     [Flags()] public enum ObjectOptionType : ulong { None = 0x0 }
     [Flags()] public enum ObjectFlags : ulong { None = 0x0 }
     [Flags()] public enum InterpreterType : ulong { None = 0x0 }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    [Flags()]
+    public enum ValueFlags : ulong
+    {
+        None = 0x0,
+        Boolean = 0x1,
+        Integer = 0x2,
+        WideInteger = 0x4,
+        TimeSpan = 0x8,
+        AllowAdjustFlags = 0x10,
+        AnyBoolean = Boolean,
+        AnyInteger = Integer,
+        AnyWideInteger = WideInteger,
+        AnyTimeSpanNoVariables = TimeSpan
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    [Flags()]
+    public enum LookupFlags : ulong
+    {
+        None = 0x0,
+        Default = 0x1,
+        UnsafeUnimportable = 0x2
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    public enum MatchMode
+    {
+        None = 0,
+        Exact = 1,
+        Glob = 2,
+        RegExp = 3,
+        FullName = 4
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    [Flags()] public enum EngineFlags : ulong { None = 0x0 }
+    [Flags()] public enum QueueFlags : ulong { None = 0x0, BackgroundThreads = 0x1 }
+    [Flags()] public enum UriFlags : ulong { None = 0x0, PartExistFail = 0x1 }
 }

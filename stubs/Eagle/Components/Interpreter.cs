@@ -96,9 +96,44 @@ namespace Eagle._Components.Public
                 }
             }
 
+            if ((flags & VariableFlags.NoError) == VariableFlags.NoError)
+            {
+                value = null;
+                return ReturnCode.Ok;
+            }
+
             error = String.Format("can't read \"{0}\": no such variable", name);
             return ReturnCode.Error;
         }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// As GetVariableValue, where a missing variable reads as empty.
+        /// </summary>
+        public ReturnCode GetVariableValue2(VariableFlags flags, string name, ref Result value, ref Result error)
+        {
+            return GetVariableValue(flags | VariableFlags.NoError, name, ref value, ref error);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public ReturnCode SetVariableValue(VariableFlags flags, string name, string value, object traces, ref Result error)
+        {
+            return SetVariableValue(flags, name, value, ref error);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public ReturnCode SetVariableValue(string name, string value, ref Result error)
+        {
+            return SetVariableValue(VariableFlags.None, name, value, ref error);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public bool PreviousFramesAreUsable { get { return true; } }
+        public bool GlobalFrameIsUsable { get { return true; } }
 
         ///////////////////////////////////////////////////////////////////////
 
@@ -193,6 +228,71 @@ namespace Eagle._Components.Public
 
         ///////////////////////////////////////////////////////////////////////
 
+        /// <summary>
+        /// Finds a command by name; a method added as a command is handed out as an IExecute that calls it.
+        /// </summary>
+        public ReturnCode GetCommand(string name, LookupFlags flags, ref long token, ref ICommand command, ref Result error)
+        {
+            CommandEntry entry;
+
+            lock (syncRoot)
+            {
+                if ((name == null) || !commands.TryGetValue(name, out entry))
+                {
+                    error = String.Format("invalid command name \"{0}\"", name);
+                    return ReturnCode.Error;
+                }
+            }
+
+            command = (entry.Execute as ICommand) ?? new CallbackCommand(entry.Execute, entry.Callback);
+            token = entry.GetHashCode();
+            return ReturnCode.Ok;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        private sealed class CallbackCommand : ICommand
+        {
+            private readonly IExecute execute;
+            private readonly ExecuteCallback callback;
+
+            public CallbackCommand(IExecute execute, ExecuteCallback callback)
+            {
+                this.execute = execute;
+                this.callback = callback;
+            }
+
+            public ReturnCode Execute(Interpreter interpreter, IClientData clientData, ArgumentList arguments, ref Result result)
+            {
+                return (callback != null) ? callback(interpreter, clientData, arguments, ref result) :
+                    execute.Execute(interpreter, clientData, arguments, ref result);
+            }
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Completes a unique prefix of a sub-command name from the names of an ensemble.
+        /// </summary>
+        public ReturnCode GetEnsembleMappingOrError(EnsembleDictionary subCommands, object unused1, bool strict,
+            object unused2, ref string subCommand, ref Result error)
+        {
+            return ArgumentOps.GetEnsembleDictionarySubCommandAndValidate(
+                this, subCommands, unused1, strict, unused2, ref subCommand, ref error);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// The interactive host; this stand-in has none.
+        /// </summary>
+        public IHost GetHost()
+        {
+            return null;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
         public ReturnCode RemoveCommand(string name, ref Result error)
         {
             lock (syncRoot)
@@ -256,6 +356,25 @@ namespace Eagle._Components.Public
             int index = 0;
 
             return Parser.Evaluate(this, text ?? String.Empty, ref index, false, ref result);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public ReturnCode EvaluateFile(string fileName, ref Result result)
+        {
+            string text;
+
+            try
+            {
+                text = System.IO.File.ReadAllText(fileName);
+            }
+            catch (Exception e)
+            {
+                result = e;
+                return ReturnCode.Error;
+            }
+
+            return EvaluateScript(text, ref result);
         }
         #endregion
     }

@@ -42,6 +42,16 @@ namespace Eagle._Components.Public
     /// <summary>
     /// Only named by a type alias in the add-on.
     /// </summary>
+    public sealed class Plugin
+    {
+        // do nothing.
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    /// <summary>
+    /// Only named by a type alias in the add-on.
+    /// </summary>
     public sealed class Module
     {
         // do nothing.

@@ -39,6 +39,30 @@ namespace Eagle._Components.Public
         {
             return Path.GetDirectoryName(typeof(Utility).Assembly.Location);
         }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// The flags of the CommandFlags attribute on a command class (or on the class of a command object).
+        /// </summary>
+        public static CommandFlags GetCommandFlags(object value)
+        {
+            Type type = (value as Type) ?? ((value != null) ? value.GetType() : null);
+            object[] attributes = (type != null) ?
+                type.GetCustomAttributes(typeof(Eagle._Attributes.CommandFlagsAttribute), false) : null;
+
+            return ((attributes != null) && (attributes.Length > 0)) ?
+                ((Eagle._Attributes.CommandFlagsAttribute)attributes[0]).Flags : CommandFlags.None;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public static object TryParseFlagsEnum(Interpreter interpreter, Type enumType, string oldValue,
+            string newValue, CultureInfo cultureInfo, bool allowInteger, bool unused, bool noCase, ref Result error)
+        {
+            return EnumOps.TryParseFlags(interpreter, enumType, oldValue, newValue, cultureInfo, allowInteger,
+                unused, noCase, ref error);
+        }
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -49,6 +73,36 @@ namespace Eagle._Components.Public
         {
             return (value != null) ? "{" + EncodeOps.ToString(value) + "}" : "<null>";
         }
+
+        public static string WrapOrNullObject(object value) { return WrapOrNull(value); }
+
+        public static string DisplayDateTime(DateTime value)
+        {
+            return value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        }
+
+        public static StringBuilder InterpreterExecutionContext(Interpreter interpreter)
+        {
+            return new StringBuilder((interpreter != null) ? interpreter.GetHashCode().ToString(
+                CultureInfo.InvariantCulture) : "<null>");
+        }
+
+        public static string ObjectPluginData(IPluginData pluginData)
+        {
+            return (pluginData != null) ? pluginData.GetType().FullName : "<null>";
+        }
+
+        public static string Identity(object value, bool unused)
+        {
+            return WrapOrNull(value);
+        }
+
+        // The names of a sandbox's log files and of the folders of a download.
+        public const string LogSummaryFileName = "summary.log";
+        public const string LogFaultFileName = "fault.log";
+        public const string LogSummaryFinalFileName = "summaryFinal.log";
+        public const string NewTemporaryDirectory = "new";
+        public const string OldTemporaryDirectory = "old";
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -137,5 +191,16 @@ namespace Eagle._Components.Public
     public static class GlobalState
     {
         public static readonly string EmptyString = String.Empty;
+
+        public static long GetCurrentThreadId()
+        {
+            return System.Threading.Thread.CurrentThread.ManagedThreadId;
+        }
+
+        /// <summary>
+        /// This stand-in runs no evaluation-time (trial) builds and uses local dates.
+        /// </summary>
+        public static bool IsEvaluationTime() { return false; }
+        public static bool IsLocalDates() { return true; }
     }
 }

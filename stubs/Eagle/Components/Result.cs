@@ -29,11 +29,25 @@ namespace Eagle._Components.Public
 
         ///////////////////////////////////////////////////////////////////////
 
+        #region Public Constructors
+        public Result(AnyTriplet<string, bool, bool> value)
+            : this((object)value)
+        {
+            // do nothing.
+        }
+        #endregion
+
+        ///////////////////////////////////////////////////////////////////////
+
         #region Public Properties
         public object Value
         {
             get { return value; }
         }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public int ErrorCode { get; set; }
         #endregion
 
         ///////////////////////////////////////////////////////////////////////
@@ -151,6 +165,11 @@ namespace Eagle._Components.Public
         public T1 X { get; private set; }
         public T2 Y { get; private set; }
         public T3 Z { get; private set; }
+
+        public override string ToString()
+        {
+            return StringList.MakeList(X, Y, Z);
+        }
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -165,5 +184,10 @@ namespace Eagle._Components.Public
 
         public T X { get; private set; }
         public T Y { get; private set; }
+
+        public override string ToString()
+        {
+            return StringList.MakeList(X, Y);
+        }
     }
 }

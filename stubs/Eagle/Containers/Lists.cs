@@ -44,6 +44,36 @@ namespace Eagle._Containers.Public
 
             return list.ToString();
         }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// The word at an index, or null past the end.
+        /// </summary>
+        public string GetString(int index)
+        {
+            return ((index >= 0) && (index < Count)) ? (string)this[index] : null;
+        }
+
+        public string GetStringFromIndex(int index) { return GetString(index); }
+
+        public Argument GetOrDefault(int index, bool ofValidEarly)
+        {
+            return ((index >= 0) && (index < Count)) ? this[index] : null;
+        }
+
+        public static string GetStringRepresentation(ArgumentList arguments, int index)
+        {
+            return (arguments != null) ? arguments.GetString(index) : null;
+        }
+
+        public static System.Collections.IList GetRange(ArgumentList arguments, int index, int count)
+        {
+            ArgumentList list = new ArgumentList();
+
+            list.AddRange(arguments.GetRange(index, count));
+            return list;
+        }
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -141,6 +171,107 @@ namespace Eagle._Containers.Public
 
         ///////////////////////////////////////////////////////////////////////
 
+        /// <summary>
+        /// The platform this runs on.
+        /// </summary>
+        public static string Platform
+        {
+            get { return Environment.OSVersion.Platform.ToString(); }
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public static string MaybeFormat(object value)
+        {
+            return (value != null) ? value.ToString() : null;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public static ReturnCode ParseBoolean(string text, ValueFlags flags, CultureInfo cultureInfo, ref bool value,
+            ref Result error)
+        {
+            return Value.GetBoolean2(text, flags, cultureInfo, ref value, ref error);
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Splits a list: elements are separated by white space; braces group an element literally, quotes group
+        /// it, and a backslash escapes the next character.
+        /// </summary>
+        public static ReturnCode TryParse(string text, ref StringList list, ref Result error)
+        {
+            StringList localList = new StringList();
+            int index = 0;
+
+            text = text ?? String.Empty;
+
+            while (true)
+            {
+                while ((index < text.Length) && Char.IsWhiteSpace(text[index]))
+                    index++;
+
+                if (index >= text.Length)
+                    break;
+
+                StringBuilder element = new StringBuilder();
+
+                if (text[index] == '{')
+                {
+                    int depth = 0;
+                    int start = index + 1;
+
+                    for (; index < text.Length; index++)
+                    {
+                        if (text[index] == '\\')
+                            index++;
+                        else if (text[index] == '{')
+                            depth++;
+                        else if ((text[index] == '}') && (--depth == 0))
+                            break;
+                    }
+
+                    if (index >= text.Length)
+                    {
+                        error = "unmatched open brace in list";
+                        return ReturnCode.Error;
+                    }
+
+                    element.Append(text, start, index - start);
+                    index++;
+                }
+                else
+                {
+                    bool quoted = (text[index] == '"');
+
+                    if (quoted)
+                        index++;
+
+                    while ((index < text.Length) && (quoted ? (text[index] != '"') : !Char.IsWhiteSpace(text[index])))
+                    {
+                        if ((text[index] == '\\') && (index + 1 < text.Length))
+                            index++;
+
+                        element.Append(text[index++]);
+                    }
+
+                    if (quoted && (index++ >= text.Length))
+                    {
+                        error = "unmatched open quote in list";
+                        return ReturnCode.Error;
+                    }
+                }
+
+                localList.Add(element.ToString());
+            }
+
+            list = localList;
+            return ReturnCode.Ok;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
         public override string ToString()
         {
             StringBuilder builder = new StringBuilder();
@@ -164,6 +295,21 @@ namespace Eagle._Containers.Public
     /// </summary>
     public sealed class StringPairList : List<Pair<string>>, IStringList
     {
+        public StringPairList()
+        {
+            // do nothing.
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public StringPairList(IEnumerable<Pair<string>> collection)
+            : base(collection)
+        {
+            // do nothing.
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
         public void Add(string name, string value)
         {
             Add(new Pair<string>(name, value));
@@ -242,6 +388,35 @@ namespace Eagle._Containers.Public
     ///////////////////////////////////////////////////////////////////////////
 
     public sealed class UriDictionary<T> : Dictionary<Uri, T>
+    {
+        // do nothing.
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    /// <summary>
+    /// The sub-commands of an ensemble command, by name.
+    /// </summary>
+    public sealed class EnsembleDictionary : Dictionary<string, ISubCommand>
+    {
+        public EnsembleDictionary()
+        {
+            // do nothing.
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        public EnsembleDictionary(IEnumerable<string> names)
+        {
+            if (names != null)
+                foreach (string name in names)
+                    this[name] = null;
+        }
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    public sealed class InterpreterObjectDictionary : Dictionary<string, object>
     {
         // do nothing.
     }

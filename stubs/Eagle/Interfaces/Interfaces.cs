@@ -57,4 +57,6 @@ namespace Eagle._Interfaces.Public
     public interface IRuleSet { }
     public interface IObject { }
     public interface IPolicyContext { }
+    public interface ISubCommand { }
+    public interface IHost { }
 }

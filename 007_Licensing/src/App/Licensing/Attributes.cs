@@ -40,7 +40,7 @@ namespace App.Licensing
     {
         // Runs once per instance, before the feature and restriction text is set, so the fields
         // below are assigned only after this call returns.
-        InstanceHolder363.jsi(this, ZenithNinth.guq(this) | (EmberThird.fni(IndexSecond.fjc(InstanceHolder418.kbo(this))) | YokeFourth.fvp(this)));
+        InstanceHolder363.SetFlags(this, ZenithNinth.GetFlags(this) | (EmberThird.GetCommandFlags(IndexSecond.GetBaseType(InstanceHolder418.GetObjectType(this))) | YokeFourth.GetCommandFlags(this)));
         // Both texts start from the same shared holder value and are only read through the
         // properties below; nothing shown here changes them later.
         features = StringHolder.Text;
@@ -76,7 +76,7 @@ namespace App.Licensing
         // the check succeeds.
         if (AppDomainResolver.dhz(
                 AppDomainResolver.lsb((IPluginData)InstanceHolder242.isw(this)),
-                (FlagType)BasicResourceStore.GetInt32(0), InstanceHolder009.hdc(),
+                (FlagType)BasicResourceStore.GetInt32(0), InstanceHolder009.GetValue(),
                 VersionComparer.kks(this), FontMetrics.ktu(this),
                 BasicResourceStore.GetInt32(4) != 0, BasicResourceStore.GetInt32(8) != 0,
                 BasicResourceStore.GetInt32(12) != 0, ref error) == ReturnCode.Ok)
@@ -90,7 +90,7 @@ namespace App.Licensing
             result = error;
             // The trace return value is kept in a local and never read, so a tracing failure does
             // not change the code returned below.
-            int traceResult = TraceRunner.cyr(
+            int traceResult = TraceRunner.Trace(
                 interpreter, (IPluginData)InstanceHolder242.isw(
                 this), result);
 

@@ -134,13 +134,13 @@ namespace Licensing.Commands
         {
             if (interpreter == null)
             {
-                result = global::App.Licensing.InstanceHolder079.ToResult(BasicResourceIndex.GetString(2734));
+                result = global::App.Licensing.InstanceHolder079.MakeResult(BasicResourceIndex.GetString(2734));
                 return (ReturnCode)BasicResourceStore.GetInt32(4080);
             }
 
             if (arguments == null)
             {
-                result = global::App.Licensing.InstanceHolder079.ToResult(BasicResourceIndex.GetString(2773));
+                result = global::App.Licensing.InstanceHolder079.MakeResult(BasicResourceIndex.GetString(2773));
                 return (ReturnCode)BasicResourceStore.GetInt32(4084);
             }
 
@@ -149,13 +149,13 @@ namespace Licensing.Commands
             // Any other count returns the formatted usage message, which names this command.
             if (num != BasicResourceStore.GetInt32(4088) && num != BasicResourceStore.GetInt32(4092))
             {
-                result = global::App.Licensing.InstanceHolder079.ToResult(global::App.Licensing.InstanceHolder206.Format(BasicResourceIndex.GetString(6097), global::App.Licensing.InstanceHolder035.GetName(this)));
+                result = global::App.Licensing.InstanceHolder079.MakeResult(global::App.Licensing.InstanceHolder206.Format(BasicResourceIndex.GetString(6097), global::App.Licensing.InstanceHolder035.GetName(this)));
                 return (ReturnCode)BasicResourceStore.GetInt32(4096);
             }
 
             // If the check fails, it has already written its message into result, so only the
             // return code is set here.
-            if (global::App.Licensing.AnchorFourth.Check(this, interpreter, ref result) != ReturnCode.Ok)
+            if (global::App.Licensing.AnchorFourth.CheckLicense(this, interpreter, ref result) != ReturnCode.Ok)
             {
                 return (ReturnCode)BasicResourceStore.GetInt32(4100);
             }
@@ -298,7 +298,7 @@ namespace App.Licensing
 namespace App.Licensing
 {
     [Eagle._Attributes.ObjectId("1808bab3-28bf-41d0-ae95-e3f4f37122ab")]
-    internal static class ObjectCaches
+    internal static partial class ObjectCaches
     {
         private static readonly object syncRoot;
         private static bool enabled;
@@ -362,7 +362,7 @@ namespace App.Licensing
     }
 
     [Eagle._Attributes.ObjectId("359d1f77-abf9-4c7e-8786-61f63136d535")]
-    internal static class ObjectRegistry
+    internal static partial class ObjectRegistry
     {
         private static readonly object syncRoot = global::App.Licensing.InstanceHolder136.CreateSyncRoot();
         private static readonly global::Eagle._Containers.Public.InterpreterObjectDictionary firstRegistry = global::App.Licensing.JsonPatchDocument.CreateDictionary();
@@ -391,7 +391,7 @@ namespace App.Licensing
     }
 
     [Eagle._Attributes.ObjectId("e8608de8-9ffb-4149-84a3-2f5f9f079b08")]
-    internal static class FlagsDefaults
+    internal static partial class FlagsDefaults
     {
         private static readonly object syncRoot;
         private static bool enabled;

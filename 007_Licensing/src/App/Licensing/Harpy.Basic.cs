@@ -5,6 +5,7 @@ using Eagle._Components.Public;
 using Eagle._Containers.Public;
 using Eagle._Interfaces.Public;
 using Licensing.Components.Private;
+using Licensing.Components.Private.Commands;
 using _Attributes = Eagle._Attributes;
 using _Commands = Eagle._Commands;
 
@@ -159,7 +160,7 @@ namespace App.Licensing
     /// time and cannot be compile-time constants.
     /// </summary>
     [_Attributes.ObjectId("34282b4c-0774-42bb-9dad-b0ec661c3d69")]
-    internal static class TraceWriter
+    internal static partial class TraceWriter
     {
         #region Private Constants
         /////////////////////////////////////////////////////////////////////////
@@ -412,7 +413,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderOneHundredFortyTwo.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.AddCertificates(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -457,7 +458,7 @@ namespace Licensing.Transient.Commands
             )
         {
             // ReturnCode and result come straight from PublicKeyCommandRunner.
-            return PublicKeyCommandRunner.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.AddPublicKey(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -502,7 +503,7 @@ namespace Licensing.Transient.Commands
             )
         {
             // ReturnCode and result come straight from RingPublicKeyCommandRunner.
-            return RingPublicKeyCommandRunner.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.AddRingPublicKey(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -545,7 +546,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderOneHundredNinetySix.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ApplyContextVariables(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -590,7 +591,7 @@ namespace Licensing.Transient.Commands
         {
             // Whatever ReturnCode the provider gives back, including any non-Ok code, is passed on
             // unchanged, so its effect on the calling script depends on the provider alone.
-            return DefaultProviderOneHundredSixtyNine.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.BreakOutNow(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -633,7 +634,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return SharedHolder335.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ChangeDuration(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -677,7 +678,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderEightyEight.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ChangeFeatures(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -720,7 +721,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderOneHundredOne.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ChangeLicensePolicy(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -763,7 +764,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderTwentyOne.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ChangeNetworkFlags(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -806,7 +807,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return ChangePathFlagsCommandRunner.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ChangePathFlags(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -850,7 +851,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return ChangePolicyPropertyCommandRunner.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ChangePolicyProperty(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -894,7 +895,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderTwoHundredThirtySix.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ChangeVersionRange(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -937,7 +938,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderTwoHundredTwentyTwo.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.CleanupForSandbox(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -980,7 +981,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return SharedHolder022.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ConfigurePackages(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1023,7 +1024,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return SharedHolder108.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ConfigureRuleSet(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1067,7 +1068,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return ContinueWithCommandRunner.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.ContinueWithNow(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1110,7 +1111,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DemoModeCommandRunner.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.DemoMode(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1154,7 +1155,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DisableInterpreterCreationCommandRunner.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.DisableInterpreterCreation(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1197,7 +1198,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return SharedHolder168.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.DownloadAndInstall(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1240,7 +1241,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderFortySix.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EnableExtractAndApply(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1284,7 +1285,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderTwoHundredNine.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EnableInterpreterCreation(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1327,7 +1328,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return SharedHolder279.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EnableLocalPolicy(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1370,7 +1371,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return SharedHolder224.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EnableSecurity(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1413,7 +1414,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderSeventySix.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EvaluateFile(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1456,7 +1457,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderOneHundredEightyThree.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EvaluateStream(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1499,7 +1500,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderFiftyNine.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EvaluateInSandbox(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1542,7 +1543,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderOneHundredThirteen.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EvaluateWithCleanup(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }
@@ -1586,7 +1587,7 @@ namespace Licensing.Transient.Commands
             ref Result result        /* out */
             )
         {
-            return DefaultProviderThirtyFive.Execute(interpreter, clientData, arguments, ref result);
+            return Callbacks.EvaluateWithoutError(interpreter, clientData, arguments, ref result);
         }
         #endregion
     }

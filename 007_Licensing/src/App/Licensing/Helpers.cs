@@ -67,12 +67,188 @@ namespace App.Licensing
 
             return builder.ToString();
         }
+
+        internal static string BytesToString(byte[] bytes, bool upperCase) { return ToHexadecimalString(bytes, upperCase); }
+        internal static string HashToString(byte[] bytes) { return ToHexadecimalString(bytes, false); }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Reads hexadecimal digits, two a byte.
+        /// </summary>
+        internal static ReturnCode ParseHexadecimal(string text, ref byte[] bytes, ref Result error)
+        {
+            if ((text == null) || ((text.Length % 2) != 0))
+            {
+                error = "expected an even number of hexadecimal digits";
+                return ReturnCode.Error;
+            }
+
+            byte[] localBytes = new byte[text.Length / 2];
+
+            for (int index = 0; index < localBytes.Length; index++)
+            {
+                if (!Byte.TryParse(text.Substring(index * 2, 2), NumberStyles.HexNumber,
+                        CultureInfo.InvariantCulture, out localBytes[index]))
+                {
+                    error = String.Format("invalid hexadecimal digits \"{0}\"", text.Substring(index * 2, 2));
+                    return ReturnCode.Error;
+                }
+            }
+
+            bytes = localBytes;
+            return ReturnCode.Ok;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Reads bytes given as base64 text (a licence certificate).
+        /// </summary>
+        internal static ReturnCode GetBytes(string text, ref byte[] bytes, ref Result error)
+        {
+            try
+            {
+                bytes = Convert.FromBase64String(text);
+                return ReturnCode.Ok;
+            }
+            catch (Exception e)
+            {
+                error = e;
+                return ReturnCode.Error;
+            }
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// A value for a trace: bytes as hexadecimal digits, a list of values as a list, any
+        /// other value as its text.
+        /// </summary>
+        internal static string Format(object value, bool wrap)
+        {
+            byte[] bytes = value as byte[];
+            System.Collections.IEnumerable values = value as System.Collections.IEnumerable;
+            string text;
+
+            if (bytes != null)
+                text = ToHexadecimalString(bytes, false);
+            else if ((values != null) && !(value is string))
+            {
+                StringList list = new StringList();
+
+                foreach (object item in values)
+                    list.Add(Format(item, false));
+
+                text = list.ToString();
+            }
+            else
+                text = (value != null) ? value.ToString() : null;
+
+            return wrap ? FormatOps.WrapOrNull(text) : text;
+        }
+
+        internal static string Format(object value) { return Format(value, false); }
+        internal static string FormatValue(object value) { return Format(value, true); }
+
+        internal static string FormatInterpreter(Interpreter interpreter, bool unused1, bool unused2)
+        {
+            return (interpreter != null) ? String.Format("interpreter#{0}", interpreter.GetHashCode()) : "<null>";
+        }
+
+        /// <summary>
+        /// The licence object of the interpreter, for a trace.
+        /// </summary>
+        internal static string LicensingFlags(Interpreter interpreter, bool unused1, bool unused2)
+        {
+            return FormatOps.WrapOrNull(ClientContextFactory.Find(interpreter));
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        internal static Encoding GetDefault() { return Encoding.UTF8; }
+        internal static string GetFullPath(string path) { return System.IO.Path.GetFullPath(path); }
+        internal static string GetFileName(string path) { return GetFullPath(path); }
+
+        internal static bool ReadBytes(Interpreter interpreter, Encoding encoding, string fileName, int? level,
+            bool locked, ref byte[] bytes, ref Result error)
+        {
+            try
+            {
+                bytes = System.IO.File.ReadAllBytes(fileName);
+                return true;
+            }
+            catch (Exception e)
+            {
+                error = e;
+                return false;
+            }
+        }
+
+        internal static bool ReadFile(Interpreter interpreter, Encoding encoding, string fileName, int? timeout,
+            bool locked, ref byte[] bytes, ref Result error)
+        {
+            return ReadBytes(interpreter, encoding, fileName, timeout, locked, ref bytes, ref error);
+        }
     }
 
     ///////////////////////////////////////////////////////////////////////////
 
     internal static class PluginLookupRunner
     {
+        /// <summary>
+        /// The keys of the loaded assemblies named: the public key each is strong-named with.
+        /// </summary>
+        internal static ReturnCode GetEntityTuples(
+            object unused1, PolicyType policyType, bool unused2, IEnumerable<string> names,
+            IEnumerable<string> alternateNames, object unused3, object unused4, bool unused5,
+            Interpreter interpreter, global::Licensing.Components.Public.EntityType entityType, bool unused6,
+            bool unused7, bool unused8, bool unused9, bool unused10, ref IEnumerable<IKeyFile> keyFiles,
+            ref Result error)
+        {
+            List<IKeyFile> list = new List<IKeyFile>();
+            List<string> allNames = new List<string>(names);
+
+            allNames.AddRange(alternateNames);
+
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                AssemblyName name = assembly.GetName();
+
+                if (!allNames.Contains(name.Name))
+                    continue;
+
+                byte[] publicKey = name.GetPublicKey();
+
+                if ((publicKey == null) || (publicKey.Length == 0))
+                    continue; /* not strong-named: no key */
+
+                KeyPair keyPair = new KeyPair();
+
+                keyPair.SetPublicKey(publicKey);
+                keyPair.SetKeyOwner(name.Name);
+                list.Add(keyPair);
+            }
+
+            keyFiles = list;
+            return ReturnCode.Ok;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// The keys whose public key is the one given, or null when none is.
+        /// </summary>
+        internal static IEnumerable<IKeyFile> CheckEntityTuples(
+            IEnumerable<IKeyFile> keyFiles, byte[] publicKey, bool unused, ref Result error)
+        {
+            List<IKeyFile> list = new List<IKeyFile>(dce(keyFiles, publicKey, false, ref error));
+
+            return (list.Count > 0) ? list : null;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+
         /// <summary>
         /// The key files whose public key equals the one given. Its callers read their switch (the
         /// third argument) from the hidden resource store, so in this build they stop before calling
@@ -168,6 +344,30 @@ namespace App.Licensing
         internal static Assembly GetAssembly()
         {
             return typeof(AssemblyLocator).Assembly;
+        }
+
+        internal static string GetLocation() { return GetAssembly().Location; }
+
+        /// <summary>
+        /// The names of the add-on's assemblies: its own, and (alternate) its plug-ins'.
+        /// </summary>
+        internal static IEnumerable<string> GetNames() { return new string[] { GetAssembly().GetName().Name }; }
+        internal static IEnumerable<string> GetAlternateNames() { return new string[] { "LicensePlugins" }; }
+
+        /// <summary>
+        /// The certificate store beside the machine's: the current user's.
+        /// </summary>
+        internal static string GetFileStoreName()
+        {
+            return System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser.ToString();
+        }
+
+        /// <summary>
+        /// The build number of the plug-in's assembly.
+        /// </summary>
+        internal static long? GetAssemblyValue(Interpreter interpreter, Eagle._Interfaces.Public.IPluginData pluginData, bool unused)
+        {
+            return (pluginData != null) ? (long?)pluginData.GetType().Assembly.GetName().Version.Build : null;
         }
     }
 

@@ -11,7 +11,7 @@ namespace App.Licensing
     /// dispose pattern: after Dispose, every member that checks refuses with ObjectDisposedException.
     /// As an IClientContext, a licence object can itself be the client data of a command.
     /// </summary>
-    internal abstract class LicenseObjectBase : IClientContext
+    internal abstract class LicenseObjectBase : IClientContext, SandboxInterpreter
     {
         #region Private Data
         private readonly object syncRoot = new object();
@@ -133,6 +133,15 @@ namespace App.Licensing
 
         ///////////////////////////////////////////////////////////////////////
 
+        #region SandboxInterpreter Members
+        Interpreter SandboxInterpreter.Interpreter
+        {
+            get { return GetInterpreter(); }
+        }
+        #endregion
+
+        ///////////////////////////////////////////////////////////////////////
+
         #region IClientContext Members
         /// <summary>
         /// Permissions come from a verified licence. This build holds no licence verification, so
@@ -190,5 +199,16 @@ namespace App.Licensing
             GC.SuppressFinalize(this);
         }
         #endregion
+    }
+
+    ///////////////////////////////////////////////////////////////////////////
+
+    /// <summary>
+    /// A licence object seen as the interpreter it was created for (the sandbox commands read it
+    /// so).
+    /// </summary>
+    internal interface SandboxInterpreter
+    {
+        Interpreter Interpreter { get; }
     }
 }

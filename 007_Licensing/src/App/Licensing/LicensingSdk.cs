@@ -14,7 +14,7 @@ namespace App.Licensing
   /// manager through reflection.
   /// </summary>
   [ObjectId("18b3548d-98b2-4c1b-b36a-c0d0fb64bd2e")]
-  internal static class TraceWriter2 {
+  internal static partial class TraceWriter2 {
     private const CreateFlags DefaultCreateFlags = (CreateFlags)(63155999036843068UL);
     
     private const CreateFlags AlternateCreateFlags = (CreateFlags)(503946499768885308UL);

@@ -62,7 +62,7 @@ namespace Licensing.Components
                     // The license comes from the client data and must both exist and be approved
                     // before any variable is read, so an unlicensed interpreter never sees the
                     // current values.
-                    LicenseIdentifier license = Common.GetCurrentLicense(clientData);
+                    LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
                     if (license == null)
                     {
@@ -70,7 +70,7 @@ namespace Licensing.Components
                         return ReturnCode.Error;
                     }
 
-                    if (LicenseIdentifier.ApproveLicense(license,
+                    if (LicenseIdentifier.Verify(license,
                             ref result) != ReturnCode.Ok)
                     {
                         return ReturnCode.Error;
@@ -185,7 +185,7 @@ namespace Licensing.Components
 
                         // This is called with the name of each variable that was just written,
                         // right after the write succeeds.
-                        clientData.IsInteractive(
+                        ClientDataChecker.Check(clientData, 
                             Variable.GlobalVariableName(Vars.Core.License,
                                 Vars.Fields.SkipLicense));
 
@@ -238,7 +238,7 @@ namespace Licensing.Components
                             return ReturnCode.Error;
                         }
 
-                        clientData.IsInteractive(
+                        ClientDataChecker.Check(clientData, 
                             Variable.GlobalVariableName(Vars.Core.License,
                                 Vars.Fields.LicenseType));
 
@@ -296,7 +296,7 @@ namespace Licensing.Components
 
                     // The license is checked before the subcommand is mapped, so even an unknown
                     // subcommand fails first when no license is present.
-                    LicenseIdentifier license = Common.GetCurrentLicense(clientData);
+                    LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
                     if (license == null)
                     {
@@ -304,7 +304,7 @@ namespace Licensing.Components
                         return ReturnCode.Error;
                     }
 
-                    if (LicenseIdentifier.ApproveLicense(license,
+                    if (LicenseIdentifier.Verify(license,
                             ref result) != ReturnCode.Ok)
                     {
                         return ReturnCode.Error;
@@ -355,7 +355,7 @@ namespace Licensing.Components
                                 // NOTE: First, attempt to get a set of flags
                                 //       and a lookup context from the arguments.
                                 //
-                                if (CommandOps.GetMarshalFlagsAndOptions(
+                                if (FileHashes.GetSnippetAndLookupFlags(
                                         interpreter, arguments, cultureInfo,
                                         SnippetBaseArgumentIndex,
                                         false, ref snippetFlags,
@@ -415,7 +415,7 @@ namespace Licensing.Components
                                 // NOTE: First, attempt to get a set of flags
                                 //       and a lookup context from the arguments.
                                 //
-                                if (CommandOps.GetMarshalFlagsAndOptions(
+                                if (FileHashes.GetSnippetAndLookupFlags(
                                         interpreter, arguments, cultureInfo,
                                         SnippetBaseArgumentIndex,
                                         false, ref snippetFlags,
@@ -456,7 +456,7 @@ namespace Licensing.Components
                                 // NOTE: First, attempt to get a set of flags
                                 //       and a lookup context from the arguments.
                                 //
-                                if (CommandOps.GetMarshalFlagsAndOptions(
+                                if (FileHashes.GetSnippetAndLookupFlags(
                                         interpreter, arguments, cultureInfo,
                                         SnippetBaseArgumentIndex,
                                         false, ref snippetFlags,
@@ -507,7 +507,7 @@ namespace Licensing.Components
                                 // NOTE: First, attempt to get a set of flags
                                 //       and a lookup context from the arguments.
                                 //
-                                if (CommandOps.GetMarshalFlagsAndOptions(
+                                if (FileHashes.GetSnippetAndLookupFlags(
                                         interpreter, arguments, cultureInfo,
                                         SnippetBaseArgumentIndex,
                                         false, ref snippetFlags,
@@ -579,7 +579,7 @@ namespace Licensing.Components
                         return ReturnCode.Error;
                     }
 
-                    LicenseIdentifier license = Common.GetCurrentLicense(clientData);
+                    LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
                     if (license == null)
                     {
@@ -587,7 +587,7 @@ namespace Licensing.Components
                         return ReturnCode.Error;
                     }
 
-                    if (LicenseIdentifier.ApproveLicense(license,
+                    if (LicenseIdentifier.Verify(license,
                             ref result) != ReturnCode.Ok)
                     {
                         return ReturnCode.Error;
@@ -661,7 +661,7 @@ namespace Licensing.Components
                         }
 
                         // Called only after a successful write, with the option variable's name.
-                        clientData.IsInteractive(Vars.Options.StorageType);
+                        ClientDataChecker.Check(clientData, Vars.Options.StorageType);
                     }
 
                     result = previousValue;
@@ -706,7 +706,7 @@ namespace Licensing.Components
                     }
 
                     // Approval is checked before the flags are parsed or any command is looked up.
-                    LicenseIdentifier license = Common.GetCurrentLicense(clientData);
+                    LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
                     if (license == null)
                     {
@@ -718,7 +718,7 @@ namespace Licensing.Components
                     // return code of CreateRuntimeOption.
                     ReturnCode code;
 
-                    if (LicenseIdentifier.ApproveLicense(license,
+                    if (LicenseIdentifier.Verify(license,
                             ref result) != ReturnCode.Ok)
                     {
                         return ReturnCode.Error;

@@ -25,6 +25,17 @@ namespace Licensing.Components.Public
     }
 }
 
+namespace Licensing.Components.Public
+{
+    /// <summary>
+    /// Where licence data is kept; the add-on's code names no kind.
+    /// </summary>
+    public enum StorageType
+    {
+        None = 0
+    }
+}
+
 namespace Licensing.Components.Public.Delegates
 {
     /// <summary>

@@ -25,8 +25,7 @@ namespace Licensing.Components.Private.Commands
     /// Command callbacks that each check one requirement and return Error with a message when it is
     /// not met; each has the same interpreter, argument-list and count checks first.
     /// </summary>
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")] /* object-id */
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         #region Client Command Callbacks
         #region Administrator Command Callbacks
@@ -392,7 +391,7 @@ namespace Licensing.Components.Private.Commands
                 }
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(plugin);
+            CultureInfo cultureInfo = plugin.CultureInfo;
             // The product version is the default; a fifth argument replaces it only when it parses
             // as a version.
             Version version = SharedHolder083.ProductVersion;
@@ -617,7 +616,7 @@ namespace Licensing.Components.Private.Commands
                 }
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(plugin);
+            CultureInfo cultureInfo = plugin.CultureInfo;
             bool haveVerboseEvidence = false;
 
             if (argumentCount >= 7)
@@ -729,7 +728,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(plugin);
+            CultureInfo cultureInfo = plugin.CultureInfo;
 
             object enumValue = HingeEighth.ParseEnum(
                 interpreter, typeof(PolicyType), null, arguments[2],
@@ -860,7 +859,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(plugin);
+            CultureInfo cultureInfo = plugin.CultureInfo;
             // Without a fifth argument, plugin flags stay None, and that same None text is the
             // base value the parser starts from.
             PluginFlags pluginFlags = PluginFlags.None;
@@ -973,7 +972,7 @@ namespace Licensing.Components.Private.Commands
             // enable stays null.
             if (argumentCount == 3)
             {
-                CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(plugin);
+                CultureInfo cultureInfo = plugin.CultureInfo;
 
                 if (InstanceHolder082.GetNullableBoolean(
                         arguments[2], ValueFlags.AnyBoolean, cultureInfo,

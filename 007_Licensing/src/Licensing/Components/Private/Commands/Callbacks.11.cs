@@ -20,8 +20,7 @@ namespace Licensing.Components.Private.Commands
     /// takes an interpreter, client data and an argument list, and reports through ref result. On
     /// ReturnCode.Ok the result holds the command's value; on Error it holds the message.
     /// </summary>
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         #region Manual Command Support
         /// <summary>
@@ -67,7 +66,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -80,7 +79,7 @@ namespace Licensing.Components.Private.Commands
 
             // The licence status gate runs before any store is touched. A failing status returns
             // Error and keeps whatever message CheckLicensingStatus wrote into result.
-            code = LicenseIdentifier.CheckLicensingStatus(client, ref result);
+            code = LicenseIdentifier.Verify(client, ref result);
 
             if (code != ReturnCode.Ok)
                 return ReturnCode.Error;
@@ -225,7 +224,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -308,7 +307,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -319,7 +318,7 @@ namespace Licensing.Components.Private.Commands
 
             ReturnCode code;
 
-            code = LicenseIdentifier.CheckLicensingStatus(client, ref result);
+            code = LicenseIdentifier.Verify(client, ref result);
 
             if (code != ReturnCode.Ok)
                 return ReturnCode.Error;
@@ -439,7 +438,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -450,7 +449,7 @@ namespace Licensing.Components.Private.Commands
 
             // The culture comes from the client, so how a version string parses depends on the
             // client's culture settings.
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(client);
+            CultureInfo cultureInfo = client.CultureInfo;
 
             Version minimumVersion = client.MinVersion;
 
@@ -550,7 +549,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -559,7 +558,7 @@ namespace Licensing.Components.Private.Commands
             }
             #endregion
 
-            if (LicenseIdentifier.CheckLicensingStatus(
+            if (LicenseIdentifier.Verify(
                     client, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -618,7 +617,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -627,7 +626,7 @@ namespace Licensing.Components.Private.Commands
             }
             #endregion
 
-            if (LicenseIdentifier.CheckLicensingStatus(
+            if (LicenseIdentifier.Verify(
                     client, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -682,7 +681,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -691,7 +690,7 @@ namespace Licensing.Components.Private.Commands
             }
             #endregion
 
-            if (LicenseIdentifier.CheckLicensingStatus(
+            if (LicenseIdentifier.Verify(
                     client, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -703,7 +702,7 @@ namespace Licensing.Components.Private.Commands
                     interpreter, OutlineRenderer.GetPluginData(client), clientData,
                     QuillSixth.ArgumentStringReader(
                         PrismFirst.GetArgument(arguments, 2)),
-                    TooltipPresenter.GetCultureInfo(client), client.IsExpired, true,
+                    client.CultureInfo, client.IsExpired, true,
                     client.IsOffline, ref errorLine,
                     ref result) != ReturnCode.Ok)
             {
@@ -750,7 +749,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -759,7 +758,7 @@ namespace Licensing.Components.Private.Commands
             }
             #endregion
 
-            if (LicenseIdentifier.CheckLicensingStatus(
+            if (LicenseIdentifier.Verify(
                     client, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -829,7 +828,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -838,7 +837,7 @@ namespace Licensing.Components.Private.Commands
             }
             #endregion
 
-            if (LicenseIdentifier.CheckLicensingStatus(
+            if (LicenseIdentifier.Verify(
                     client, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -971,7 +970,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -980,7 +979,7 @@ namespace Licensing.Components.Private.Commands
             }
             #endregion
 
-            if (LicenseIdentifier.CheckLicensingStatus(
+            if (LicenseIdentifier.Verify(
                     client, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -1089,7 +1088,7 @@ namespace Licensing.Components.Private.Commands
             #endregion
 
             #region Check Client Data
-            LicenseIdentifier client = ClientContextFactory.GetClient(clientData);
+            LicenseIdentifier client = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (client == null)
             {
@@ -1098,7 +1097,7 @@ namespace Licensing.Components.Private.Commands
             }
             #endregion
 
-            if (LicenseIdentifier.CheckLicensingStatus(
+            if (LicenseIdentifier.Verify(
                     client, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;

@@ -10,8 +10,7 @@ using Eagle._Interfaces.Public;
 
 namespace Licensing.Components.Private.Commands
 {
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         #region Harpy.Basic-Only Command Callbacks
         /// <summary>
@@ -63,8 +62,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                licenseIdentifier);
+            CultureInfo cultureInfo = licenseIdentifier.CultureInfo;
 
             StatusFlags flags = StatusFlags.Default;
             object enumValue;

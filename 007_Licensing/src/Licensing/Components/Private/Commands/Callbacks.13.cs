@@ -16,8 +16,7 @@ namespace Licensing.Components.Private.Commands
     /// failure through result and a ReturnCode rather than letting exceptions escape, except where
     /// a call is marked throw outside a try block.
     /// </summary>
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         #region Eagle License Command Callbacks
         /// <summary>
@@ -110,8 +109,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                licenseManager); /* throw */
+            CultureInfo cultureInfo = licenseManager.CultureInfo; /* throw */
 
             // The id is parsed with the manager's culture, so the accepted integer formats follow
             // that culture.
@@ -236,7 +234,7 @@ namespace Licensing.Components.Private.Commands
                         "CleanupForSandbox: interpreter = {0}, " +
                         "localHost = {1}, id = {2}, localId = {3}, " +
                         "localCookie = {4}, localResult = {5}, result = {6}, " +
-                        "localErrors = {7}", FlagConverter.WrapOrNull(
+                        "localErrors = {7}", FlagConverter.FormatInterpreter(
                         localInterpreter, true, true),
                         AnchorFirst.WrapOrNull(localHost), id,
                         localId, AnchorFirst.WrapOrNull(localCookie),
@@ -431,8 +429,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                licenseManager); /* throw */
+            CultureInfo cultureInfo = licenseManager.CultureInfo; /* throw */
 
             long id = 0;
 
@@ -532,7 +529,7 @@ namespace Licensing.Components.Private.Commands
                         "WaitForSandbox: interpreter = {0}, " +
                         "localHost = {1}, id = {2}, localId = {3}, " +
                         "localCookie = {4}, localResult = {5}, result = {6}, " +
-                        "localErrors = {7}", FlagConverter.WrapOrNull(
+                        "localErrors = {7}", FlagConverter.FormatInterpreter(
                         localInterpreter, true, true),
                         AnchorFirst.WrapOrNull(localHost), id,
                         localId, AnchorFirst.WrapOrNull(localCookie),
@@ -591,7 +588,7 @@ namespace Licensing.Components.Private.Commands
 
             ///////////////////////////////////////////////////////////////////
 
-            LicenseIdentifier vendorData = ClientContextFactory.GetVendorData(
+            LicenseIdentifier vendorData = ClientContextFactory.GetLicenseIdentifier(
                 clientData);
 
             if (vendorData == null)
@@ -602,18 +599,17 @@ namespace Licensing.Components.Private.Commands
 
             // The same soft check guards both the download command and the extract command before
             // any file work starts.
-            if (LicenseIdentifier.SoftDownloadAndInstallCheck(vendorData,
+            if (LicenseIdentifier.Verify(vendorData,
                     ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                vendorData); /* throw */
+            CultureInfo cultureInfo = vendorData.CultureInfo; /* throw */
 
             // This default is overwritten only when parsing succeeds. A relative URI fails the
             // Absolute requirement.
-            Uri localUri = UriSchemeHttp.DefaultUri;
+            Uri localUri = UriSchemeHttp.ServiceUri;
 
             ///////////////////////////////////////////////////////////////////
 
@@ -955,7 +951,7 @@ namespace Licensing.Components.Private.Commands
 
             ///////////////////////////////////////////////////////////////////
 
-            LicenseIdentifier vendorData = ClientContextFactory.GetVendorData(
+            LicenseIdentifier vendorData = ClientContextFactory.GetLicenseIdentifier(
                 clientData);
 
             if (vendorData == null)
@@ -964,7 +960,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.SoftDownloadAndInstallCheck(vendorData,
+            if (LicenseIdentifier.Verify(vendorData,
                     ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;

@@ -62,7 +62,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier license = GetClientDataLicense(clientData);
+            LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (license == null)
             {
@@ -72,14 +72,13 @@ namespace Licensing.Components.Private.Commands
 
             // Every operand is parsed only after the license verifies. A failed check leaves its
             // own message in result.
-            if (license.VerifyLicense(ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(license, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
             // The vendor culture from the license drives all parsing in this command.
-            CultureInfo cultureInfo = CommandOps.GetVendorCultureInfo(
-                license);
+            CultureInfo cultureInfo = license.CultureInfo;
 
             ///////////////////////////////////////////////////////////////////
 
@@ -331,7 +330,7 @@ namespace Licensing.Components.Private.Commands
 
             // Removes one stored license by its id. It needs exactly one operand, and the license
             // in the client data must verify first.
-            LicenseIdentifier license = GetClientDataLicense(clientData);
+            LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (license == null)
             {
@@ -339,13 +338,12 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (license.VerifyLicense(ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(license, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = CommandOps.GetVendorCultureInfo(
-                license);
+            CultureInfo cultureInfo = license.CultureInfo;
 
             ///////////////////////////////////////////////////////////////////
 
@@ -401,7 +399,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier license = GetClientDataLicense(clientData);
+            LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (license == null)
             {
@@ -409,13 +407,12 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (license.VerifyLicense(ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(license, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = CommandOps.GetVendorCultureInfo(
-                license);
+            CultureInfo cultureInfo = license.CultureInfo;
 
             ///////////////////////////////////////////////////////////////////
 
@@ -471,8 +468,7 @@ namespace Licensing.Components.Private.Commands
                         // The name is resolved through the license's interpreter. A null return is
                         // an error whose message is already in result.
                         assembly = AppDomainOps.GetAssembly(
-                            name, ClientData.GetInterpreter(
-                                license), ref result);
+                            name, license.GetInterpreter(), ref result);
 
                         if (assembly == null)
                         {
@@ -547,7 +543,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier license = GetClientDataLicense(clientData);
+            LicenseIdentifier license = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (license == null)
             {
@@ -555,8 +551,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = CommandOps.GetVendorCultureInfo(
-                license);
+            CultureInfo cultureInfo = license.CultureInfo;
 
             ///////////////////////////////////////////////////////////////////
 

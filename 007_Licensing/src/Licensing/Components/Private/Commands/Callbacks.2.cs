@@ -19,8 +19,7 @@ namespace Licensing.Components.Private.Commands
     /// argument list, the argument count and the license manager, in that order, before doing any
     /// work, and reports failure only through the returned code and the message in result.
     /// </summary>
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         #region Command Callback Methods
         ///////////////////////////////////////////////////////////////////////////////////////////////
@@ -56,7 +55,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseManager(clientData);
+            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licenseManager == null)
             {
@@ -64,7 +63,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckManager(
+            if (LicenseIdentifier.Verify(
                     licenseManager, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -175,7 +174,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseManager(clientData);
+            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licenseManager == null)
             {
@@ -183,13 +182,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckManager(
+            if (LicenseIdentifier.Verify(
                     licenseManager, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(licenseManager);
+            CultureInfo cultureInfo = licenseManager.CultureInfo;
             PolicyType policyType = PolicyType.Identity;
 
             // The type is read from arguments[2] only when all five arguments are given. Otherwise
@@ -326,7 +325,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseManager(clientData);
+            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licenseManager == null)
             {
@@ -334,7 +333,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckManager(
+            if (LicenseIdentifier.Verify(
                     licenseManager, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -423,7 +422,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseManager(clientData);
+            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licenseManager == null)
             {
@@ -431,13 +430,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckManager(
+            if (LicenseIdentifier.Verify(
                     licenseManager, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(licenseManager);
+            CultureInfo cultureInfo = licenseManager.CultureInfo;
             PolicyType policyType = PolicyType.Identity;
 
             // The type is taken from arguments[2] only when four arguments are given. An empty
@@ -541,7 +540,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseManager(clientData);
+            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licenseManager == null)
             {
@@ -549,13 +548,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckManager(
+            if (LicenseIdentifier.Verify(
                     licenseManager, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(licenseManager);
+            CultureInfo cultureInfo = licenseManager.CultureInfo;
             // The path flags start from the secure defaults. An optional fourth argument is parsed
             // relative to those defaults, so it can add or remove individual flags.
             PathFlags pathFlags = PathOps.GetSecurePathFlags();
@@ -651,7 +650,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseManager(clientData);
+            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licenseManager == null)
             {
@@ -659,13 +658,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckManager(
+            if (LicenseIdentifier.Verify(
                     licenseManager, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(licenseManager);
+            CultureInfo cultureInfo = licenseManager.CultureInfo;
             PolicyType policyType = PolicyType.Identity;
 
             if (argumentCount == 4)
@@ -774,7 +773,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseManager(clientData);
+            LicenseIdentifier licenseManager = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licenseManager == null)
             {
@@ -784,7 +783,7 @@ namespace Licensing.Components.Private.Commands
 
             // Any failure from CheckManager is turned into a plain Error code, and its message
             // stays in result.
-            ReturnCode code = LicenseIdentifier.CheckManager(licenseManager, ref result);
+            ReturnCode code = LicenseIdentifier.Verify(licenseManager, ref result);
 
             if (code != ReturnCode.Ok)
             {
@@ -804,7 +803,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(licenseManager);
+            CultureInfo cultureInfo = licenseManager.CultureInfo;
             object value2;
 
             // An unset or empty variable means no stored policy. Parsing is skipped, and a later

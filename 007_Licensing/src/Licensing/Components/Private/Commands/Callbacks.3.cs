@@ -49,7 +49,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier packageManager = Packaging.GetManagerFromList(
+            LicenseIdentifier packageManager = ClientContextFactory.GetLicenseIdentifier(
                 clientData);
 
             if (packageManager == null)
@@ -60,13 +60,13 @@ namespace Licensing.Components.Private.Commands
 
             // Any non-Ok outcome is reported as Error. The message that CheckOperations left in
             // result is kept.
-            ReturnCode localCode = LicenseIdentifier.CheckOperations(
+            ReturnCode localCode = LicenseIdentifier.Verify(
                 packageManager, ref result);
 
             if (localCode != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = packageManager.GetCultureInfo();
+            CultureInfo cultureInfo = packageManager.CultureInfo;
 
             // The policy may be given as an identifier or a URI. Only its policy type is used from
             // here on.
@@ -216,7 +216,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier packageManager = Packaging.GetManagerFromList(
+            LicenseIdentifier packageManager = ClientContextFactory.GetLicenseIdentifier(
                 clientData);
 
             if (packageManager == null)
@@ -225,13 +225,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode localCode = LicenseIdentifier.CheckOperations(
+            ReturnCode localCode = LicenseIdentifier.Verify(
                 packageManager, ref result);
 
             if (localCode != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = packageManager.GetCultureInfo();
+            CultureInfo cultureInfo = packageManager.CultureInfo;
 
             object policyIdOrUri = ScriptOps.MatchArgument(
                 interpreter, typeof(object), null,
@@ -368,7 +368,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier packageManager = Packaging.GetManagerFromList(
+            LicenseIdentifier packageManager = ClientContextFactory.GetLicenseIdentifier(
                 clientData);
 
             if (packageManager == null)
@@ -377,13 +377,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode localCode = LicenseIdentifier.CheckOperations(
+            ReturnCode localCode = LicenseIdentifier.Verify(
                 packageManager, ref result);
 
             if (localCode != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = packageManager.GetCultureInfo();
+            CultureInfo cultureInfo = packageManager.CultureInfo;
 
             object policyIdOrUri = ScriptOps.MatchArgument(
                 interpreter, typeof(object), null,
@@ -765,7 +765,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier packageManager = Packaging.GetManagerFromList(
+            LicenseIdentifier packageManager = ClientContextFactory.GetLicenseIdentifier(
                 clientData);
 
             if (packageManager == null)
@@ -774,13 +774,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode localCode = LicenseIdentifier.CheckOperations(
+            ReturnCode localCode = LicenseIdentifier.Verify(
                 packageManager, ref result);
 
             if (localCode != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = packageManager.GetCultureInfo();
+            CultureInfo cultureInfo = packageManager.CultureInfo;
 
             PackageIfNeededFlags packageIfNeededFlags =
                 PackageIfNeededFlags.Default;
@@ -817,12 +817,12 @@ namespace Licensing.Components.Private.Commands
             // The policy-derived package database is only loaded when the PolicyCache flag is
             // present. Otherwise an empty map is used, so no policy entries take part in
             // configuration.
-            if (packageIfNeededFlags.HasFlag(
+            if (AppDomainResolver.HasFlags(packageIfNeededFlags,
                     PackageIfNeededFlags.PolicyCache, true))
             {
                 // A null return here is not checked. It is passed on unchanged to
                 // ConfigurePackages, together with any message left in result.
-                packagesDb = PackageOps.GetPackagesDb(
+                packagesDb = Packaging.GetPackagesDb(
                     interpreter, null, packageIfNeededFlags, ref result);
             }
             else
@@ -832,8 +832,8 @@ namespace Licensing.Components.Private.Commands
 
             // The outcome of this call is the outcome of the command. The same flags used to
             // choose the database are passed along with it.
-            return PackageOps.ConfigurePackages(
-                interpreter, packagesDb, RuntimeOps.GetPackages(),
+            return Packaging.ConfigurePackages(
+                interpreter, packagesDb, Packaging.GetPackages(),
                 null, DefaultPackageProviders.Value,
                 cultureInfo, packageIfNeededFlags, ref result);
         }

@@ -45,7 +45,7 @@ namespace Licensing.Components.Private.Commands
 
             // Every licensing command first needs the plugin data from the client data and a
             // passing license check; when the check fails it has already put its error in result.
-            LicenseIdentifier pluginData = ClientContextFactory.GetPlugin(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -54,7 +54,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             ReturnCode licensingResult =
-                LicenseIdentifier.IsLicensedWithResult(pluginData, ref result);
+                LicenseIdentifier.Verify(pluginData, ref result);
 
             if (licensingResult != ReturnCode.Ok)
             {
@@ -80,7 +80,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.CultureInfo(pluginData);
+            CultureInfo cultureInfo = pluginData.CultureInfo;
 
             bool? enabled = null;
             string value = localResult;
@@ -118,7 +118,7 @@ namespace Licensing.Components.Private.Commands
                     }
 
                     /* IGNORED */
-                    ClientDataChecker.TrackOperation(clientData, argumentVariableName);
+                    ClientDataChecker.Check(clientData, argumentVariableName);
                 }
 
                 //
@@ -135,7 +135,7 @@ namespace Licensing.Components.Private.Commands
                 }
 
                 /* IGNORED */
-                ClientDataChecker.TrackOperation(clientData, variableName);
+                ClientDataChecker.Check(clientData, variableName);
             }
 
             //
@@ -175,7 +175,7 @@ namespace Licensing.Components.Private.Commands
 
             // Every licensing command first needs the plugin data from the client data and a
             // passing license check; when the check fails it has already put its error in result.
-            LicenseIdentifier pluginData = ClientContextFactory.GetPlugin(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -184,7 +184,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             ReturnCode licensingResult =
-                LicenseIdentifier.IsLicensedWithResult(pluginData, ref result);
+                LicenseIdentifier.Verify(pluginData, ref result);
 
             if (licensingResult != ReturnCode.Ok)
             {
@@ -208,7 +208,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.CultureInfo(pluginData);
+            CultureInfo cultureInfo = pluginData.CultureInfo;
 
             bool? enabled = null;
             string value = localResult;
@@ -242,7 +242,7 @@ namespace Licensing.Components.Private.Commands
                     }
 
                     /* IGNORED */
-                    ClientDataChecker.TrackOperation(clientData, argumentVariableName);
+                    ClientDataChecker.Check(clientData, argumentVariableName);
                 }
 
                 //
@@ -259,7 +259,7 @@ namespace Licensing.Components.Private.Commands
                 }
 
                 /* IGNORED */
-                ClientDataChecker.TrackOperation(clientData, variableName);
+                ClientDataChecker.Check(clientData, variableName);
             }
 
             //
@@ -297,7 +297,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier pluginData = ClientContextFactory.GetPlugin(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -306,14 +306,14 @@ namespace Licensing.Components.Private.Commands
             }
 
             ReturnCode licensingResult =
-                LicenseIdentifier.IsLicensedWithResult(pluginData, ref result);
+                LicenseIdentifier.Verify(pluginData, ref result);
 
             if (licensingResult != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.CultureInfo(pluginData);
+            CultureInfo cultureInfo = pluginData.CultureInfo;
 
             bool? value = null;
 
@@ -361,7 +361,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier pluginData = ClientContextFactory.GetPlugin(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -370,14 +370,14 @@ namespace Licensing.Components.Private.Commands
             }
 
             ReturnCode licensingResult =
-                LicenseIdentifier.IsLicensedWithResult(pluginData, ref result);
+                LicenseIdentifier.Verify(pluginData, ref result);
 
             if (licensingResult != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.CultureInfo(pluginData);
+            CultureInfo cultureInfo = pluginData.CultureInfo;
             EnableSecurityFlags enableSecurityFlags = EnableSecurityFlags.None;
 
             string argument;
@@ -549,7 +549,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier pluginData = ClientContextFactory.GetPlugin(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -558,14 +558,14 @@ namespace Licensing.Components.Private.Commands
             }
 
             ReturnCode licensingResult =
-                LicenseIdentifier.IsLicensedWithResult(pluginData, ref result);
+                LicenseIdentifier.Verify(pluginData, ref result);
 
             if (licensingResult != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.CultureInfo(pluginData);
+            CultureInfo cultureInfo = pluginData.CultureInfo;
             EvaluateCommandFlags evaluateCommandFlags = EvaluateCommandFlags.None;
 
             string argument;

@@ -54,7 +54,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (license.ValidateSteadyState(ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(license, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             Stream stream = StreamHolder.Stream;
@@ -85,7 +85,7 @@ namespace Licensing.Components.Private.Commands
                 }
             }
 
-            cultureInfo = ScriptOps.GetLicenseCultureInfo(license);
+            cultureInfo = license.CultureInfo;
 
             // Flags come from argument 2, but only in the 6-argument form, starting from None.
             // With 5 arguments, none of NoLicense, Decrypt, Text, Trusted, Trace or CodeAndResult
@@ -313,7 +313,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (license.ValidateSteadyState(ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(license, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             int count = 0;
@@ -330,7 +330,7 @@ namespace Licensing.Components.Private.Commands
 
                 if (text != null)
                 {
-                    if (ScriptOps.AddLicenseInterpreterVariables(
+                    if (LicenseOps.AddLicenseInterpreterVariables(
                             interpreter,
                             Engine.GetInverseClientData<IPluginData>(license),
                             license, text,
@@ -342,10 +342,10 @@ namespace Licensing.Components.Private.Commands
                     }
                 }
             }
-            else if (ScriptOps.AddLicenseInterpreterVariables(
+            else if (LicenseOps.AddLicenseInterpreterVariables(
                     interpreter,
                     Engine.GetInverseClientData<IPluginData>(license),
-                    license, ScriptOps.GetLicenseCultureInfo(license),
+                    license, license.CultureInfo,
                     license.IsExpired, license.IsOffline,
                     false, false, ref count, ref result) != ReturnCode.Ok)
             {
@@ -397,7 +397,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (license.ValidateSteadyState(ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(license, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             if (argumentCount == 2)
@@ -454,12 +454,12 @@ namespace Licensing.Components.Private.Commands
 
             // Every command here checks license steady state first, so no variable is read or
             // changed while the license is not in that state.
-            ReturnCode code = license.ValidateSteadyState(ref result);
+            ReturnCode code = LicenseIdentifier.Verify(license, ref result);
 
             if (code != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = ScriptOps.GetLicenseCultureInfo(license);
+            CultureInfo cultureInfo = license.CultureInfo;
             object value = InternalExtractFlags(
                 interpreter, typeof(PolicyType), null,
                 arguments.GetString(1), cultureInfo,
@@ -537,7 +537,7 @@ namespace Licensing.Components.Private.Commands
                 // clientData is notified with the variable name only after a successful set or
                 // unset, never in read-only mode. Note that clientData is dereferenced here
                 // without its own null check.
-                clientData.DoOperation(name);
+                ClientDataChecker.Check(clientData, name);
             }
             else
             {
@@ -598,12 +598,12 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode code = license.ValidateSteadyState(ref result);
+            ReturnCode code = LicenseIdentifier.Verify(license, ref result);
 
             if (code != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = ScriptOps.GetLicenseCultureInfo(license);
+            CultureInfo cultureInfo = license.CultureInfo;
             object value = InternalExtractFlags(
                 interpreter, typeof(PolicyType), null,
                 arguments.GetString(1), cultureInfo,
@@ -671,7 +671,7 @@ namespace Licensing.Components.Private.Commands
                 }
 
                 // Notification happens only after a successful change, as in ChangeDuration.
-                clientData.DoOperation(name);
+                ClientDataChecker.Check(clientData, name);
             }
             else
             {
@@ -728,10 +728,10 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (license.ValidateSteadyState(ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(license, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = ScriptOps.GetLicenseCultureInfo(license);
+            CultureInfo cultureInfo = license.CultureInfo;
             RuleSetType type = RuleSetType.PerEntity;
             string text = arguments.GetString(1);
 

@@ -20,8 +20,7 @@ namespace Licensing.Components.Private.Commands
     /// Index 1 of the argument list is the name used in wrong-argument messages, and index 2 onward
     /// are the user arguments.
     /// </summary>
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         /// <summary>
         /// Takes one or two user arguments, but only the fourth argument is used. The Return code
@@ -58,7 +57,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -67,7 +66,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             // CheckMode fills in the result itself on failure, so only the code is changed here.
-            if (LicenseIdentifier.CheckMode(data, ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(data, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             // With three arguments the result is cleared so no earlier value leaks into the
@@ -113,7 +112,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -121,10 +120,10 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckMode(data, ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(data, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(data);
+            CultureInfo cultureInfo = data.CultureInfo;
 
             bool? enabled = null;
 
@@ -332,7 +331,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -340,7 +339,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckMode(data, ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(data, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             CallFrame frame = data.GetGlobalCallFrame();
@@ -397,7 +396,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -407,7 +406,7 @@ namespace Licensing.Components.Private.Commands
 
             // Unlike the commands around it, this one does not call CheckMode before changing the
             // flag.
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(data);
+            CultureInfo cultureInfo = data.CultureInfo;
 
             bool? fatal = null;
 
@@ -462,7 +461,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -490,7 +489,7 @@ namespace Licensing.Components.Private.Commands
                 {
                     if (Value.GetInteger2(
                             value, ValueFlags.Integer,
-                            TooltipPresenter.GetCultureInfo(data),
+                            data.CultureInfo,
                             ref errorCode, ref result) != ReturnCode.Ok)
                     {
                         return ReturnCode.Error;
@@ -562,7 +561,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -570,7 +569,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckMode(data, ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(data, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             string script = arguments[2];
@@ -746,7 +745,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -754,7 +753,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckMode(data, ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(data, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             result = Value.GetBoolean(data.HaveConfiguration(arguments[2]));
@@ -837,7 +836,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {
@@ -845,7 +844,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.CheckMode(data, ref result) != ReturnCode.Ok)
+            if (LicenseIdentifier.Verify(data, ref result) != ReturnCode.Ok)
                 return ReturnCode.Error;
 
             string identifier = arguments[2];
@@ -853,7 +852,7 @@ namespace Licensing.Components.Private.Commands
             if (String.IsNullOrEmpty(identifier))
                 identifier = null; /* SANITIZED */
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(data);
+            CultureInfo cultureInfo = data.CultureInfo;
 
             IdentifierKind kind = IdentifierKind.TextValue;
 
@@ -943,7 +942,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier data = ClientContextFactory.GetData(clientData);
+            LicenseIdentifier data = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (data == null)
             {

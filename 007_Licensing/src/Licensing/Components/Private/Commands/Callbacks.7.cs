@@ -55,7 +55,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licensingInfo = Setup.GetLicensingInfo(clientData);
+            LicenseIdentifier licensingInfo = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licensingInfo == null)
             {
@@ -65,7 +65,7 @@ namespace Licensing.Components.Private.Commands
 
             // Ticket issuing is refused unless the licensing information says this process runs in
             // server mode; the reason text comes back from the check unchanged.
-            if (LicenseManager.VerifyServerMode(
+            if (LicenseIdentifier.Verify(
                     licensingInfo, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -78,7 +78,7 @@ namespace Licensing.Components.Private.Commands
             //         into ObjectOps.GetEnumMaybe() (it uses the current
             //         thread culture for parsing).
             //
-            CultureInfo cultureInfo = Setup.GetCultureInfo(licensingInfo);
+            CultureInfo cultureInfo = licensingInfo.CultureInfo;
 
             // The default scope stays in effect when the scope argument is absent or is a neutral
             // value that maps to a null text.
@@ -164,7 +164,7 @@ namespace Licensing.Components.Private.Commands
 
             // The input bytes are converted to the encoding named by the licensing information
             // before use, so the ticket is built from bytes in that encoding.
-            StringOps.Convert(licensingInfo.Encoding, ref data);
+            StringOps.Convert(licensingInfo.TextEncoding, ref data);
 
             // The inner overload overwrites result with the ticket text on success; the debug
             // calls below only read it and leave it as the command result.
@@ -268,7 +268,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licensingInfo = Setup.GetLicensingInfo(clientData);
+            LicenseIdentifier licensingInfo = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licensingInfo == null)
             {
@@ -347,7 +347,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licensingInfo = Setup.GetLicensingInfo(clientData);
+            LicenseIdentifier licensingInfo = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licensingInfo == null)
             {
@@ -355,7 +355,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseManager.VerifyServerMode(
+            if (LicenseIdentifier.Verify(
                     licensingInfo, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -418,7 +418,7 @@ namespace Licensing.Components.Private.Commands
             //         (it uses the current thread culture for
             //         parsing).
             //
-            CultureInfo cultureInfo = Setup.GetCultureInfo(licensingInfo);
+            CultureInfo cultureInfo = licensingInfo.CultureInfo;
 
             EntityType? keyId = null;
 
@@ -902,7 +902,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licensingInfo = Setup.GetLicensingInfo(clientData);
+            LicenseIdentifier licensingInfo = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licensingInfo == null)
             {
@@ -910,7 +910,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseManager.VerifyServerMode(
+            if (LicenseIdentifier.Verify(
                     licensingInfo, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -919,7 +919,7 @@ namespace Licensing.Components.Private.Commands
             // The shared empty list is a starting value that GetLicensedComponentsList replaces.
             StringList list = StringListHolder.Strings;
 
-            if (HostOps.GetLicensedComponentsList(
+            if (FileHashes.GetComponents(
                     interpreter, clientData,
                     ref list, ref result) != ReturnCode.Ok)
             {
@@ -967,7 +967,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licensingInfo = Setup.GetLicensingInfo(clientData);
+            LicenseIdentifier licensingInfo = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licensingInfo == null)
             {
@@ -975,7 +975,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseManager.VerifyServerMode(
+            if (LicenseIdentifier.Verify(
                     licensingInfo, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -983,7 +983,7 @@ namespace Licensing.Components.Private.Commands
 
             // The result is built from the IsExpired value of the licensing information, wrapped
             // as a string list.
-            result = new StringList(licensingInfo.IsExpired);
+            result = ClientDataChecker.NormalizeNames(licensingInfo.IsExpired);
 
             return ReturnCode.Ok;
         }
@@ -1023,7 +1023,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier licensingInfo = Setup.GetLicensingInfo(clientData);
+            LicenseIdentifier licensingInfo = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licensingInfo == null)
             {
@@ -1051,7 +1051,7 @@ namespace Licensing.Components.Private.Commands
             //         into ObjectOps.GetEnumMaybe() (it uses the current
             //         thread culture for parsing).
             //
-            CultureInfo cultureInfo = Setup.GetCultureInfo(licensingInfo);
+            CultureInfo cultureInfo = licensingInfo.CultureInfo;
 
             MatchMode matchMode = DefaultMatchMode;
 
@@ -1209,7 +1209,7 @@ namespace Licensing.Components.Private.Commands
                 }
             }
 
-            LicenseIdentifier licensingInfo = Setup.GetLicensingInfo(clientData);
+            LicenseIdentifier licensingInfo = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (licensingInfo == null)
             {
@@ -1220,7 +1220,7 @@ namespace Licensing.Components.Private.Commands
             // The label identifies the standard input source by script file name and context
             // variable when the boolean is read.
             string label = StringList.MakeList(
-                licensingInfo.ScriptFileName, "ObjectId",
+                licensingInfo.Location, "ObjectId",
                 LicenseKeyContextVariable);
 
             //
@@ -1230,7 +1230,7 @@ namespace Licensing.Components.Private.Commands
             //         into ObjectOps.GetBoolMaybe() (it uses the current
             //         thread culture for parsing).
             //
-            CultureInfo cultureInfo = Setup.GetCultureInfo(licensingInfo);
+            CultureInfo cultureInfo = licensingInfo.CultureInfo;
 
             bool useScript2 = false;
 

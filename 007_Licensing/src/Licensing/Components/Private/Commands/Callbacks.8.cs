@@ -10,8 +10,7 @@ using Eagle._Interfaces.Public;
 
 namespace Licensing.Components.Private.Commands
 {
-  [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-  internal static class Callbacks
+  internal static partial class Callbacks
   {
       /// <summary>
       /// Runs the last argument as a loop body, with an optional modes list of init, test, next and
@@ -53,7 +52,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          LicenseIdentifier policy = ClientContextFactory.Get(clientData);
+          LicenseIdentifier policy = ClientContextFactory.GetLicenseIdentifier(clientData);
 
           if (policy == null)
           {
@@ -61,7 +60,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          if (LicenseIdentifier.TestDisabledOrNotExecutable(
+          if (LicenseIdentifier.Verify(
                   policy, ref result) != ReturnCode.Ok)
           {
               return ReturnCode.Error;
@@ -382,7 +381,7 @@ namespace Licensing.Components.Private.Commands
                   return code.Value;
               }
 
-              LicenseIdentifier policy = ClientContextFactory.Get(clientData);
+              LicenseIdentifier policy = ClientContextFactory.GetLicenseIdentifier(clientData);
 
               if (policy == null)
               {
@@ -580,7 +579,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          LicenseIdentifier policy = ClientContextFactory.Get(clientData);
+          LicenseIdentifier policy = ClientContextFactory.GetLicenseIdentifier(clientData);
 
           if (policy == null)
           {
@@ -588,7 +587,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          if (LicenseIdentifier.TestDisabledOrNotExecutable(
+          if (LicenseIdentifier.Verify(
                   policy, ref result) != ReturnCode.Ok)
           {
               return ReturnCode.Error;
@@ -672,7 +671,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          LicenseIdentifier policy = ClientContextFactory.Get(clientData);
+          LicenseIdentifier policy = ClientContextFactory.GetLicenseIdentifier(clientData);
 
           if (policy == null)
           {
@@ -680,7 +679,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          if (LicenseIdentifier.TestDisabledOrNotExecutable(
+          if (LicenseIdentifier.Verify(
                   policy, ref result) != ReturnCode.Ok)
           {
               return ReturnCode.Error;
@@ -759,7 +758,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          LicenseIdentifier policy = ClientContextFactory.Get(clientData);
+          LicenseIdentifier policy = ClientContextFactory.GetLicenseIdentifier(clientData);
 
           if (policy == null)
           {
@@ -767,7 +766,7 @@ namespace Licensing.Components.Private.Commands
               return ReturnCode.Error;
           }
 
-          if (LicenseIdentifier.TestDisabledOrNotExecutable(
+          if (LicenseIdentifier.Verify(
                   policy, ref result) != ReturnCode.Ok)
           {
               return ReturnCode.Error;

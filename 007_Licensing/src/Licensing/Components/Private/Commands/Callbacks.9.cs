@@ -15,8 +15,7 @@ namespace Licensing.Components.Private.Commands
     /// the interpreter, the client data and the argument list, writes its value or error text into
     /// result, and returns Ok or Error.
     /// </summary>
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         /// <summary>
         /// Reports one item of license, runtime or limit detail, chosen by the flags argument. The
@@ -68,7 +67,7 @@ namespace Licensing.Components.Private.Commands
             // missing or fails Validate, the command stops here, and Validate has already written
             // its own message into result.
             LicenseIdentifier callbackData =
-                ClientContextFactory.FromClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (callbackData == null)
             {
@@ -78,7 +77,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.Validate(
+            if (LicenseIdentifier.Verify(
                     callbackData, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -88,8 +87,7 @@ namespace Licensing.Components.Private.Commands
 
             // Option names and flag text are parsed using the culture tied to this license
             // context.
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                callbackData);
+            CultureInfo cultureInfo = callbackData.CultureInfo;
 
             QueryStatusFlags queryStatusFlags = QueryStatusFlags.None;
 
@@ -689,7 +687,7 @@ namespace Licensing.Components.Private.Commands
             #region Resolve Interpreter License Data
 
             LicenseIdentifier callbackData =
-                ClientContextFactory.FromClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (callbackData == null)
             {
@@ -699,7 +697,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.Validate(
+            if (LicenseIdentifier.Verify(
                     callbackData, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -707,8 +705,7 @@ namespace Licensing.Components.Private.Commands
 
             #endregion
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                callbackData);
+            CultureInfo cultureInfo = callbackData.CultureInfo;
 
             // This holds the default for the normal mode, and the boolean argument overrides it. A
             // value that cannot be parsed fails the command.
@@ -793,7 +790,7 @@ namespace Licensing.Components.Private.Commands
 
             // The order of the output is fixed: the hash goes in one slot and the text in the
             // other, and callers split the joined string by these positions.
-            string[] values = ArrayFactory.Create(
+            string[] values = ArrayFactory.CreateStringArray(
                 BasicResourceStore.GetInt32(47256));
 
             values[BasicResourceStore.GetInt32(47260)] =
@@ -846,7 +843,7 @@ namespace Licensing.Components.Private.Commands
             #region Resolve Interpreter License Data
 
             LicenseIdentifier callbackData =
-                ClientContextFactory.FromClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             // Unlike the other callbacks, this one does not call Validate on the license data.
             // Only its presence is required.
@@ -860,8 +857,7 @@ namespace Licensing.Components.Private.Commands
 
             #endregion
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                callbackData);
+            CultureInfo cultureInfo = callbackData.CultureInfo;
 
             TicketScope ticketScope = TicketScope.None;
 
@@ -1033,7 +1029,7 @@ namespace Licensing.Components.Private.Commands
             #region Resolve Interpreter License Data
 
             LicenseIdentifier callbackData =
-                ClientContextFactory.FromClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (callbackData == null)
             {
@@ -1043,7 +1039,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            if (LicenseIdentifier.Validate(
+            if (LicenseIdentifier.Verify(
                     callbackData, ref result) != ReturnCode.Ok)
             {
                 return ReturnCode.Error;
@@ -1061,8 +1057,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                callbackData);
+            CultureInfo cultureInfo = callbackData.CultureInfo;
 
             bool invalidate = BasicResourceStore.GetInt32(47400) != 0;
 

@@ -16,7 +16,7 @@ namespace Licensing.Components.Private.Commands
     /// code instead of throwing.
     /// </summary>
     [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
-    internal static class Callbacks
+    internal static partial class Callbacks
     {
         #region Callback Method: OfflineMode
         public static ReturnCode OfflineMode(
@@ -52,7 +52,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             LicenseIdentifier scriptClientData =
-                ClientContextFactory.GetClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (scriptClientData == null)
             {
@@ -62,7 +62,7 @@ namespace Licensing.Components.Private.Commands
 
             // Each command prepares the engine before touching variables; a failure is returned as
             // the command result.
-            ReturnCode code = LicenseIdentifier.PrepareEngine(
+            ReturnCode code = LicenseIdentifier.Verify(
                 scriptClientData, ref result);
 
             if (code != ReturnCode.Ok)
@@ -79,8 +79,7 @@ namespace Licensing.Components.Private.Commands
 
             // The culture comes from the client data so boolean text is parsed the same way in
             // every command.
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                scriptClientData);
+            CultureInfo cultureInfo = scriptClientData.CultureInfo;
 
             bool? oldValue = null;
 
@@ -124,7 +123,7 @@ namespace Licensing.Components.Private.Commands
 
                 // Other holders of the client data are notified only after the variable has been
                 // written successfully.
-                ClientDataChecker.Update(
+                ClientDataChecker.Check(
                     clientData, "offlineMode");
 
                 // When setting, the result echoes the new value, not the previous one.
@@ -218,7 +217,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             LicenseIdentifier scriptClientData =
-                ClientContextFactory.GetClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (scriptClientData == null)
             {
@@ -226,7 +225,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode code = LicenseIdentifier.PrepareEngine(
+            ReturnCode code = LicenseIdentifier.Verify(
                 scriptClientData, ref result);
 
             if (code != ReturnCode.Ok)
@@ -268,7 +267,7 @@ namespace Licensing.Components.Private.Commands
                     return code;
 
                 // Notification happens only when the variable was actually changed.
-                ClientDataChecker.Update(
+                ClientDataChecker.Check(
                     clientData, "features");
             }
 
@@ -312,7 +311,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             LicenseIdentifier scriptClientData =
-                ClientContextFactory.GetClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (scriptClientData == null)
             {
@@ -320,14 +319,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode code = LicenseIdentifier.PrepareEngine(
+            ReturnCode code = LicenseIdentifier.Verify(
                 scriptClientData, ref result);
 
             if (code != ReturnCode.Ok)
                 return code;
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                scriptClientData);
+            CultureInfo cultureInfo = scriptClientData.CultureInfo;
 
             bool flags = false;
 
@@ -427,7 +425,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             LicenseIdentifier scriptClientData =
-                ClientContextFactory.GetClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (scriptClientData == null)
             {
@@ -435,7 +433,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode code = LicenseIdentifier.PrepareEngine(
+            ReturnCode code = LicenseIdentifier.Verify(
                 scriptClientData, ref result);
 
             if (code != ReturnCode.Ok)
@@ -532,7 +530,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             LicenseIdentifier scriptClientData =
-                ClientContextFactory.GetClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (scriptClientData == null)
             {
@@ -540,7 +538,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode code = LicenseIdentifier.PrepareEngine(
+            ReturnCode code = LicenseIdentifier.Verify(
                 scriptClientData, ref result);
 
             if (code != ReturnCode.Ok)
@@ -755,7 +753,7 @@ namespace Licensing.Components.Private.Commands
             }
 
             LicenseIdentifier scriptClientData =
-                ClientContextFactory.GetClientData(clientData);
+                ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (scriptClientData == null)
             {
@@ -763,14 +761,13 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            ReturnCode code = LicenseIdentifier.PrepareEngine(
+            ReturnCode code = LicenseIdentifier.Verify(
                 scriptClientData, ref result);
 
             if (code != ReturnCode.Ok)
                 return code;
 
-            CultureInfo cultureInfo = TooltipPresenter.GetCultureInfo(
-                scriptClientData);
+            CultureInfo cultureInfo = scriptClientData.CultureInfo;
 
             SnippetFlags snippetFlags = SnippetFlags.None;
             LookupFlags lookupFlags = LookupFlags.Default;

@@ -12,7 +12,6 @@ namespace Licensing.Components.Private.Commands
     using _Attributes = Eagle._Attributes;
     using _Interfaces = Eagle._Interfaces;
 
-    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         #region Harpy Custom Command Callbacks
@@ -53,7 +52,7 @@ namespace Licensing.Components.Private.Commands
 
             // The license data is taken from clientData; without it the command can neither lock
             // nor parse, so it fails here.
-            LicenseIdentifier pluginData = ClientContextFactory.GetHarpyData(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -176,7 +175,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier pluginData = ClientContextFactory.GetHarpyData(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -284,7 +283,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier pluginData = ClientContextFactory.GetHarpyData(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
@@ -392,7 +391,7 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            LicenseIdentifier pluginData = ClientContextFactory.GetHarpyData(clientData);
+            LicenseIdentifier pluginData = ClientContextFactory.GetLicenseIdentifier(clientData);
 
             if (pluginData == null)
             {
