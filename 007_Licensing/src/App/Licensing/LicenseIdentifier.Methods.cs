@@ -57,7 +57,8 @@ namespace App.Licensing
         ///////////////////////////////////////////////////////////////////////
 
         /// <summary>
-        /// The version of the add-on must lie within the range given (a null bound is open).
+        /// A verified licence must cover the version of the add-on: it must lie within the range
+        /// given (a null bound is open).
         /// </summary>
         public static ReturnCode CheckVersion(
             LicenseIdentifier license, /* in */
@@ -66,6 +67,9 @@ namespace App.Licensing
             ref Result error           /* out */
             )
         {
+            if (Verify(license, ref error) != ReturnCode.Ok)
+                return ReturnCode.Error;
+
             Version version = AssemblyLocator.GetAssembly().GetName().Version;
 
             if (((minimum != null) && (version < minimum)) ||

@@ -648,7 +648,7 @@ namespace App.Licensing
     internal static class DefaultProviderOneHundredEighteen
     {
         /// <summary>
-        /// Under Mono on Linux the administrator is the user with id 0.
+        /// Under Mono on Linux the administrator is the root user.
         /// </summary>
         internal static bool IsAdministrator()
         {
@@ -672,9 +672,13 @@ namespace App.Licensing
     {
         internal static string Get(string name) { return Environment.GetEnvironmentVariable(name); }
 
+        /// <summary>
+        /// What keeps the environment from meeting a variable requirement: empty when the
+        /// variable is set.
+        /// </summary>
         internal static string GetRequirementError(string name)
         {
-            return (Get(name) == null) ? String.Format("environment variable {0} is not set", FormatOps.WrapOrNull(name)) : null;
+            return (Get(name) == null) ? String.Format("environment variable {0} is not set", FormatOps.WrapOrNull(name)) : String.Empty;
         }
     }
 
