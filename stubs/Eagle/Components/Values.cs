@@ -451,8 +451,11 @@ namespace Eagle._Components.Public
         public static bool Match(Interpreter interpreter, string text, int textIndex, string pattern,
             int patternIndex, bool noCase)
         {
-            return StringOps.Match(noCase ? text.ToLowerInvariant() : text.Substring(textIndex),
-                noCase ? pattern.ToLowerInvariant() : pattern.Substring(patternIndex));
+            text = text.Substring(textIndex);
+            pattern = pattern.Substring(patternIndex);
+
+            return noCase ? StringOps.Match(text.ToLowerInvariant(), pattern.ToLowerInvariant()) :
+                StringOps.Match(text, pattern);
         }
     }
 

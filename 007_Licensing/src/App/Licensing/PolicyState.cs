@@ -159,8 +159,8 @@ namespace App.Licensing
 
     internal static partial class PolicyTypeTable
     {
-        // The seven policy kinds, in the order of the table filled from the hidden resource
-        // store.
+        // The seven policy kinds are the slots of the table that the hidden resource store
+        // fills; each is taken in the order the harpy command lists them.
         internal static PolicyType Apis { get { return types[0]; } }
         internal static PolicyType Uris { get { return types[1]; } }
         internal static PolicyType Paths { get { return types[2]; } }
@@ -253,12 +253,11 @@ namespace App.Licensing
     internal static partial class BootstrapTypeTable
     {
         /// <summary>
-        /// The default plug-in is the one the licence was made for; with no verified licence,
-        /// none is.
+        /// A licence object without a plug-in belongs to the host itself: its default.
         /// </summary>
         internal static bool IsDefault(Interpreter interpreter, IPluginData pluginData)
         {
-            return (pluginData != null) && (types[0] != BootstrapType.None);
+            return pluginData == null;
         }
 
         /// <summary>
