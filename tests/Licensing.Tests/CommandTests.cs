@@ -1,9 +1,10 @@
+using App.Licensing;
 using Xunit;
 
 namespace Licensing.Tests
 {
     /// <summary>
-    /// The add-on's commands through the stand-in host, one test a purpose. A command behind the
+    /// The add-on's commands through its plug-in in the stand-in host, one test a purpose. A command behind the
     /// licence gate ends at it: the gate reads its settings from the hidden resource store, which
     /// is not in this build, and no licence verifies without it.
     /// </summary>
@@ -12,18 +13,27 @@ namespace Licensing.Tests
         private const string Refused = "Error hidden resource value 0 is not in this build";
 
         [Fact]
+        public void ThePluginRegistersTheSubCommandHandlersInTheLicensingEnsembleOnly()
+        {
+            Host host = new Host();
+
+            Assert.Equal("Error wrong # args: should be \"licensing option ?arg ...?\"", host.Eval("licensing"));
+            Assert.Equal("Ok True", host.Eval("licensing haveEnv PATH"));
+            Assert.StartsWith("Error bad option \"nosuch\": must be continueWithNow, ", host.Eval("licensing nosuch"));
+            Assert.Equal("Error invalid command name \"haveEnvironment\"", host.Eval("haveEnvironment PATH"));
+        }
+
+        [Fact]
         public void KeyManagementRefusesWithoutAVerifiedLicence()
         {
-            Host host = new Host("RemovePublicKey", "RequirePublicKey");
-
-            host.Add("addPublicKey", typeof(global::Licensing.Transient.Commands.AddPublicKey));
+            Host host = new Host();
 
             Assert.Equal("Error wrong # args: should be \"addpublickey [-noerror] [-noconsole] publicKey ?type ?variable??\"",
-                host.Eval("addPublicKey"));
+                host.Eval("addpublickey"));
 
-            Assert.Equal(Refused, host.Eval("addPublicKey 0A0B"));
-            Assert.Equal(Refused, host.Eval("removePublicKey k"));
-            Assert.Equal(Refused, host.Eval("requirePublicKey Identity 0A0B"));
+            Assert.Equal(Refused, host.Eval("addpublickey 0A0B"));
+            Assert.Equal(Refused, host.Eval("removepublickey k"));
+            Assert.Equal(Refused, host.Eval("requirepublickey Identity 0A0B"));
         }
 
         [Fact]
@@ -33,7 +43,7 @@ namespace Licensing.Tests
 
             Assert.Equal(Refused, host.Eval("licensing requireLicense"));
             Assert.Equal(Refused, host.Eval("licensing requireComponent core"));
-            Assert.Equal(Refused, host.Eval("licensing requireVersion 1.0"));
+            Assert.Equal(Refused, host.Eval("licensing requireversion 1.0"));
             Assert.Equal("Ok ", host.Eval("licensing requireEnvironment PATH"));
             Assert.Equal("Ok environment variable {NO_SUCH_VARIABLE_42} is not set",
                 host.Eval("licensing requireEnvironment NO_SUCH_VARIABLE_42"));
@@ -42,39 +52,40 @@ namespace Licensing.Tests
         [Fact]
         public void PolicyChangesRefuseWithoutAVerifiedLicence()
         {
-            Host host = new Host("ChangeNetworkFlags", "ChangeLicensePolicy");
-
-            host.Add("harpy", typeof(global::Licensing.Commands.Harpy));
-            host.Add("security", typeof(global::Licensing.Commands.Security));
+            Host host = new Host();
 
             Assert.Equal("Error wrong # args: should be \"harpy option ?arg ...?\"", host.Eval("harpy"));
             Assert.Equal(Refused, host.Eval("harpy activate"));
             Assert.Equal("Error hidden resource value 4088 is not in this build", host.Eval("security on"));
             Assert.Equal(Refused, host.Eval("changeNetworkFlags Identity"));
-            Assert.Equal(Refused, host.Eval("changeLicensePolicy identity"));
+            Assert.Equal(Refused, host.Eval("changelicensepolicy identity"));
+            Assert.Equal("Error command \"ksource\" has no body", host.Eval("ksource"));
         }
 
         [Fact]
         public void ScriptsAreEvaluatedWithCleanupWithoutErrorAndInASandbox()
         {
-            Host host = new Host("DemoMode", "EvaluateInSandbox", "WaitForSandbox", "CleanupForSandbox");
+            Host host = new Host();
 
             Assert.Equal("Ok True", host.Eval("licensing evaluateWithCleanup {demoMode 1} {}"));
             Assert.Equal("Error invalid cleanup script, must be empty", host.Eval("licensing evaluateWithCleanup {demoMode} x"));
             Assert.Equal("Ok Error {invalid command name \"nosuch\"}", host.Eval("licensing evaluateWithoutError nosuch"));
             Assert.Equal(Refused, host.Eval("licensing evaluateWithScope demoMode"));
 
-            string id = host.Eval("evaluateInSandbox {} cookie").Substring("Ok ".Length);
+            // The sandbox's interpreter has the add-on's commands: its script fails into the error
+            // log otherwise.
+            string id = host.Eval("evaluate {demoMode 1} cookie").Substring("Ok ".Length);
 
-            Assert.Equal("Ok True", host.Eval("waitForSandbox " + id + " 10000"));
-            Assert.Equal("Ok ", host.Eval("cleanupForSandbox " + id));
-            Assert.StartsWith("Error ", host.Eval("waitForSandbox " + id));
+            Assert.Equal("Ok True", host.Eval("wait " + id + " 10000"));
+            Assert.DoesNotContain(ErrorLog.GetEntries(), entry => entry.StartsWith("sandbox " + id + ":"));
+            Assert.Equal("Ok ", host.Eval("cleanup " + id));
+            Assert.StartsWith("Error ", host.Eval("wait " + id));
         }
 
         [Fact]
         public void LicenceStateModesAreSetAndReadBackAndOfflineModeRefuses()
         {
-            Host host = new Host("DemoMode", "TestMode", "UnsetVariable", "OfflineMode", "WriteStatus");
+            Host host = new Host();
 
             Assert.Equal("Ok ", host.Eval("demoMode"));
             Assert.Equal("Ok True", host.Eval("demoMode yes"));
@@ -90,7 +101,7 @@ namespace Licensing.Tests
         [Fact]
         public void TicketsAndLicenceRequestsAreRefused()
         {
-            Host host = new Host("IssueTicket", "RedeemTicket");
+            Host host = new Host();
 
             Assert.Equal(Refused, host.Eval("issueTicket machine"));
             Assert.Equal("Error hidden resource value 47280 is not in this build", host.Eval("redeemTicket ticket"));
@@ -102,7 +113,7 @@ namespace Licensing.Tests
         [Fact]
         public void DateBoundsRefuseWithoutAVerifiedLicence()
         {
-            Host host = new Host("NotAfter", "NotBefore");
+            Host host = new Host();
 
             Assert.Equal("Error wrong # args: should be \"notBefore date\"", host.Eval("notBefore"));
             Assert.Equal(Refused, host.Eval("notAfter 2099-01-01"));

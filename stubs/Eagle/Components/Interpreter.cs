@@ -2,9 +2,9 @@
  * Interpreter.cs --
  *
  * Stand-in for the script engine's interpreter (Eagle._Components.Public), written from the add-on's use of it:
- * a culture, a table of variables, a table of commands, and evaluation of a script into the Execute calls of its
- * commands. It has no built-in commands and only the plain script syntax (Eagle._Components.Private.Parser). Not
- * the engine itself.
+ * a culture, a table of variables, a table of commands, the loading of a plug-in that adds commands, and
+ * evaluation of a script into the Execute calls of its commands. It has no built-in commands and only the plain
+ * script syntax (Eagle._Components.Private.Parser). Not the engine itself.
  */
 
 using System;
@@ -303,6 +303,38 @@ namespace Eagle._Components.Public
 
             error = String.Format("can't remove \"{0}\": command doesn't exist", name);
             return ReturnCode.Error;
+        }
+        #endregion
+
+        ///////////////////////////////////////////////////////////////////////
+
+        #region Plug-ins
+        /// <summary>
+        /// Loads a plug-in as a host does: creates the named plug-in class of the assembly file (it
+        /// may be internal) and lets it load itself into this interpreter.
+        /// </summary>
+        public ReturnCode LoadPlugin(string fileName, string typeName, IClientData clientData, ref IPlugin plugin,
+            ref Result error)
+        {
+            IPlugin localPlugin;
+
+            try
+            {
+                Type type = System.Reflection.Assembly.LoadFrom(fileName).GetType(typeName, true);
+
+                localPlugin = (IPlugin)Activator.CreateInstance(type, true);
+            }
+            catch (Exception e)
+            {
+                error = e;
+                return ReturnCode.Error;
+            }
+
+            if (localPlugin.Initialize(this, clientData, ref error) != ReturnCode.Ok)
+                return ReturnCode.Error;
+
+            plugin = localPlugin;
+            return ReturnCode.Ok;
         }
         #endregion
 

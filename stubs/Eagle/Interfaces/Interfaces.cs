@@ -38,7 +38,15 @@ namespace Eagle._Interfaces.Public
 
     public interface IClientData { }
     public interface IPluginData { }
-    public interface IPlugin : IPluginData { }
+
+    /// <summary>
+    /// A plug-in: once the host has created it, it loads itself into an interpreter (its commands).
+    /// </summary>
+    public interface IPlugin : IPluginData
+    {
+        ReturnCode Initialize(Interpreter interpreter, IClientData clientData, ref Result result);
+    }
+
     public interface IIdentifierName { }
     public interface IIdentifierBase { }
     public interface IIdentifier { }

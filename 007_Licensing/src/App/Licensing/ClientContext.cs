@@ -403,8 +403,9 @@ namespace App.Licensing
     internal static class SandboxOps
     {
         /// <summary>
-        /// The work item of a sandbox: evaluates its queued scripts in its own interpreter, then
-        /// signals the end of its location and releases the sandbox's licence object.
+        /// The work item of a sandbox: evaluates its queued scripts in its own interpreter (a
+        /// failed one goes to the error log), then signals the end of its location and releases
+        /// the sandbox's licence object.
         /// </summary>
         internal static void SandboxThreadStart(
             object state /* in */
@@ -425,8 +426,7 @@ namespace App.Licensing
                     Result result = null;
 
                     if (interpreter.EvaluateScript(Encoding.UTF8.GetString(script.Y), ref result) != ReturnCode.Ok)
-                        TraceWriter.DebugTrace(String.Format("sandbox {0}: {1}", context.Y, result),
-                            typeof(SandboxOps).Name, TracePriority.LicenseError);
+                        ErrorLog.Add(String.Format("sandbox {0}: {1}", context.Y, result));
                 }
 
                 license.TryGetLocation(context.Y, out location);

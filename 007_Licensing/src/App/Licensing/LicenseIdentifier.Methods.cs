@@ -400,7 +400,8 @@ namespace App.Licensing
 
         /// <summary>
         /// Creates the licence object of a sandbox: a new interpreter with the licence's culture
-        /// and plug-in, and the text given queued as its script.
+        /// and plug-in, and the text given queued as its script. The plug-in is loaded into the
+        /// new interpreter, so the script has the add-on's commands.
         /// </summary>
         public static LicenseIdentifier CreateInterpreter(
             LicenseIdentifier license, /* in */
@@ -410,10 +411,21 @@ namespace App.Licensing
             )
         {
             Interpreter child = new Interpreter();
+            IPlugin plugin = license.GetPlugin();
+            Result error = null;
 
             child.CultureInfo = interpreter.CultureInfo;
 
-            LicenseIdentifier result = ClientContextFactory.Create(child, license.GetPlugin());
+            if ((plugin != null) && (plugin.Initialize(child, null, ref error) != ReturnCode.Ok))
+            {
+                if (errors == null)
+                    errors = new ResultList();
+
+                errors.Add(error);
+            }
+
+            LicenseIdentifier result = ClientContextFactory.Find(child) ??
+                ClientContextFactory.Create(child, plugin);
 
             result.QueueScript("sandbox", Encoding.UTF8.GetBytes(text ?? String.Empty), null);
             return result;
