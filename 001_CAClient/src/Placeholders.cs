@@ -6,9 +6,9 @@ using CommonLib.Dto.Request;
 
 namespace CAClient
 {
-    // Placeholders: the forms and the signing helper that MainForm calls for the smart-card and
-    // certificate-workflow jobs are not written yet. Each has only the constructor or method MainForm
-    // calls, and refuses; MainForm's handlers log the refusal.
+    // Placeholders: the forms and the signing helper that MainForm calls for the certificate-workflow
+    // jobs are not written yet. Each has only the constructor or method MainForm calls, and refuses;
+    // MainForm's handlers log the refusal.
 
     public class CertificateRequestForm : DevExpress.XtraEditors.XtraForm
     {
@@ -38,22 +38,6 @@ namespace CAClient
     public class CertificateRevocationForm : DevExpress.XtraEditors.XtraForm
     {
         public CertificateRevocationForm(CertificateDto certificateDto, Func<CertificateDto, CertificateRevocationRequestDto, X509Certificate2, Task<bool>> revokeCertificateAction)
-        {
-            throw new NotImplementedException();
-        }
-    }
-
-    public class ChangeTokenPINForm : DevExpress.XtraEditors.XtraForm
-    {
-        public ChangeTokenPINForm(string cardReader)
-        {
-            throw new NotImplementedException();
-        }
-    }
-
-    public class ChangeTokenNameForm : DevExpress.XtraEditors.XtraForm
-    {
-        public ChangeTokenNameForm(string cardReader)
         {
             throw new NotImplementedException();
         }

@@ -234,10 +234,12 @@ namespace DevExpress.XtraEditors.Controls
         {
             Description = description;
             Value = value;
+            ImageIndex = imageIndex;
         }
 
         public string Description { get; }
         public object Value { get; }
+        public int ImageIndex { get; }
     }
 }
 

@@ -323,13 +323,18 @@ namespace DevExpress.XtraGrid.Views.Grid
             FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs());
         }
 
-        /// <summary>Image combo box columns show the description of the item whose value the cell holds.</summary>
+        /// <summary>
+        /// Image combo box columns show the description of the item whose value the cell holds; an item with no
+        /// description shows the name of its image (the art is blank).
+        /// </summary>
         private void OnCellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
             var column = _gridControl.Columns[e.ColumnIndex].Tag as GridColumn;
             if (column?.ColumnEdit is RepositoryItemImageComboBox imageComboBox)
             {
-                e.Value = imageComboBox.Items.FirstOrDefault(x => Equals(x.Value, e.Value))?.Description ?? e.Value;
+                var item = imageComboBox.Items.FirstOrDefault(x => Equals(x.Value, e.Value));
+                bool showsImageName = item != null && item.Description.Length == 0 && item.ImageIndex >= 0 && item.ImageIndex < (imageComboBox.SmallImages?.Images.Count ?? 0);
+                e.Value = showsImageName ? imageComboBox.SmallImages.Images.Keys[item.ImageIndex] : item?.Description ?? e.Value;
                 e.FormattingApplied = true;
             }
             else if (e.Value is DateTime date)
