@@ -1327,6 +1327,11 @@ namespace CAClient
                 {
                     e.Menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Получить сертификат", new System.EventHandler(PushCertificateRequest_ItemClick)));
                 }
+                // The CA server's status of an issued certificate, beside the local check of the ribbon.
+                if (certRow.CertificateClientStatus == CertificateClientStatuses.Valid)
+                {
+                    e.Menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Проверить статус сертификата на сервере УЦ", (s, args) => CheckIsCertificateValidFromServer()));
+                }
 
             }
         }

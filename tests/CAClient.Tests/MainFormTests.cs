@@ -49,7 +49,7 @@ namespace CAClient.Tests
                 Pump(() => grid.Rows.Count == 2);
                 Assert.DoesNotContain(SessionExpired, dialogs.Messages);
 
-                Pump(() => signedIn.Elapsed.TotalSeconds > StandIns.TokenLifetimeSeconds + 1);
+                Pump(() => signedIn.Elapsed.TotalSeconds > StandIns.TokenLifetimeSeconds + 1, (StandIns.TokenLifetimeSeconds + 10) * 1000);
                 ClickRibbon(main, "Обновить список");
                 Pump(() => dialogs.Messages.Contains(SessionExpired));
             }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
@@ -68,6 +69,8 @@ namespace CAClient.Tests
         {
             foreach (string file in MonoFiles().Where(x => !_monoFiles.Contains(x))) File.Delete(file);
             foreach (string folder in _monoFoldersMade.Where(Directory.Exists)) Directory.Delete(folder, true);
+            // Mono remembers its key store folder as made and would refuse the next token's keys: let it make it again.
+            typeof(RSA).Assembly.GetType("Mono.Security.Cryptography.KeyPairPersistence").GetField("_userPathExists", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Environment.SetEnvironmentVariable("SOFTHSM2_CONF", null);
             Directory.Delete(_folder, true);
         }

@@ -13,11 +13,13 @@ namespace CAClient.Tests
 {
     /// <summary>
     /// Starts the sign-in and CA server stand-ins at the addresses of the tests' app.config, the CA server
-    /// with its data.json where CAClient's newest version is 1.1.0.0; stops them at the end.
+    /// with its data.json where CAClient's newest version is 1.1.0.0; stops them at the end. A user of the tests'
+    /// own, sidorov, is a client with no certificates yet.
     /// </summary>
     public sealed class StandIns : IDisposable
     {
-        public const int TokenLifetimeSeconds = 10;
+        public const int TokenLifetimeSeconds = 20;
+        private const string SidorovUserId = "3f2c9d4e-7a1b-4c5d-8e9f-0a1b2c3d4e33";
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "caclient-test-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> _keycloakOutput = new List<string>();
         private readonly Process _keycloak;
@@ -44,9 +46,12 @@ namespace CAClient.Tests
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             var data = JObject.Parse(File.ReadAllText(Path.Combine(bin, "data.json")));
             data["SoftVersions"][0]["Version"] = "1.1.0.0";
+            ((JArray)data["Clients"]).Add(JObject.FromObject(new { Id = Guid.NewGuid(), UserId = SidorovUserId, CommonName = "Сидоров Олег Иванович", Email = "sidorov@mail.example", Organization = "Keyvora", Locality = "Tiraspol", Country = "MD" }));
             string dataFile = Path.Combine(_folder, "data.json");
             File.WriteAllText(dataFile, data.ToString());
-            _keycloak = Start(Path.Combine(bin, "KeycloakServer.exe"), $"--url {Keycloak.BaseUrl}/ --users \"{Path.Combine(bin, "users.txt")}\" --token-lifetime {TokenLifetimeSeconds}", _keycloakOutput);
+            string usersFile = Path.Combine(_folder, "users.txt");
+            File.WriteAllLines(usersFile, File.ReadAllLines(Path.Combine(bin, "users.txt")).Concat(new[] { $"sidorov;sidorov-pass;{SidorovUserId};EMAIL;no" }));
+            _keycloak = Start(Path.Combine(bin, "KeycloakServer.exe"), $"--url {Keycloak.BaseUrl}/ --users \"{usersFile}\" --token-lifetime {TokenLifetimeSeconds}", _keycloakOutput);
             _caServer = Start(Path.Combine(bin, "CAServer.exe"), $"--url {settings["CaApiUrl"]} --data \"{dataFile}\" --keycloak {Keycloak.BaseUrl}/realms/{Keycloak.Realm}", new List<string>());
         }
 

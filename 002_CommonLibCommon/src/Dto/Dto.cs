@@ -3,9 +3,17 @@ using CommonLib.Enums;
 
 namespace CommonLib.Dto
 {
+    /// <summary>
+    /// A client of the CA; the names pre-fill the subject of a certificate request.
+    /// </summary>
     public class ClientDto
     {
         public Guid Id { get; set; }
+        public string CommonName { get; set; }
+        public string Email { get; set; }
+        public string Organization { get; set; }
+        public string Locality { get; set; }
+        public string Country { get; set; }
     }
 
     public class SubjectDto

@@ -42,15 +42,25 @@ namespace CommonLib.Enums
     /// </summary>
     public enum RevocationReasons
     {
+        [Description("Причина не указана")]
         Unspecified = 0,
+        [Description("Компрометация ключа")]
         KeyCompromise = 1,
+        [Description("Компрометация ключа УЦ")]
         CACompromise = 2,
+        [Description("Изменение сведений о владельце")]
         AffiliationChanged = 3,
+        [Description("Сертификат заменён")]
         Superseded = 4,
+        [Description("Прекращение деятельности")]
         CessationOfOperation = 5,
+        [Description("Приостановление действия")]
         CertificateHold = 6,
+        [Description("Исключение из списка отозванных")]
         RemoveFromCRL = 8,
+        [Description("Отзыв полномочий")]
         PrivilegeWithdrawn = 9,
+        [Description("Компрометация ключа центра атрибутов")]
         AACompromise = 10
     }
 

@@ -14,6 +14,8 @@ namespace CommonLib.Dto.Request
 
     public class CertificateRevocationRequestDto
     {
+        public string SerialNumber { get; set; }
+        public byte[] PdfSignedBytes { get; set; }
         public RevocationReasons RevocationReason { get; set; }
         public DocumentRegistryDto DocumentRegistryDto { get; set; }
     }
