@@ -20,7 +20,7 @@ namespace CAClient
             this.DocumentTextBox.Name = "DocumentTextBox";
             this.DocumentTextBox.ReadOnly = true;
             this.DocumentTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Both;
-            this.DocumentTextBox.TabIndex = 0;
+            this.DocumentTextBox.TabStop = false;
             this.DocumentTextBox.WordWrap = false;
             // 
             // SigningPanel
