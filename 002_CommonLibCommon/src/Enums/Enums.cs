@@ -46,8 +46,6 @@ namespace CommonLib.Enums
         Unspecified = 0,
         [Description("Компрометация ключа")]
         KeyCompromise = 1,
-        [Description("Компрометация ключа УЦ")]
-        CACompromise = 2,
         [Description("Изменение сведений о владельце")]
         AffiliationChanged = 3,
         [Description("Сертификат заменён")]
@@ -55,13 +53,7 @@ namespace CommonLib.Enums
         [Description("Прекращение деятельности")]
         CessationOfOperation = 5,
         [Description("Приостановление действия")]
-        CertificateHold = 6,
-        [Description("Исключение из списка отозванных")]
-        RemoveFromCRL = 8,
-        [Description("Отзыв полномочий")]
-        PrivilegeWithdrawn = 9,
-        [Description("Компрометация ключа центра атрибутов")]
-        AACompromise = 10
+        CertificateHold = 6
     }
 
     public enum RevokeResumeActions
