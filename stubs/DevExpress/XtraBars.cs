@@ -80,11 +80,11 @@ namespace DevExpress.XtraBars
 
 namespace DevExpress.XtraBars.Ribbon
 {
-    public enum RibbonPageGroupItemsLayout { Default, OneRow, TwoRows, ThreeRows, Flow }
+    public enum RibbonPageGroupItemsLayout { Flow }
 
-    public enum RibbonQuickAccessToolbarLocation { Default, Above, Below, Hidden }
+    public enum RibbonQuickAccessToolbarLocation { Below }
 
-    public enum ShowPageHeadersMode { Default, Show, ShowOnMultiplePages, Hide }
+    public enum ShowPageHeadersMode { Default, Show }
 
     public class RibbonPage
     {

@@ -11,9 +11,9 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
-    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
+    public enum LabelAutoSizeMode { Default, Vertical }
 
-    public enum SplitCollapsePanel { None, Panel1, Panel2 }
+    public enum SplitCollapsePanel { Panel2 }
 
     public enum SplitFixedPanel { None, Panel1, Panel2 }
 
@@ -80,14 +80,14 @@ namespace DevExpress.XtraEditors
 
         public AppearanceObject Appearance { get; }
 
-        /// <summary>Vertical and None keep the width the designer gave; the others size to the text.</summary>
+        /// <summary>Vertical keeps the width the designer gave; Default sizes to the text.</summary>
         public LabelAutoSizeMode AutoSizeMode
         {
             get { return _autoSizeMode; }
             set
             {
                 _autoSizeMode = value;
-                AutoSize = value == LabelAutoSizeMode.Default || value == LabelAutoSizeMode.Horizontal;
+                AutoSize = value == LabelAutoSizeMode.Default;
             }
         }
     }
@@ -214,11 +214,11 @@ namespace DevExpress.XtraEditors
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum ButtonPredefines { Glyph, Close, Combo, DropDown, Ellipsis, Delete, OK, Plus, Minus }
+    public enum ButtonPredefines { Combo }
 
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum BorderStyles { Default, NoBorder }
 
-    public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
+    public enum TextEditStyles { Standard, DisableTextEditor }
 
     public class EditorButton
     {
@@ -248,7 +248,7 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItem : Component, ISupportInitialize
     {
         public string Name { get; set; }
-        public bool AutoHeight { get; set; } = true;
+        public bool AutoHeight { get; set; }
         public List<EditorButton> Buttons { get; } = new List<EditorButton>();
 
         public void BeginInit() { }
@@ -260,8 +260,6 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemTextEdit : RepositoryItem
     {
         private readonly TextBox _owner;
-
-        public RepositoryItemTextEdit() : this(new TextBox()) { }
 
         internal RepositoryItemTextEdit(TextBox owner)
         {

@@ -122,7 +122,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
 namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 {
-    public enum GridHitTest { None, Row, Column, RowCell, EmptyRow }
+    public enum GridHitTest { None, Row }
 
     public class GridHitInfo
     {
@@ -156,24 +156,24 @@ namespace DevExpress.XtraGrid.Views.Grid
         public DefaultBoolean AllowAddRows { get; set; }
         public DefaultBoolean AllowDeleteRows { get; set; }
         public DefaultBoolean AllowFixedGroups { get; set; }
-        public bool AutoPopulateColumns { get; set; } = true;
+        public bool AutoPopulateColumns { get; set; }
         public bool Editable { get; set; } = true;
     }
 
     public class GridOptionsCustomization
     {
         public bool AllowColumnMoving { get; set; } = true;
-        public bool AllowGroup { get; set; } = true;
+        public bool AllowGroup { get; set; }
     }
 
     public class GridOptionsSelection
     {
-        public bool EnableAppearanceFocusedCell { get; set; } = true;
+        public bool EnableAppearanceFocusedCell { get; set; }
     }
 
     public class GridOptionsView
     {
-        public bool ShowGroupPanel { get; set; } = true;
+        public bool ShowGroupPanel { get; set; }
         public bool ShowIndicator { get; set; } = true;
     }
 
@@ -281,7 +281,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (grid == null || grid.Columns.Count == 0) return;
             IEnumerable<object> items = (grid.DataSource as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
             IOrderedEnumerable<object> sorted = null;
-            foreach (var sort in SortInfo.Where(x => x.SortOrder != ColumnSortOrder.None))
+            foreach (var sort in SortInfo)
             {
                 Func<object, object> key = x => GetValue(x, sort.Column.FieldName);
                 bool descending = sort.SortOrder == ColumnSortOrder.Descending;
