@@ -22,6 +22,7 @@ using CommonLib.Dto.Result;
 using CommonLib.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using static StandIns.HttpStandIn;
 
 namespace CAServer
 {
@@ -73,29 +74,7 @@ namespace CAServer
             _keycloakRealmUrl = Arg(args, "--keycloak", "http://127.0.0.1:8180/realms/keyvora").TrimEnd('/');
             _data = JsonConvert.DeserializeObject<Data>(File.ReadAllText(Arg(args, "--data", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"))));
             CertificateAuthority.Load(AppDomain.CurrentDomain.BaseDirectory);
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url.EndsWith("/") ? url : url + "/");
-            listener.Start();
-            Console.WriteLine("CA server stand-in listening on " + url);
-            while (true)
-            {
-                var context = listener.GetContext();
-                try
-                {
-                    Handle(context);
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex);
-                    Reply(context, 500, "text/plain", ex.Message);
-                }
-            }
-        }
-
-        static string Arg(string[] args, string name, string defaultValue)
-        {
-            int i = Array.IndexOf(args, name);
-            return i >= 0 && i + 1 < args.Length ? args[i + 1] : defaultValue;
+            Serve(url, "CA server stand-in", Handle);
         }
 
         static void Handle(HttpListenerContext context)
@@ -368,16 +347,6 @@ namespace CAServer
         static void Json(HttpListenerContext context, object value)
         {
             Reply(context, 200, "application/json; charset=utf-8", JsonConvert.SerializeObject(value));
-        }
-
-        static void Reply(HttpListenerContext context, int status, string contentType, string body)
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = contentType;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
         }
     }
 }

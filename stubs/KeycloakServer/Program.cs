@@ -12,6 +12,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
+using static StandIns.HttpStandIn;
 
 namespace KeycloakServer
 {
@@ -46,29 +47,7 @@ namespace KeycloakServer
                 .Where(x => x.Trim().Length > 0 && !x.StartsWith("#"))
                 .Select(x => x.Split(';'))
                 .ToDictionary(x => x[0], x => new User { Name = x[0], Password = x[1], Id = x[2], Channel = x[3], MustChangePassword = x[4] == "yes" });
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url.EndsWith("/") ? url : url + "/");
-            listener.Start();
-            Console.WriteLine("Keycloak stand-in listening on " + url);
-            while (true)
-            {
-                var context = listener.GetContext();
-                try
-                {
-                    Handle(context);
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex);
-                    Reply(context, 500, "text/plain", ex.Message);
-                }
-            }
-        }
-
-        static string Arg(string[] args, string name, string defaultValue)
-        {
-            int i = Array.IndexOf(args, name);
-            return i >= 0 && i + 1 < args.Length ? args[i + 1] : defaultValue;
+            Serve(url, "Keycloak stand-in", Handle);
         }
 
         static void Handle(HttpListenerContext context)
@@ -285,16 +264,6 @@ namespace KeycloakServer
         {
             context.Response.StatusCode = 302;
             context.Response.RedirectLocation = location;
-            context.Response.Close();
-        }
-
-        static void Reply(HttpListenerContext context, int status, string contentType, string body)
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = contentType;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }
     }
