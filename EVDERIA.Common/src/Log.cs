@@ -36,12 +36,5 @@ namespace EVDERIA.Common
                 File.AppendAllText(_filePath, text);
             }
         }
-
-        /// <summary>
-        /// Nothing is held back: Write has already put every line into the file.
-        /// </summary>
-        public void Flush()
-        {
-        }
     }
 }
