@@ -59,8 +59,6 @@ namespace InstallerStandIn
                 case "BRIVAVIKInstaller.ShortcutCreator_.exe":
                     // The copy the custom actions start to uninstall Noah 4.
                     return RemoveEntry(NOAH4_CODE) ? 0 : ERROR_UNKNOWN_PRODUCT;
-                case "BRIVAVIKInstaller.ShortcutCreator.exe":
-                    return 0;
             }
             return ERROR_INVALID_COMMAND_LINE;
         }

@@ -24,10 +24,6 @@ namespace System.Data.OleDb
         public OleDbConnectionStringBuilder(string connectionString)
         {
             ConnectionString = connectionString;
-            // Mono's parser drops a keyword given without a value; OleDb keeps it, empty (as the
-            // password of an MDB that has none).
-            foreach (Match empty in Regex.Matches(connectionString, @"(?:^|;)\s*([^;=]+?)\s*=\s*(?=;|$)"))
-                this[empty.Groups[1].Value] = "";
         }
 
         public string DataSource

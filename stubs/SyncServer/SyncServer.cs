@@ -47,24 +47,16 @@ namespace SyncServer
             string[] segments = context.Request.Url.AbsolutePath.Trim('/').Split('/');
             int status = 200;
             string answer = "ok";
-            try
+            string name = Interlocked.Increment(ref count).ToString("0000") + "_" + string.Join("_", segments) + ".xml";
+            using (var zip = new GZipStream(context.Request.InputStream, CompressionMode.Decompress))
+            using (var file = File.Create(Path.Combine(folder, name)))
+                zip.CopyTo(file);
+            if (int.TryParse(segments[segments.Length - 1], out int code))
             {
-                string name = Interlocked.Increment(ref count).ToString("0000") + "_" + string.Join("_", segments) + ".xml";
-                using (var zip = new GZipStream(context.Request.InputStream, CompressionMode.Decompress))
-                using (var file = File.Create(Path.Combine(folder, name)))
-                    zip.CopyTo(file);
-                if (int.TryParse(segments[segments.Length - 1], out int code))
-                {
-                    status = code;
-                    answer = ((HttpStatusCode)code).ToString();
-                }
-                Console.WriteLine(name + " -> " + status + " " + answer);
+                status = code;
+                answer = ((HttpStatusCode)code).ToString();
             }
-            catch (InvalidDataException ex)
-            {
-                status = 400;
-                answer = ex.Message;
-            }
+            Console.WriteLine(name + " -> " + status + " " + answer);
             byte[] body = Encoding.UTF8.GetBytes(answer);
             context.Response.StatusCode = status;
             context.Response.OutputStream.Write(body, 0, body.Length);
