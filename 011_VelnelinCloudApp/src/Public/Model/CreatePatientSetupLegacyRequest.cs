@@ -1,5 +1,3 @@
-using System.ComponentModel.DataAnnotations;
-
 namespace Velnelin.Cloud.App.Public.Model
 {
     /// <summary>
@@ -7,10 +5,8 @@ namespace Velnelin.Cloud.App.Public.Model
     /// </summary>
     public class CreatePatientSetupLegacyRequest
     {
-        [Required]
         public int ModuleId { get; set; }
 
-        [Required]
         public byte[] SetupData { get; set; }
     }
 }

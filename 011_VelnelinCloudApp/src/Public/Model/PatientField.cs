@@ -5,14 +5,5 @@ namespace Velnelin.Cloud.App.Public.Model
     /// </summary>
     public enum PatientField
     {
-        FirstName = 0,
-
-        LastName = 1,
-
-        DateOfBirth = 2,
-
-        Gender = 3,
-
-        Address = 4
     }
 }

@@ -5,10 +5,5 @@ namespace Velnelin.Cloud.App.Public.Model
     /// </summary>
     public class PatientIdentification
     {
-        public int LegacyPatientId { get; set; }
-
-        public int ManufacturerId { get; set; }
-
-        public string Identification { get; set; }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Velnelin.Cloud.App.Public.Model
 {
     /// <summary>
@@ -7,8 +5,5 @@ namespace Velnelin.Cloud.App.Public.Model
     /// </summary>
     public class Session
     {
-        public int LegacySessionId { get; set; }
-
-        public DateTime CreateDate { get; set; }
     }
 }

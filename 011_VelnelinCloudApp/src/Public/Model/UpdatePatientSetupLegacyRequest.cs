@@ -1,5 +1,3 @@
-using System.ComponentModel.DataAnnotations;
-
 namespace Velnelin.Cloud.App.Public.Model
 {
     /// <summary>
@@ -7,7 +5,6 @@ namespace Velnelin.Cloud.App.Public.Model
     /// </summary>
     public class UpdatePatientSetupLegacyRequest
     {
-        [Required]
         public byte[] SetupData { get; set; }
     }
 }

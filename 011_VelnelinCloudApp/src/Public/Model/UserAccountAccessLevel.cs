@@ -5,10 +5,5 @@ namespace Velnelin.Cloud.App.Public.Model
     /// </summary>
     public enum UserAccountAccessLevel
     {
-        None = 0,
-
-        Read = 1,
-
-        ReadWrite = 2
     }
 }

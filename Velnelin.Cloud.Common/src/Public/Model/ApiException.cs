@@ -12,15 +12,9 @@ namespace Velnelin.Cloud.Common.Public.Model
             : base(message + " (HTTP " + statusCode + ")", innerException)
         {
             StatusCode = statusCode;
-            Response = response;
-            Headers = headers;
         }
 
         public int StatusCode { get; }
-
-        public string Response { get; }
-
-        public IReadOnlyDictionary<string, IEnumerable<string>> Headers { get; }
     }
 
     /// <summary>

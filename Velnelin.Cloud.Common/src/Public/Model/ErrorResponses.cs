@@ -21,7 +21,6 @@ namespace Velnelin.Cloud.Common.Public.Model
 
     public class HttpStatus402Error
     {
-        public string Message { get; set; }
     }
 
     public class HttpStatus403Forbidden
@@ -36,6 +35,5 @@ namespace Velnelin.Cloud.Common.Public.Model
 
     public class HttpStatus429TooManyRequestsError
     {
-        public string Message { get; set; }
     }
 }

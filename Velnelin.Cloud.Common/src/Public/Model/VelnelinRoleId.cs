@@ -5,8 +5,5 @@ namespace Velnelin.Cloud.Common.Public.Model
     /// </summary>
     public enum VelnelinRoleId
     {
-        User = 0,
-
-        Administrator = 1
     }
 }

@@ -5,10 +5,5 @@ namespace Velnelin.Cloud.App.Public.Model.VelnelinClient
     /// </summary>
     public enum VelnelinClientEventType
     {
-        Started = 0,
-
-        Closed = 1,
-
-        PatientSelected = 2
     }
 }
