@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -19,23 +18,9 @@ namespace Installer.Tests
         static void RunHost(string folder, params string[] arguments)
         {
             string host = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CustomActionsHost.exe");
-            var psi = new ProcessStartInfo("mono", "\"" + host + "\" " + string.Join(" ", arguments.Select(a => "\"" + a + "\"")))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                WorkingDirectory = folder,
-            };
-            psi.EnvironmentVariables["IXDAVIA_FOLDER"] = Path.Combine(folder, "Ixdavia");
-            psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(folder, "registry");
             // The custom actions' Windows paths (Privevex\Noah\...) become folders.
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0 && output.Length == 0, output);
-            }
+            Assert.Equal("", Processes.Run("mono", "\"" + host + "\" " + string.Join(" ", arguments.Select(a => "\"" + a + "\"")), folder,
+                "IXDAVIA_FOLDER", Path.Combine(folder, "Ixdavia"), "MONO_REGISTRY_PATH", Path.Combine(folder, "registry"), "MONO_IOMAP", "all"));
         }
 
         /// <summary>The install folder as the MSI lays it out, with the files AfterInstall reads.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Xml;
 using EVDERIA.Common;
@@ -14,21 +13,7 @@ namespace Installer.Tests
         static string RunInOtherProcess(string root, string statements)
         {
             string dll = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EVDERIA.Common.dll");
-            var psi = new ProcessStartInfo("csharp", "-r:\"" + dll + "\" -e '" + statements + "'")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            psi.EnvironmentVariables["IXDAVIA_FOLDER"] = root;
-            using (var p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                string err = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0 && err.Length == 0, err + output);
-                return output.Trim();
-            }
+            return Processes.Run("csharp", "-r:\"" + dll + "\" -e '" + statements + "'", "", "IXDAVIA_FOLDER", root).Trim();
         }
 
         [Fact]

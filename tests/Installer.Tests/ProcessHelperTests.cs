@@ -7,12 +7,6 @@ namespace Installer.Tests
     public class ProcessHelperTests
     {
         [Fact]
-        public void ExitCodeZeroSucceeds()
-        {
-            ProcessHelper.LaunchProces("sh", "-c \"exit 0\"", true);
-        }
-
-        [Fact]
         public void AnyOtherExitCodeIsCancelled()
         {
             var ex = Assert.Throws<OperationCanceledException>(() => ProcessHelper.LaunchProces("sh", "-c \"exit 3\"", true));

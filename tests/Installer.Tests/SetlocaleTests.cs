@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
@@ -12,22 +11,7 @@ namespace Installer.Tests
         static void RunSetlocale(string registry, string verb)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BRIVAVIK.Setup.Setlocale.exe");
-            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + verb)
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry;
-            psi.EnvironmentVariables["LANG"] = "ja_JP.UTF-8";
-            using (var p = Process.Start(psi))
-            {
-                p.StandardInput.Close();
-                p.WaitForExit();
-                string err = p.StandardError.ReadToEnd();
-                Assert.True(p.ExitCode == 0, err);
-            }
+            Processes.Run("mono", "\"" + exe + "\" " + verb, "", "MONO_REGISTRY_PATH", registry, "LANG", "ja_JP.UTF-8");
         }
 
         [Fact]

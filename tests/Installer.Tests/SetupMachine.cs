@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -85,28 +84,10 @@ namespace Installer.Tests
         /// <summary>WorkerHost's output, started from the bundle folder with the stand-ins on PATH.</summary>
         public string[] Run(params string[] hostArguments)
         {
-            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "WorkerHost.exe") + "\" " + string.Join(" ", hostArguments))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                WorkingDirectory = Bundle,
-            };
-            psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Registry;
-            psi.EnvironmentVariables["TMPDIR"] = Temp;
-            psi.EnvironmentVariables["IXDAVIA_FOLDER"] = Data;
-            psi.EnvironmentVariables["PATH"] = Bin + Path.PathSeparator + psi.EnvironmentVariables["PATH"];
-            psi.EnvironmentVariables["LANG"] = "en_US.UTF-8";
             // The Worker's Windows paths (Privevex\noah) become folders.
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                string err = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0 && err.Length == 0, err + output);
-                return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            }
+            return Processes.Run("mono", "\"" + Path.Combine(Bin, "WorkerHost.exe") + "\" " + string.Join(" ", hostArguments), Bundle,
+                "MONO_REGISTRY_PATH", Registry, "TMPDIR", Temp, "IXDAVIA_FOLDER", Data, "PATH", Bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"),
+                "LANG", "en_US.UTF-8", "MONO_IOMAP", "all").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
