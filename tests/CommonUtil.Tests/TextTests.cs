@@ -29,9 +29,9 @@ namespace CommonUtil.Tests
                 using (var temp = new TempFolder())
                 {
                     File.WriteAllText(Path.Combine(temp.Sub("en-US"), "NoahHelp.chm"), "");
-                    Assert.False(Text.LoadHelpText(HelpTextID.None, temp.Path, "NoahHelp.chm"));
+                    Assert.False(Text.LoadHelpText(default(HelpTextID), temp.Path, "NoahHelp.chm"));
                     Assert.Equal(1030, Text.SetLanguage(1033));
-                    Assert.True(Text.LoadHelpText(HelpTextID.None, temp.Path, "NoahHelp.chm"));
+                    Assert.True(Text.LoadHelpText(default(HelpTextID), temp.Path, "NoahHelp.chm"));
                 }
             }
             finally
