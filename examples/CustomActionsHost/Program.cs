@@ -10,8 +10,8 @@ namespace CustomActionsHost
     /// Does Windows Installer's part for the sync MSI's custom actions:
     /// CustomActionsHost install|uninstall|rollback Name=Value...
     /// The values (InstallDir, SNSID, INSTALLMODE, Reinstall, removeprop, upgradeprop) go into Context as the
-    /// MSI's CustomActionData does, then the events are raised in Windows Installer's order. Mono's Installer
-    /// raises no events from Install, Uninstall or Rollback, so they are raised here.
+    /// MSI's CustomActionData does, then the events the actions handle are raised in Windows Installer's order.
+    /// Mono's Installer raises no events from Install, Uninstall or Rollback, so they are raised here.
     /// </summary>
     static class Program
     {
@@ -31,15 +31,12 @@ namespace CustomActionsHost
                 case "install":
                     Raise(actions, "OnBeforeInstall", savedState);
                     Raise(actions, "OnAfterInstall", savedState);
-                    Raise(actions, "OnCommitting", savedState);
-                    Raise(actions, "OnCommitted", savedState);
                     break;
                 case "uninstall":
                     Raise(actions, "OnBeforeUninstall", savedState);
                     Raise(actions, "OnAfterUninstall", savedState);
                     break;
                 case "rollback":
-                    Raise(actions, "OnBeforeRollback", savedState);
                     Raise(actions, "OnAfterRollback", savedState);
                     break;
             }
