@@ -25,6 +25,7 @@ namespace Licensing.Components.Private.Commands
     /// Command callbacks that each check one requirement and return Error with a message when it is
     /// not met; each has the same interpreter, argument-list and count checks first.
     /// </summary>
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")] /* object-id */
     internal static partial class Callbacks
     {
         #region Client Command Callbacks

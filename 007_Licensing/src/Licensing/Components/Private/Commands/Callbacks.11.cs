@@ -20,6 +20,7 @@ namespace Licensing.Components.Private.Commands
     /// takes an interpreter, client data and an argument list, and reports through ref result. On
     /// ReturnCode.Ok the result holds the command's value; on Error it holds the message.
     /// </summary>
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         #region Manual Command Support

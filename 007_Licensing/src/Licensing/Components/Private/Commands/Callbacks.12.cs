@@ -10,6 +10,7 @@ using Eagle._Interfaces.Public;
 
 namespace Licensing.Components.Private.Commands
 {
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         #region Harpy.Basic-Only Command Callbacks

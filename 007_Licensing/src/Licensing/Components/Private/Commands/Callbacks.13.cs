@@ -16,6 +16,7 @@ namespace Licensing.Components.Private.Commands
     /// failure through result and a ReturnCode rather than letting exceptions escape, except where
     /// a call is marked throw outside a try block.
     /// </summary>
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         #region Eagle License Command Callbacks

@@ -19,6 +19,7 @@ namespace Licensing.Components.Private.Commands
     /// argument list, the argument count and the license manager, in that order, before doing any
     /// work, and reports failure only through the returned code and the message in result.
     /// </summary>
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         #region Command Callback Methods

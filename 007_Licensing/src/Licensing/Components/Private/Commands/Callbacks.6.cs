@@ -20,6 +20,7 @@ namespace Licensing.Components.Private.Commands
     /// Index 1 of the argument list is the name used in wrong-argument messages, and index 2 onward
     /// are the user arguments.
     /// </summary>
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         /// <summary>

@@ -15,6 +15,7 @@ namespace Licensing.Components.Private.Commands
     /// the interpreter, the client data and the argument list, writes its value or error text into
     /// result, and returns Ok or Error.
     /// </summary>
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         /// <summary>

@@ -12,6 +12,7 @@ namespace Licensing.Components.Private.Commands
     using _Attributes = Eagle._Attributes;
     using _Interfaces = Eagle._Interfaces;
 
+    [ObjectId("263539a1-992b-4cfc-97bc-f05538d10d69")]
     internal static partial class Callbacks
     {
         #region Harpy Custom Command Callbacks
