@@ -2,7 +2,7 @@
  * Attributes.cs --
  *
  * Stand-in for the script engine's attributes (Eagle._Attributes), written from the add-on's use of them: the
- * host reads them when it registers a command class. Not the engine itself.
+ * host reads the command flags when it registers a command class; the others only mark. Not the engine itself.
  */
 
 using System;
@@ -19,10 +19,8 @@ namespace Eagle._Attributes
     {
         public ObjectIdAttribute(string value)
         {
-            Id = new Guid(value);
+            // do nothing.
         }
-
-        public Guid Id { get; private set; }
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -32,10 +30,8 @@ namespace Eagle._Attributes
     {
         public ObjectGroupAttribute(string value)
         {
-            Group = value;
+            // do nothing.
         }
-
-        public string Group { get; private set; }
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -58,9 +54,7 @@ namespace Eagle._Attributes
     {
         public MethodFlagsAttribute(MethodFlags flags)
         {
-            Flags = flags;
+            // do nothing.
         }
-
-        public MethodFlags Flags { get; private set; }
     }
 }

@@ -20,7 +20,6 @@ namespace Eagle._Commands
             {
                 Name = commandData.Name;
                 Flags = commandData.Flags;
-                ClientData = commandData.ClientData;
                 Plugin = commandData.Plugin;
             }
         }
@@ -29,7 +28,6 @@ namespace Eagle._Commands
 
         public string Name { get; private set; }
         public CommandFlags Flags { get; set; }
-        public IClientData ClientData { get; private set; }
         public IPlugin Plugin { get; private set; }
 
         /// <summary>

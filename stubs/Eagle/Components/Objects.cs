@@ -14,19 +14,15 @@ namespace Eagle._Components.Public
 {
     public sealed class CommandData : ICommandData
     {
-        public CommandData(string name, string group, CommandFlags flags, IClientData clientData, IPlugin plugin)
+        public CommandData(string name, CommandFlags flags, IPlugin plugin)
         {
             Name = name;
-            Group = group;
             Flags = flags;
-            ClientData = clientData;
             Plugin = plugin;
         }
 
         public string Name { get; private set; }
-        public string Group { get; private set; }
         public CommandFlags Flags { get; private set; }
-        public IClientData ClientData { get; private set; }
         public IPlugin Plugin { get; private set; }
     }
 

@@ -526,8 +526,7 @@ namespace Eagle._Components.Public
 
         public static void SetErrorCodeOnly(Result result, int errorCode)
         {
-            if (result != null)
-                result.ErrorCode = errorCode;
+            // do nothing: nothing here reads a result's error code.
         }
     }
 

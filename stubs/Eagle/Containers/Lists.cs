@@ -27,14 +27,6 @@ namespace Eagle._Containers.Public
 
         ///////////////////////////////////////////////////////////////////////
 
-        public ArgumentList(IEnumerable<string> values)
-        {
-            foreach (string value in values)
-                Add(value);
-        }
-
-        ///////////////////////////////////////////////////////////////////////
-
         public override string ToString()
         {
             StringList list = new StringList();

@@ -28,9 +28,7 @@ namespace Eagle._Interfaces.Public
     public interface ICommandData
     {
         string Name { get; }
-        string Group { get; }
         CommandFlags Flags { get; }
-        IClientData ClientData { get; }
         IPlugin Plugin { get; }
     }
 

@@ -293,8 +293,7 @@ namespace App.Licensing
     {
         #region Keys
         /// <summary>
-        /// A public key given as hexadecimal digits, as a key file named after its owner (the
-        /// name given, else the key's own name).
+        /// A public key given as hexadecimal digits, as a key file.
         /// </summary>
         internal static ReturnCode ExtractPublicKey(Interpreter interpreter, LicenseIdentifier license,
             string keyText, string name, object unused, PolicyType? policyType, ref string keyName,
@@ -308,10 +307,6 @@ namespace App.Licensing
             KeyPair keyPair = new KeyPair();
 
             keyPair.SetPublicKey(bytes);
-
-            if (!String.IsNullOrEmpty(name ?? keyName))
-                keyPair.SetKeyOwner(name ?? keyName);
-
             keyName = keyPair.MakeName();
             keyFile = keyPair;
             return ReturnCode.Ok;

@@ -13,12 +13,6 @@ namespace App.Licensing
     /// </summary>
     internal sealed partial class LicenseIdentifier
     {
-        #region Private Data
-        private bool newInstall;
-        #endregion
-
-        ///////////////////////////////////////////////////////////////////////
-
         #region Licence Gate
         /// <summary>
         /// The licence gate of the commands; their callers name it PrepareEngine, ApproveLicense,
@@ -115,12 +109,8 @@ namespace App.Licensing
             bool newInstall /* in */
             )
         {
+            // Nothing here reads the setting.
             CheckDisposed();
-
-            lock (syncRoot)
-            {
-                this.newInstall = newInstall;
-            }
         }
 
         ///////////////////////////////////////////////////////////////////////

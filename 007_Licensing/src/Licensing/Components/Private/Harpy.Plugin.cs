@@ -97,7 +97,7 @@ namespace Licensing.Components.Private
                 string name = GetCommandName(type.Name);
 
                 ICommand command = (ICommand)Activator.CreateInstance(type, new object[] {
-                    new CommandData(name, null, CommandFlags.None, license, this) });
+                    new CommandData(name, CommandFlags.None, this) });
 
                 classNames.Add(type.Name);
 

@@ -46,7 +46,6 @@ namespace Licensing.Components.Private
         /// </summary>
         private readonly Guid identifier = Guid.NewGuid();
         private byte[] publicBytes;
-        private string keyOwner;
         private string encoding;
         private string secondaryEncoding;
         private string originalUri;
@@ -103,7 +102,7 @@ namespace Licensing.Components.Private
 
         public void SetKeyOwner(string keyOwner)
         {
-            this.keyOwner = keyOwner;
+            // do nothing: no key here is named after its owner.
         }
 
         ///////////////////////////////////////////////////////////////////////

@@ -1,17 +1,8 @@
 namespace Licensing.Interfaces.Public
 {
-    /// <summary>
-    /// Tells the licensing core where its configuration files live.
-    /// </summary>
-    public interface IConfiguration
-    {
-        string GetConfigurationDirectory();
-    }
-
-    ///////////////////////////////////////////////////////////////////////////
-
     // Roles of the add-on's plug-in objects and of licence certificates. The add-on only implements, passes or
     // holds them; it calls nothing through them.
+    public interface IConfiguration { }
     public interface ILicenseCommand { }
     public interface ILicenseCommandData { }
     public interface ILicensePluginData { }
