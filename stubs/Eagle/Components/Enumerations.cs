@@ -34,7 +34,6 @@ namespace Eagle._Components.Public
     [Flags()]
     public enum MethodFlags : ulong
     {
-        None = 0x0,
         PluginPolicy = 0x1
     }
 
@@ -77,7 +76,6 @@ namespace Eagle._Components.Public
 
     public enum TracePriority : ulong
     {
-        None = 0x0,
         Medium = 0x2,
         High = 0x4,
         CommandDebug3 = 0x10,
@@ -152,15 +150,15 @@ namespace Eagle._Components.Public
     ///////////////////////////////////////////////////////////////////////////
 
     // The interpreter creation settings that the add-on's SDK names as raw numbers.
-    [Flags()] public enum CreateFlags : ulong { None = 0x0 }
-    [Flags()] public enum HostCreateFlags : ulong { None = 0x0 }
-    [Flags()] public enum InitializeFlags : ulong { None = 0x0 }
-    [Flags()] public enum InterpreterFlags : ulong { None = 0x0 }
-    [Flags()] public enum CacheFlags : ulong { None = 0x0 }
-    [Flags()] public enum DisableFlags : ulong { None = 0x0 }
-    [Flags()] public enum ObjectOptionType : ulong { None = 0x0 }
-    [Flags()] public enum ObjectFlags : ulong { None = 0x0 }
-    [Flags()] public enum InterpreterType : ulong { None = 0x0 }
+    [Flags()] public enum CreateFlags : ulong { }
+    [Flags()] public enum HostCreateFlags : ulong { }
+    [Flags()] public enum InitializeFlags : ulong { }
+    [Flags()] public enum InterpreterFlags : ulong { }
+    [Flags()] public enum CacheFlags : ulong { }
+    [Flags()] public enum DisableFlags : ulong { }
+    [Flags()] public enum ObjectOptionType : ulong { }
+    [Flags()] public enum ObjectFlags : ulong { }
+    [Flags()] public enum InterpreterType : ulong { }
 
     ///////////////////////////////////////////////////////////////////////////
 
@@ -203,6 +201,6 @@ namespace Eagle._Components.Public
     ///////////////////////////////////////////////////////////////////////////
 
     [Flags()] public enum EngineFlags : ulong { None = 0x0 }
-    [Flags()] public enum QueueFlags : ulong { None = 0x0, BackgroundThreads = 0x1 }
-    [Flags()] public enum UriFlags : ulong { None = 0x0, PartExistFail = 0x1 }
+    [Flags()] public enum QueueFlags : ulong { BackgroundThreads = 0x1 }
+    [Flags()] public enum UriFlags : ulong { PartExistFail = 0x1 }
 }

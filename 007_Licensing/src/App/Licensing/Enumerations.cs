@@ -9,7 +9,6 @@ namespace App.Licensing
     [Flags()]
     internal enum PolicyTraceFlags
     {
-        None = 0x0
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -151,7 +150,7 @@ namespace App.Licensing
     ///////////////////////////////////////////////////////////////////////////
 
     // Kinds whose values are not named by the add-on's code: only None.
-    internal enum TimeoutType { None = 0 }
+    internal enum TimeoutType { }
     internal enum TicketScope { None = 0 }
     [Flags()] internal enum QueryStatusFlags : ulong { None = 0x0 }
     [Flags()] internal enum LicenseType : ulong { None = 0x0 }

@@ -5,7 +5,6 @@ namespace Licensing.Components.Private
     /// </summary>
     internal enum KeyPairType
     {
-        None = 0
     }
 
     ///////////////////////////////////////////////////////////////////////////
@@ -15,7 +14,6 @@ namespace Licensing.Components.Private
     /// </summary>
     internal enum KeyFileFormat
     {
-        None = 0
     }
 }
 
@@ -26,7 +24,6 @@ namespace Licensing.Components.Private
     /// </summary>
     internal enum BootstrapType
     {
-        None = 0
     }
 
     ///////////////////////////////////////////////////////////////////////////
