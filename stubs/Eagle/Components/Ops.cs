@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Eagle._Containers.Public;
 using Eagle._Interfaces.Public;
@@ -175,14 +176,7 @@ namespace Eagle._Components.Public
             if ((left == null) || (right == null))
                 return (left == null) && (right == null);
 
-            if (left.Length != right.Length)
-                return false;
-
-            for (int index = 0; index < left.Length; index++)
-                if (left[index] != right[index])
-                    return false;
-
-            return true;
+            return Enumerable.SequenceEqual(left, right);
         }
     }
 

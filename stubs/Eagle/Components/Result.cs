@@ -7,7 +7,6 @@
  */
 
 using System;
-using System.Globalization;
 using Eagle._Containers.Public;
 
 namespace Eagle._Components.Public
@@ -85,12 +84,7 @@ namespace Eagle._Components.Public
             if (exception != null)
                 return exception.Message;
 
-            IFormattable formattable = value as IFormattable;
-
-            if (formattable != null)
-                return formattable.ToString(null, CultureInfo.InvariantCulture);
-
-            return (value != null) ? value.ToString() : String.Empty;
+            return EncodeOps.ToString(value) ?? String.Empty;
         }
         #endregion
     }

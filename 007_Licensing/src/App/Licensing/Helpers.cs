@@ -107,16 +107,8 @@ namespace App.Licensing
         /// </summary>
         internal static ReturnCode GetBytes(string text, ref byte[] bytes, ref Result error)
         {
-            try
-            {
-                bytes = Convert.FromBase64String(text);
-                return ReturnCode.Ok;
-            }
-            catch (Exception e)
-            {
-                error = e;
-                return ReturnCode.Error;
-            }
+            return WebOps.DecodeBase64(null, null, text, null, false, ref bytes, ref error) ?
+                ReturnCode.Ok : ReturnCode.Error;
         }
 
         ///////////////////////////////////////////////////////////////////////
