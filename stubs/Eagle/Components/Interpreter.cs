@@ -162,13 +162,26 @@ namespace Eagle._Components.Public
 
         ///////////////////////////////////////////////////////////////////////
 
-        private ReturnCode AddCommand(string name, CommandEntry entry, ref Result error)
+        private ReturnCode AddCommand(string name, IExecute execute, ExecuteCallback callback, IClientData clientData,
+            ref Result error)
         {
             if (String.IsNullOrEmpty(name))
             {
                 error = "invalid command name";
                 return ReturnCode.Error;
             }
+
+            if ((execute == null) && (callback == null))
+            {
+                error = "invalid command";
+                return ReturnCode.Error;
+            }
+
+            CommandEntry entry = new CommandEntry();
+
+            entry.Execute = execute;
+            entry.Callback = callback;
+            entry.ClientData = clientData;
 
             lock (syncRoot)
             {
@@ -191,18 +204,7 @@ namespace Eagle._Components.Public
         /// </summary>
         public ReturnCode AddCommand(string name, IExecute execute, IClientData clientData, ref Result error)
         {
-            if (execute == null)
-            {
-                error = "invalid command";
-                return ReturnCode.Error;
-            }
-
-            CommandEntry entry = new CommandEntry();
-
-            entry.Execute = execute;
-            entry.ClientData = clientData;
-
-            return AddCommand(name, entry, ref error);
+            return AddCommand(name, execute, null, clientData, ref error);
         }
 
         ///////////////////////////////////////////////////////////////////////
@@ -212,18 +214,7 @@ namespace Eagle._Components.Public
         /// </summary>
         public ReturnCode AddCommand(string name, ExecuteCallback callback, IClientData clientData, ref Result error)
         {
-            if (callback == null)
-            {
-                error = "invalid command callback";
-                return ReturnCode.Error;
-            }
-
-            CommandEntry entry = new CommandEntry();
-
-            entry.Callback = callback;
-            entry.ClientData = clientData;
-
-            return AddCommand(name, entry, ref error);
+            return AddCommand(name, null, callback, clientData, ref error);
         }
 
         ///////////////////////////////////////////////////////////////////////
@@ -363,9 +354,8 @@ namespace Eagle._Components.Public
 
             try
             {
-                code = (entry.Callback != null) ?
-                    entry.Callback(this, entry.ClientData, arguments, ref localResult) :
-                    entry.Execute.Execute(this, entry.ClientData, arguments, ref localResult);
+                code = new CallbackCommand(entry.Execute, entry.Callback).Execute(
+                    this, entry.ClientData, arguments, ref localResult);
             }
             catch (Exception e)
             {
