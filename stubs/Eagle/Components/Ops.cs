@@ -139,10 +139,7 @@ namespace Eagle._Components.Public
             if (list == null)
                 list = new StringList();
 
-            StringList strings = list as StringList;
-
-            if (strings == null)
-                throw new ArgumentException("not a string list", "list");
+            StringList strings = (StringList)list;
 
             strings.Add(ToString(value1));
             strings.Add(ToString(value2));
