@@ -82,8 +82,9 @@ namespace NoahClient.Tests
         [Fact]
         public void ConsoleModeRunsUntilCtrlC()
         {
-            // Mono hands Ctrl+C to Console.CancelKeyPress only on a terminal: script gives it one.
-            Process console = Start("script", "-qec \"TERM=xterm mono NoahClient.exe -console\" /dev/null", true);
+            // Mono hands Ctrl+C to Console.CancelKeyPress only on a terminal: script gives it one. Its shell
+            // execs mono, so that no shell waits in the terminal's process group and dies of the SIGINT.
+            Process console = Start("script", "-qec \"exec env TERM=xterm mono NoahClient.exe -console\" /dev/null", true);
             try
             {
                 WaitForLog("Console mode instance:1", console);
