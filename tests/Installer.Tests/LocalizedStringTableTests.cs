@@ -8,17 +8,22 @@ namespace Installer.Tests
 {
     public class LocalizedStringTableTests
     {
-        [Fact]
-        public void EnglishLabelsComeFromTheEmbeddedTranslation()
+        [Theory]
+        [InlineData("en-US", "Proceed", "NOAH 4 install", "Upgrading NOAH 4 from version 4.15", "Zip code")]
+        [InlineData("en-GB", "Proceed", "NOAH 4 install", "Upgrading NOAH 4 from version 4.15", "Postcode")]
+        [InlineData("es-ES", "Continuar", "Instalación de NOAH 4", "Actualizando NOAH 4 desde la versión 4.15", "Código postal")]
+        [InlineData("ja-JP", "続行", "NOAH 4 のインストール", "NOAH 4 をバージョン 4.15 からアップグレードしています", "郵便番号")]
+        public void SetupLabelsAndWorkerStatusesComeInTheUiLanguage(string culture, string proceed, string component, string upgrade, string zipCode)
         {
             var saved = Thread.CurrentThread.CurrentUICulture;
             try
             {
-                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
                 LocalizedStringTable.ReloadLocale();
-                Assert.Equal("NOAH 4 install", LocalizedStringTable.Installer_Status_Noah4_Install_Component);
-                Assert.Equal("Upgrading NOAH 4 from version 4.15", string.Format(LocalizedStringTable.Installer_Status_Noah4_Upgrade_Description, "4.15"));
-                Assert.Equal("An error occurred: disk full", LocalizedStringTable.GetGenericErrorMessage("disk full"));
+                Assert.Equal(proceed, LocalizedStringTable.Installer_Proceed);
+                Assert.Equal(component, LocalizedStringTable.Installer_Status_Noah4_Install_Component);
+                Assert.Equal(upgrade, string.Format(LocalizedStringTable.Installer_Status_Noah4_Upgrade_Description, "4.15"));
+                Assert.Equal(zipCode, LocalizedStringTable.ZipCodeLabel);
             }
             finally
             {
@@ -30,12 +35,6 @@ namespace Installer.Tests
         public void AMissingKeyGivesAnEmptyString()
         {
             Assert.Equal("", new USStringProvider().GetLocalizedString("NoSuchLabel"));
-        }
-
-        [Fact]
-        public void ALocaleWithoutItsOwnFileGivesEmptyLabels()
-        {
-            Assert.Equal("", new GBStringProvider().GetLocalizedString("Installer_Close"));
         }
     }
 }

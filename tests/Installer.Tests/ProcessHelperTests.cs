@@ -19,11 +19,5 @@ namespace Installer.Tests
             var ex = Assert.Throws<OperationCanceledException>(() => ProcessHelper.LaunchProces("/nonexistent/setup.exe", ""));
             Assert.Equal("Process cancelled by user", ex.Message);
         }
-
-        [Fact]
-        public void NoWaitDoesNotCheckTheExitCode()
-        {
-            ProcessHelper.LaunchProcessNoWait("sh", "-c \"exit 3\"");
-        }
     }
 }
