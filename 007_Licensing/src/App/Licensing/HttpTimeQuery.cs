@@ -64,32 +64,32 @@ namespace App.Licensing
     {
         // The single URL and the URL list are separate fields; the list is filled slot by slot
         // below, so each index must fall inside the array created first.
-        Url = BasicResourceIndex.crz(1218);
+        Url = BasicResourceIndex.GetString(1218);
 
         // The array length and every index come from the same resource store; a mismatch would
         // throw IndexOutOfRangeException in the static constructor and make the type unusable.
-        string[] urls = ArrayFactory.hkm(BasicResourceStore.crw(392));
-        urls[BasicResourceStore.crw(396)] = BasicResourceIndex.crz(1229);
-        urls[BasicResourceStore.crw(400)] = BasicResourceIndex.crz(1286);
-        urls[BasicResourceStore.crw(404)] = BasicResourceIndex.crz(1343);
-        urls[BasicResourceStore.crw(408)] = BasicResourceIndex.crz(1400);
-        urls[BasicResourceStore.crw(412)] = BasicResourceIndex.crz(1457);
-        urls[BasicResourceStore.crw(416)] = BasicResourceIndex.crz(1514);
-        urls[BasicResourceStore.crw(420)] = BasicResourceIndex.crz(1571);
+        string[] urls = ArrayFactory.CreateStringArray(BasicResourceStore.GetInt32(392));
+        urls[BasicResourceStore.GetInt32(396)] = BasicResourceIndex.GetString(1229);
+        urls[BasicResourceStore.GetInt32(400)] = BasicResourceIndex.GetString(1286);
+        urls[BasicResourceStore.GetInt32(404)] = BasicResourceIndex.GetString(1343);
+        urls[BasicResourceStore.GetInt32(408)] = BasicResourceIndex.GetString(1400);
+        urls[BasicResourceStore.GetInt32(412)] = BasicResourceIndex.GetString(1457);
+        urls[BasicResourceStore.GetInt32(416)] = BasicResourceIndex.GetString(1514);
+        urls[BasicResourceStore.GetInt32(420)] = BasicResourceIndex.GetString(1571);
         Urls = urls;
 
         // A fixed fallback time, built from stored year, month, day, hour, minute, second and kind
         // values.
         DefaultDateTime = new DateTime(
-            BasicResourceStore.crw(424), BasicResourceStore.crw(428),
-            BasicResourceStore.crw(432), BasicResourceStore.crw(436),
-            BasicResourceStore.crw(440), BasicResourceStore.crw(444),
-            (DateTimeKind)BasicResourceStore.crw(448));
+            BasicResourceStore.GetInt32(424), BasicResourceStore.GetInt32(428),
+            BasicResourceStore.GetInt32(432), BasicResourceStore.GetInt32(436),
+            BasicResourceStore.GetInt32(440), BasicResourceStore.GetInt32(444),
+            (DateTimeKind)BasicResourceStore.GetInt32(448));
 
-        MaximumBufferSize = BasicResourceStore.crw(452);
+        MaximumBufferSize = BasicResourceStore.GetInt32(452);
         // The lock object is set before macroTime is prepared, so any later code that locks on it
         // finds it ready.
-        syncRoot = InstanceHolder136.hzu();
+        syncRoot = InstanceHolder136.CreateSyncRoot();
         xs.glj(ref macroTime);
     }
     #endregion

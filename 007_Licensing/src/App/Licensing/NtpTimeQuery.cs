@@ -66,25 +66,25 @@ namespace App.Licensing
     {
         // As with the HTTP list, the array size and every slot index come from the resource store,
         // and a bad index throws while the type is initialised.
-        string[] servers = ArrayFactory.hkm(BasicResourceStore.crw(732));
-        servers[BasicResourceStore.crw(736)] = BasicResourceIndex.crz(2098);
-        servers[BasicResourceStore.crw(740)] = BasicResourceIndex.crz(2137);
-        servers[BasicResourceStore.crw(744)] = BasicResourceIndex.crz(2166);
-        servers[BasicResourceStore.crw(748)] = BasicResourceIndex.crz(2195);
-        servers[BasicResourceStore.crw(752)] = BasicResourceIndex.crz(2224);
-        servers[BasicResourceStore.crw(756)] = BasicResourceIndex.crz(2253);
-        servers[BasicResourceStore.crw(760)] = BasicResourceIndex.crz(2280);
+        string[] servers = ArrayFactory.CreateStringArray(BasicResourceStore.GetInt32(732));
+        servers[BasicResourceStore.GetInt32(736)] = BasicResourceIndex.GetString(2098);
+        servers[BasicResourceStore.GetInt32(740)] = BasicResourceIndex.GetString(2137);
+        servers[BasicResourceStore.GetInt32(744)] = BasicResourceIndex.GetString(2166);
+        servers[BasicResourceStore.GetInt32(748)] = BasicResourceIndex.GetString(2195);
+        servers[BasicResourceStore.GetInt32(752)] = BasicResourceIndex.GetString(2224);
+        servers[BasicResourceStore.GetInt32(756)] = BasicResourceIndex.GetString(2253);
+        servers[BasicResourceStore.GetInt32(760)] = BasicResourceIndex.GetString(2280);
         Servers = servers;
 
         // The fallback time is kept separate from the HTTP one, so the two sources can differ.
         DefaultDateTime = new DateTime(
-            BasicResourceStore.crw(764), BasicResourceStore.crw(768),
-            BasicResourceStore.crw(772), BasicResourceStore.crw(776),
-            BasicResourceStore.crw(780), BasicResourceStore.crw(784),
-            (DateTimeKind)BasicResourceStore.crw(788));
+            BasicResourceStore.GetInt32(764), BasicResourceStore.GetInt32(768),
+            BasicResourceStore.GetInt32(772), BasicResourceStore.GetInt32(776),
+            BasicResourceStore.GetInt32(780), BasicResourceStore.GetInt32(784),
+            (DateTimeKind)BasicResourceStore.GetInt32(788));
 
         // The lock is created before macroTime is prepared, matching the HTTP class.
-        syncRoot = InstanceHolder136.hzu();
+        syncRoot = InstanceHolder136.CreateSyncRoot();
         xs.glj(ref macroTime);
     }
     #endregion

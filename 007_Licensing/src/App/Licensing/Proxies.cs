@@ -418,6 +418,11 @@ namespace App.Licensing
         internal static void Initialize(ref TimeoutType? timeoutType) { timeoutType = null; }
     }
 
+    internal static class xs
+    {
+        internal static void glj(ref DateTime? time) { time = null; }
+    }
+
     internal static class InstanceHolder037
     {
         internal static bool IsNotEqual(Type left, Type right) { return left != right; }
