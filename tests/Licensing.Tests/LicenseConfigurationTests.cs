@@ -1,6 +1,8 @@
 using System;
 using System.IO;
-using LicensePlugins;
+using Eagle._Components.Public;
+using Eagle._Interfaces.Public;
+using Licensing.Interfaces.Public;
 using Xunit;
 
 namespace Licensing.Tests
@@ -10,15 +12,17 @@ namespace Licensing.Tests
         [Fact]
         public void AnOverrideIsUsedOnlyWhileItsFolderExists()
         {
+            IConfiguration configuration = ConfigurationProbe.Load();
+
             using (TempFolder folder = new TempFolder())
             {
                 try
                 {
                     AppDomain.CurrentDomain.SetData("ConfigurationDirectory", folder.Path);
-                    Assert.Equal(folder.Path, new LicenseConfiguration().GetConfigurationDirectory());
+                    Assert.Equal(folder.Path, configuration.GetConfigurationDirectory());
 
                     AppDomain.CurrentDomain.SetData("ConfigurationDirectory", Path.Combine(folder.Path, "missing"));
-                    Assert.Null(new LicenseConfiguration().GetConfigurationDirectory());
+                    Assert.Null(configuration.GetConfigurationDirectory());
                 }
                 finally
                 {
@@ -49,6 +53,23 @@ namespace Licensing.Tests
     /// <summary>Runs GetConfigurationDirectory in a new application domain based in the given folder.</summary>
     internal static class ConfigurationProbe
     {
+        /// <summary>
+        /// Loads the configuration plug-in as the example host does: LicensePlugins.dll beside the binaries.
+        /// </summary>
+        public static IConfiguration Load()
+        {
+            IPlugin plugin = null;
+            Result error = null;
+
+            if (new Interpreter().LoadPlugin(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicensePlugins.dll"),
+                    "LicensePlugins.LicenseConfiguration", null, ref plugin, ref error) != ReturnCode.Ok)
+            {
+                throw new InvalidOperationException(error);
+            }
+
+            return (IConfiguration)plugin;
+        }
+
         public static string Run(string applicationBase)
         {
             AppDomain domain = AppDomain.CreateDomain("probe", null, new AppDomainSetup { ApplicationBase = applicationBase });
@@ -66,7 +87,7 @@ namespace Licensing.Tests
 
         private static void Probe()
         {
-            AppDomain.CurrentDomain.SetData("result", new LicenseConfiguration().GetConfigurationDirectory());
+            AppDomain.CurrentDomain.SetData("result", Load().GetConfigurationDirectory());
         }
     }
 }
