@@ -6,36 +6,12 @@ using Newtonsoft.Json.Linq;
 namespace KeycloakAuth
 {
     /// <summary>
-    /// The token endpoint's answer.
+    /// The token endpoint's answer: the access token, the one field the client reads (the others are skipped).
     /// </summary>
     public class AuthResult
     {
         [JsonProperty("access_token")]
         public string AccessToken { get; set; }
-
-        [JsonProperty("expires_in")]
-        public int ExpiresIn { get; set; }
-
-        [JsonProperty("refresh_expires_in")]
-        public int RefreshExpiresIn { get; set; }
-
-        [JsonProperty("refresh_token")]
-        public string RefreshToken { get; set; }
-
-        [JsonProperty("token_type")]
-        public string TokenType { get; set; }
-
-        [JsonProperty("id_token")]
-        public string IdToken { get; set; }
-
-        [JsonProperty("not-before-policy")]
-        public int NotBeforePolicy { get; set; }
-
-        [JsonProperty("session_state")]
-        public string SessionState { get; set; }
-
-        [JsonProperty("scope")]
-        public string Scope { get; set; }
 
         /// <summary>
         /// The user id: the "sub" claim of the access token's payload (base64url JSON).
