@@ -186,7 +186,7 @@ namespace CAClient.Tests
         }
 
         [Fact]
-        public void TokenPinIsChangedAfterAWrongCurrentPinIsRefusedAndTheNameFormWritesTheName()
+        public void TokenPinIsChangedAfterAWrongCurrentPinIsRefusedAndTheNameChangeIsRefusedByTheToken()
         {
             using (var dialogs = new Dialogs())
             {
