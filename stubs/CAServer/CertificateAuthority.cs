@@ -1,7 +1,7 @@
 // Part of the CA server stand-in: the certificate authority's own work. It issues certificates for PKCS#10
 // requests with the root whose key is root-ca.key (the root the client installs, ROOT_PMR_CA.cer), checks the
-// CMS signature of a signed document and the XML signature of a signed request, and writes its reports as small
-// one-page PDF documents (Helvetica, Latin text).
+// CMS signature of a signed document and the XML signature of a signed request, writes its reports as small
+// one-page PDF documents (Helvetica, Latin text), and its CRL of the revoked and suspended certificates.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,9 +27,13 @@ namespace CAServer
         static readonly SecureRandom Random = new SecureRandom();
         static X509Certificate _root;
         static AsymmetricKeyParameter _rootKey;
+        static string _crlUrl;
+        static int _crlNumber;
 
-        public static void Load(string folder)
+        /// <summary>Loads the root; crlUrl is where the CRL is served, named in each certificate issued.</summary>
+        public static void Load(string folder, string crlUrl)
         {
+            _crlUrl = crlUrl;
             _root = new X509CertificateParser().ReadCertificate(File.ReadAllBytes(Path.Combine(folder, "ROOT_PMR_CA.cer")));
             using (var reader = File.OpenText(Path.Combine(folder, "root-ca.key")))
             {
@@ -62,6 +66,26 @@ namespace CAServer
             generator.AddExtension(X509Extensions.ExtendedKeyUsage, false, new ExtendedKeyUsage(KeyPurposeID.IdKPClientAuth, KeyPurposeID.IdKPEmailProtection));
             generator.AddExtension(X509Extensions.AuthorityKeyIdentifier, false, new AuthorityKeyIdentifierStructure(_root));
             generator.AddExtension(X509Extensions.SubjectKeyIdentifier, false, new SubjectKeyIdentifierStructure(csr.GetPublicKey()));
+            generator.AddExtension(X509Extensions.CrlDistributionPoints, false, new CrlDistPoint(new[] { new DistributionPoint(new DistributionPointName(new GeneralNames(new GeneralName(GeneralName.UniformResourceIdentifier, _crlUrl))), null, null) }));
+            return generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", _rootKey)).GetEncoded();
+        }
+
+        /// <summary>
+        /// The DER of the root's CRL, valid for an hour, listing the certificates with their revocation date and
+        /// reason (a suspended one's is certificate hold).
+        /// </summary>
+        public static byte[] Crl(IEnumerable<StoredCertificate> revoked)
+        {
+            var generator = new X509V2CrlGenerator();
+            generator.SetIssuerDN(_root.SubjectDN);
+            generator.SetThisUpdate(DateTime.UtcNow);
+            generator.SetNextUpdate(DateTime.UtcNow.AddHours(1));
+            foreach (var certificate in revoked)
+            {
+                generator.AddCrlEntry(new BigInteger(certificate.SerialNumber, 16), certificate.RevocationDate ?? certificate.NotBefore.Value, (int)certificate.RevocationReason);
+            }
+            generator.AddExtension(X509Extensions.AuthorityKeyIdentifier, false, new AuthorityKeyIdentifierStructure(_root));
+            generator.AddExtension(X509Extensions.CrlNumber, false, new CrlNumber(BigInteger.ValueOf(++_crlNumber)));
             return generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", _rootKey)).GetEncoded();
         }
 

@@ -5,6 +5,8 @@
 // Certificate requests: a request's application is confirmed by the client's signature with a valid certificate
 // of its own, or, for a client that has none, by the CA's operator at the office:
 // POST operator/certificate-requests/{id}/approve (no token); the next push then issues the certificate.
+// GET crl/root.crl (no token) is the root's CRL, made anew on each request from the revoked and suspended
+// certificates; each certificate issued names that URL, under the --url address, as its CRL distribution point.
 // root-ca.key is the private key of the CA root that the client ships as ROOT_PMR_CA.
 // Start: CAServer.exe [--url http://127.0.0.1:8543/] [--data data.json] [--keycloak http://127.0.0.1:8180/realms/keyvora]
 using System;
@@ -39,6 +41,8 @@ namespace CAServer
         public bool IsConfirmed { get; set; }
         [JsonIgnore]
         public bool IsValid => CertificateClientStatus == CertificateClientStatuses.Valid && NotBefore <= DateTime.UtcNow && DateTime.UtcNow <= NotAfter;
+        public RevocationReasons RevocationReason { get; set; }
+        public DateTime? RevocationDate { get; set; }
     }
 
     class CertificateRequestBody
@@ -73,7 +77,7 @@ namespace CAServer
             string url = Arg(args, "--url", "http://127.0.0.1:8543/");
             _keycloakRealmUrl = Arg(args, "--keycloak", "http://127.0.0.1:8180/realms/keyvora").TrimEnd('/');
             _data = JsonConvert.DeserializeObject<Data>(File.ReadAllText(Arg(args, "--data", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"))));
-            CertificateAuthority.Load(AppDomain.CurrentDomain.BaseDirectory);
+            CertificateAuthority.Load(AppDomain.CurrentDomain.BaseDirectory, url.TrimEnd('/') + "/crl/root.crl");
             Serve(url, "CA server stand-in", Handle);
         }
 
@@ -104,6 +108,12 @@ namespace CAServer
                 }
                 pending.IsConfirmed = true;
                 Reply(context, 200, "text/plain", "Approved");
+                return;
+            }
+            if (request.HttpMethod == "GET" && path.Length == 2 && path[0] == "crl" && path[1] == "root.crl")
+            {
+                context.Response.ContentType = "application/pkix-crl";
+                context.Response.Close(CertificateAuthority.Crl(_data.Certificates.Where(x => x.CertificateClientStatus == CertificateClientStatuses.Revoke || x.CertificateClientStatus == CertificateClientStatuses.Pause)), false);
                 return;
             }
             if (path[0] != "api")
@@ -244,6 +254,8 @@ namespace CAServer
                 {
                     certificate.CertificateClientStatus = !isRevoke ? CertificateClientStatuses.Valid
                         : revocation.RevocationReason == RevocationReasons.CertificateHold ? CertificateClientStatuses.Pause : CertificateClientStatuses.Revoke;
+                    certificate.RevocationReason = isRevoke ? revocation.RevocationReason : RevocationReasons.Unspecified;
+                    certificate.RevocationDate = isRevoke ? DateTime.UtcNow : (DateTime?)null;
                     Json(context, new { });
                 }
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -17,7 +18,9 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
+using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509.Extension;
 using SmartCardLib;
 using Xunit;
 using static CAClient.Tests.Ui;
@@ -71,7 +74,7 @@ namespace CAClient.Tests
         }
 
         [Fact]
-        public void CertificateIsSuspendedResumedAndRevokedWithSignedRequestsAndItsStatusAskedOfTheServer()
+        public void CertificateIsSuspendedResumedAndRevokedWithSignedRequestsAndItsStatusAskedOfTheServerAndCheckedLocallyWithTheCrl()
         {
             using (var dialogs = new Dialogs { Confirm = text => text == WriteQuestion })
             {
@@ -82,6 +85,8 @@ namespace CAClient.Tests
                     Push(main, grid, id, viaMenu: false);
                     Pump(() => Row(grid, id).CertificateClientStatus == CertificateClientStatuses.Valid);
                     string serialNumber = WriteToCard(main, grid, id);
+                    string raw = Row(grid, id).RawCertificate;
+                    Assert.Equal("", CheckLocally(raw));
 
                     ClickMenu(main, grid, "Проверить статус сертификата на сервере УЦ");
                     Pump(() => dialogs.Messages.Last() == "Сертификат действителен.");
@@ -92,6 +97,7 @@ namespace CAClient.Tests
                     Assert.Equal("Сертификат успешно приостановлен.", dialogs.Messages.Last());
                     Assert.Equal(CertificateClientStatuses.Pause, Row(grid, id).CertificateClientStatus);
                     Assert.Equal(CertificateStatuses.Revoked, Task.Run(() => RestUtils.CheckIsValidCertificate(serialNumber)).Result);
+                    Assert.Equal("Revoked.", CheckLocally(raw));
 
                     // Resumption: the suspended certificate is on the card but not offered; a valid one signs.
                     dialogs.OnForm = OnForms(signer);
@@ -100,11 +106,49 @@ namespace CAClient.Tests
                     Pump(() => dialogs.Messages.Last() == "Сертификат успешно возобновлен.");
                     Assert.Contains(_shown, x => x.StartsWith("Подписание документа: Заявление на возобновление") && x.Contains(signer) && !x.Split('\n')[0].Contains(serialNumber));
                     Assert.Equal(CertificateClientStatuses.Valid, Row(grid, id).CertificateClientStatus);
+                    Assert.Equal("", CheckLocally(raw));
 
                     Revoke(main, grid, dialogs, RevocationReasons.KeyCompromise, serialNumber);
                     Assert.Equal("Сертификат успешно отозван.", dialogs.Messages.Last());
                     Assert.Equal(CertificateClientStatuses.Revoke, Row(grid, id).CertificateClientStatus);
+                    Assert.Equal("Revoked.", CheckLocally(raw));
                 });
+            }
+        }
+
+        /// <summary>
+        /// CryptoAPI.IsCertificateValid's error ("" when valid) in an AppDomain whose Mono stores lie under a temp
+        /// HOME (Mono takes the folder at its first use in a domain), with the CA root in Trust and the CRL fetched
+        /// from the certificate's distribution point into CA, as the README's step does.
+        /// </summary>
+        private static string CheckLocally(string rawCertificate)
+        {
+            byte[] certificate = Convert.FromBase64String(rawCertificate);
+            var distributionPoint = CrlDistPoint.GetInstance(X509ExtensionUtilities.FromExtensionValue(DotNetUtilities.FromX509Certificate(new X509Certificate2(certificate)).GetExtensionValue(X509Extensions.CrlDistributionPoints))).GetDistributionPoints().Single();
+            string home = Path.Combine(Path.GetTempPath(), "caclient-home-" + Guid.NewGuid().ToString("N"));
+            string certs = Path.Combine(home, ".config", ".mono", "certs");
+            Directory.CreateDirectory(Path.Combine(certs, "Trust"));
+            Directory.CreateDirectory(Path.Combine(certs, "CA"));
+            File.WriteAllBytes(Path.Combine(certs, "Trust", "root.cer"), (byte[])new ResourceManager("CAClient.Properties.Resources", typeof(MainForm).Assembly).GetObject("ROOT_PMR_CA"));
+            new WebClient().DownloadFile(((GeneralNames)distributionPoint.DistributionPointName.Name).GetNames().Single().Name.ToString(), Path.Combine(certs, "CA", "root.crl"));
+            string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
+            var domain = AppDomain.CreateDomain("CheckLocally", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("certificate", certificate);
+                domain.DoCallBack(() =>
+                {
+                    bool isValid = CryptoAPI.IsCertificateValid((byte[])AppDomain.CurrentDomain.GetData("certificate"), out string error);
+                    AppDomain.CurrentDomain.SetData("error", isValid ? "" : error);
+                });
+                return (string)domain.GetData("error");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+                Directory.Delete(home, true);
             }
         }
 
