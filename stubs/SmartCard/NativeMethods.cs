@@ -164,16 +164,23 @@ namespace SmartCardLib
 
         /// <summary>
         /// The key pair is generated into Mono's key store under the container's name; the key size is the
-        /// upper 16 bits of dwFlags.
+        /// upper 16 bits of dwFlags. Mono's store cannot give a certificate a private key one of whose parameters
+        /// begins with a zero byte (its certificate then shows no key), so such a pair is dropped and made again.
         /// </summary>
         public static bool CryptGenKey(IntPtr hProv, KeySpec Algid, uint dwFlags, ref IntPtr phKey)
         {
             if (!Handles.TryGetValue(hProv, out Context context) || context.Container.Length == 0)
                 return Fail(NTE_BAD_KEYSET);
 
-            using (var key = new RSACryptoServiceProvider((int)(dwFlags >> 16), Parameters(context)))
+            bool usable = false;
+            while (!usable)
             {
-                key.PersistKeyInCsp = true;
+                using (var key = new RSACryptoServiceProvider((int)(dwFlags >> 16), Parameters(context)))
+                {
+                    RSAParameters p = key.ExportParameters(true);
+                    usable = new[] { p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ }.All(x => x[0] != 0);
+                    key.PersistKeyInCsp = usable;
+                }
             }
             phKey = NewHandle(context);
             return true;
