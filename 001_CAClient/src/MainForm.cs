@@ -1353,8 +1353,9 @@ namespace CAClient
 
                 var certificateDto = (CertificateDto)row;
 
-                // Only InProcess requests go on. Other statuses are reported by their enum name.
-                if (certificateDto.CertificateClientStatus != CertificateClientStatuses.InProcess)
+                // Only InProcess and InProcessForResume requests go on. Other statuses are reported by their enum name.
+                if (certificateDto.CertificateClientStatus != CertificateClientStatuses.InProcess &&
+                    certificateDto.CertificateClientStatus != CertificateClientStatuses.InProcessForResume)
                 {
                     Utils.MessageBoxWarning($"Запрос находится в категории \"{certificateDto.CertificateClientStatus}\".");
                     return;
