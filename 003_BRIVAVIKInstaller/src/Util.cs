@@ -143,10 +143,15 @@ namespace BRIVAVIK.Installer
         {
             try
             {
-                // Only Synchronize rights are requested, which is enough to wait on the mutex.
-                using (Mutex msiExec = Mutex.OpenExisting(@"Global\_MSIExecute", System.Security.AccessControl.MutexRights.Synchronize))
+                // Synchronize and Modify rights are requested, which is enough to wait on and release the mutex.
+                using (Mutex msiExec = Mutex.OpenExisting(@"Global\_MSIExecute", System.Security.AccessControl.MutexRights.Synchronize | System.Security.AccessControl.MutexRights.Modify))
                 {
-                    return msiExec.WaitOne(maxWaitTime, false);
+                    bool isFree = msiExec.WaitOne(maxWaitTime, false);
+                    if (isFree)
+                    {
+                        msiExec.ReleaseMutex();
+                    }
+                    return isFree;
                 }
             }
             catch (WaitHandleCannotBeOpenedException)
