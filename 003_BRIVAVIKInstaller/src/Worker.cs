@@ -415,6 +415,7 @@ namespace BRIVAVIK.Installer
                 else 
                 {
                     RaiseStatusChanges(LocalizedStringTable.Installer_Status_Noah4_Install_Component, true, LocalizedStringTable.Installer_Status_Noah4_Install_AlreadyInstalled, null);
+                    EVDERIA.Common.Util.ExtractZipFile(Path.Combine(CurrentFolder, NOAH4Pkg), "", Tempfolder);
                     return true;
                 }
             }
