@@ -103,7 +103,15 @@ namespace PRIVEVEX.Noah.CommonUtil
             JWTSignature encryptedSig;
             MakeToken(Key, header, payload, out encryptedSig);
 
-            return encryptedSig.Signature.SequenceEqual(sig.Signature);
+            return FixedTimeEquals(encryptedSig.Signature, sig.Signature);
+        }
+
+        private static bool FixedTimeEquals(byte[] a, byte[] b)
+        {
+            if (a.Length != b.Length) return false;
+            int diff = 0;
+            for (int i = 0; i < a.Length; i++) diff |= a[i] ^ b[i];
+            return diff == 0;
         }
     }
 }
