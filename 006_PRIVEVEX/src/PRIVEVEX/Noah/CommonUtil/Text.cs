@@ -200,7 +200,15 @@ namespace PRIVEVEX.Noah.CommonUtil
             string twoLetterISOLanguageName = LocalizeDictionary.Instance.Culture.TwoLetterISOLanguageName.ToLower(CultureInfo.InvariantCulture); //da
             // RegionInfo(LCID) throws for neutral cultures such as "da" and for the invariant
             // culture, which have no region.
-            string twoLetterISORegionName = new RegionInfo(LocalizeDictionary.Instance.Culture.LCID).TwoLetterISORegionName.ToUpper(CultureInfo.InvariantCulture); //US
+            string twoLetterISORegionName = string.Empty;
+            try
+            {
+                twoLetterISORegionName = new RegionInfo(LocalizeDictionary.Instance.Culture.LCID).TwoLetterISORegionName.ToUpper(CultureInfo.InvariantCulture); //US
+            }
+            catch (ArgumentException)
+            {
+                // no region, the neutral and English fallbacks below are used
+            }
 
             string helpFileName = string.Format("{0}_{1}-{2}.chm",
                                     fileName,
