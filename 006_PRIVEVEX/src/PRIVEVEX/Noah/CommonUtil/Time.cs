@@ -34,6 +34,7 @@ namespace  PRIVEVEX.Noah.CommonUtil   // NOTE: Assembly is "CommonUtil" because 
       using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram,
         ProtocolType.Udp))
       {
+        socket.ReceiveTimeout = 3000;
         socket.Connect(ipEndPoint);
 
         socket.Send(ntpData);
