@@ -36,6 +36,7 @@ namespace PRIVEVEX.Noah.CommonUtil
             {
               	try 
 	            {	        
+             	   _isNoahConfigurable = false;
              	   if (File.Exists(InstallingFile))
                    {
 					   _isNoahConfigurable = true;
@@ -431,7 +432,7 @@ namespace PRIVEVEX.Noah.CommonUtil
             {
             }
      
-            return true;
+            return exists;
         }
 
 #endregion //Mutex
@@ -698,8 +699,8 @@ namespace PRIVEVEX.Noah.CommonUtil
                 }
                 else if (was.GetType().IsArray && was.GetType() != typeof(string))
                 {
-                    // Only the rank is compared, not the length. The loop indexes a2 by a1's
-                    // length, so a shorter a2 throws IndexOutOfRange.
+                    // The rank is compared here and the length below, before the elements are
+                    // compared one by one.
                     if (was.GetType().GetArrayRank() != expected.GetType().GetArrayRank())
                     {
                         return false;
@@ -708,6 +709,7 @@ namespace PRIVEVEX.Noah.CommonUtil
                     {
                         Array a1 = (Array)was;
                         Array a2 = (Array)expected;
+                        if (a1.Length != a2.Length) return false;
 
                         for (int i = 0; i < a1.Length; i++)
                         {
@@ -724,7 +726,7 @@ namespace PRIVEVEX.Noah.CommonUtil
             }
             // DateTime values are equal when they match down to the second, ignoring the
             // milliseconds and kind.
-            return was == expected || (was is DateTime && CompareDateTimePrecisionSeconds((DateTime)was, (DateTime)expected)) || (was != null && was.Equals(expected));
+            return was == expected || (was is DateTime && expected is DateTime && CompareDateTimePrecisionSeconds((DateTime)was, (DateTime)expected)) || (was != null && was.Equals(expected));
         }
 #endregion //Object comparison
 
