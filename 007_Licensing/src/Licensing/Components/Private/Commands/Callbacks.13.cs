@@ -742,11 +742,11 @@ namespace Licensing.Components.Private.Commands
                     return ReturnCode.Error;
                 }
 
-                // Only a directory with a depth of exactly 1 is accepted as an interpreter base
-                // directory. Anything deeper is refused before temporary directories are created
+                // Only a directory with a depth of at least 1 is accepted as an interpreter base
+                // directory. Anything shallower is refused before temporary directories are created
                 // under it.
                 if ((long)DefaultProviderNine.GetDepth(
-                        localInterpreterDirectory) != 1)
+                        localInterpreterDirectory) < 1)
                 {
                     result = "not an interpreter base directory";
                     return ReturnCode.Error;
@@ -894,9 +894,9 @@ namespace Licensing.Components.Private.Commands
 
                 if (localTemporaryDirectory != null && localInterpreterDirectory != null)
                 {
-                    // Files are deleted only when the temporary directory resolves to the same
-                    // path as the interpreter directory.
-                    if (PathOps.IsSamePath(
+                    // Files are deleted only when the temporary directory does not resolve to the
+                    // same path as the interpreter directory.
+                    if (!PathOps.IsSamePath(
                             interpreter, localTemporaryDirectory,
                             localInterpreterDirectory))
                     {
