@@ -249,7 +249,7 @@ namespace Licensing.Components.Private.Commands
 
             int argumentCount = arguments.Count;
 
-            if ((argumentCount < 3) || (argumentCount > 4))
+            if ((argumentCount < 3) || (argumentCount > 5))
             {
                 result = String.Format(
                     "wrong # args: should be \"{0} script ?{{{{}} script}}? errorScript?\"",
@@ -258,9 +258,9 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Error;
             }
 
-            // With four arguments the index checked here, count minus 2, is index 2, the same
-            // argument that is evaluated as the script below.
-            if (argumentCount == 4)
+            // With five arguments the index checked here, count minus 2, is index 3, the empty
+            // slot between the script and the error script.
+            if (argumentCount == 5)
             {
                 if (!StringOps.Equals(
                         arguments[argumentCount - 2], FileOps.NoChannelName,
@@ -277,7 +277,7 @@ namespace Licensing.Components.Private.Commands
             ReturnCode scriptCode = Engine.EvaluateScript(
                 interpreter, arguments[2], ref scriptResult);
 
-            // The error script runs only when four arguments were given and the script's code is
+            // The error script runs only when four or five arguments were given and the script's code is
             // anything other than Ok. Its code and result are added to the list after the script's
             // own code and result.
             if (argumentCount >= 4 && scriptCode != ReturnCode.Ok)
@@ -857,9 +857,9 @@ namespace Licensing.Components.Private.Commands
 
             IdentifierKind kind = IdentifierKind.TextValue;
 
-            // The kind is parsed only when exactly four arguments are given. With five or more
-            // arguments the default kind is kept.
-            if (argumentCount == 4)
+            // The kind is parsed whenever four or more arguments are given. Otherwise the default
+            // kind is kept.
+            if (argumentCount >= 4)
             {
                 string value = arguments[3];
 
@@ -1010,7 +1010,7 @@ namespace Licensing.Components.Private.Commands
 
             int argumentCount = arguments.Count;
 
-            if (argumentCount != 3)
+            if (argumentCount != 2)
             {
                 result = String.Format(
                     "wrong # args: should be \"{0}\"",
