@@ -1251,11 +1251,11 @@ namespace Licensing.Components.Private.Commands
                 return ReturnCode.Ok;
 
             // Both branches evaluate the script at position 1: when the flag is set it is chosen
-            // directly, and otherwise argumentCount is 2 here, so argumentCount - 2 picks position
-            // 0, the command name.
+            // directly, and otherwise argumentCount is 2 here, so argumentCount - 1 picks position
+            // 1 as well.
             return SharedScriptOps.Evaluate(
                 interpreter, ArgumentList.GetStringRepresentation(
-                arguments, useScript2 ? 1 : argumentCount - 2),
+                arguments, useScript2 ? 1 : argumentCount - 1),
                 ref result);
         }
         #endregion
