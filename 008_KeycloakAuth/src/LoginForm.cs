@@ -409,13 +409,17 @@ namespace KeycloakAuth
             var responseUrl = _lastResponse.ResponseUri.AbsoluteUri.Split('#');
             if (responseUrl.Length < 2)
             {
-                throw new Exception("Не удалось извлечь параметры для получения AccessToken");
+                WriteLog("Не удалось извлечь параметры для получения AccessToken");
+                MessageBoxWarning("Не удалось извлечь параметры для получения AccessToken");
+                return;
             }
             var queryParams = HttpUtility.ParseQueryString(responseUrl[1]);
             string authorizationCode = queryParams["code"];
             if (string.IsNullOrEmpty(authorizationCode))
             {
-                throw new Exception("Не удалось извлечь authorization_code из url");
+                WriteLog("Не удалось извлечь authorization_code из url");
+                MessageBoxWarning("Не удалось извлечь authorization_code из url");
+                return;
             }
             var tokenRequest = new RestRequest(_keycloakSettings.BaseUrl + "/realms/" + _keycloakSettings.Realm + "/protocol/openid-connect/token", Method.Post);
             tokenRequest.AddParameter("grant_type", "authorization_code", true);
@@ -689,7 +693,7 @@ namespace KeycloakAuth
             }
         }
 
-        private async void UsernameTextBox_KeyDown(object sender, KeyEventArgs e)
+        private void UsernameTextBox_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Return)
             {
@@ -697,7 +701,7 @@ namespace KeycloakAuth
                 // Otherwise it moves focus to the password box.
                 if (!String.IsNullOrEmpty(PasswordTextBox.Text))
                 {
-                    await VerifyUsernameAndPasssword();
+                    LoginButton_Click(null, null);
                 }
                 else
                 {
