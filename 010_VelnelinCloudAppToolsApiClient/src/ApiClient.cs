@@ -15,11 +15,12 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
 			// the URI is built.
 			urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/VersionInfo/GetVersionInfo");
 
-			// The client is created synchronously with CancellationToken.None, so cancelling the
-			// call does not abort client creation; only the send and body reads observe the token.
-			var client_ = CreateHttpClientAsync(global::System.Threading.CancellationToken.None).Result;
+			// The client given to InitializeHttpClient is used; without one it is created
+			// synchronously with CancellationToken.None, so cancelling the call does not abort
+			// client creation; only the send and body reads observe the token.
+			var client_ = _httpClient ?? CreateHttpClientAsync(global::System.Threading.CancellationToken.None).Result;
 			// Stays false here, so the finally block never disposes the client; its lifetime
-			// belongs to whatever CreateHttpClientAsync returned it.
+			// belongs to whoever gave or created it.
 			var disposeClient_ = false;
 			try
 			{

@@ -39,7 +39,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
 			urlBuilder_.Replace("{legacyId}", global::System.Uri.EscapeDataString(ConvertToString(legacyId, global::System.Globalization.CultureInfo.InvariantCulture)));
 			urlBuilder_.Replace("{moduleId}", global::System.Uri.EscapeDataString(ConvertToString(moduleId, global::System.Globalization.CultureInfo.InvariantCulture)));
 
-			var client_ = CreateHttpClientAsync(global::System.Threading.CancellationToken.None).Result;
+			var client_ = _httpClient ?? CreateHttpClientAsync(global::System.Threading.CancellationToken.None).Result;
 			bool disposeClient_ = false;
 			try
 			{
@@ -187,7 +187,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
 			urlBuilder_.Replace("{legacyPatientId}", global::System.Uri.EscapeDataString(ConvertToString(legacyPatientId, global::System.Globalization.CultureInfo.InvariantCulture)));
 			urlBuilder_.Replace("{moduleId}", global::System.Uri.EscapeDataString(ConvertToString(moduleId, global::System.Globalization.CultureInfo.InvariantCulture)));
 
-			var client_ = CreateHttpClientAsync(global::System.Threading.CancellationToken.None).Result;
+			var client_ = _httpClient ?? CreateHttpClientAsync(global::System.Threading.CancellationToken.None).Result;
 			bool disposeClient_ = false;
 			try
 			{

@@ -23,7 +23,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
 			urlBuilder_.Replace("{legacyPatientId}", System.Uri.EscapeDataString(ConvertToString(legacyPatientId, System.Globalization.CultureInfo.InvariantCulture)));
 			urlBuilder_.Replace("{moduleId}", System.Uri.EscapeDataString(ConvertToString(moduleId, System.Globalization.CultureInfo.InvariantCulture)));
 
-			var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+			var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
 			bool disposeClient_ = false;
 			try
 			{
@@ -193,7 +193,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
             urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/Patients/legacy/patient/{legacyPatientId}/Setup");
 			urlBuilder_.Replace("{legacyPatientId}", System.Uri.EscapeDataString(ConvertToString(legacyPatientId, System.Globalization.CultureInfo.InvariantCulture)));
 
-			var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+			var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
 			bool disposeClient_ = false;
 			try
 			{

@@ -24,7 +24,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient {
             urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/Patients/legacy/patient/session/action/{legacyActionId}");
             urlBuilder_.Replace("{legacyActionId}", System.Uri.EscapeDataString(ConvertToString(legacyActionId, System.Globalization.CultureInfo.InvariantCulture)));
     
-            var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+            var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
             try
             {
                 using (var request_ = new System.Net.Http.HttpRequestMessage())
@@ -157,7 +157,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient {
             urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/Patients/legacy/patient/session/action/{legacyActionId}");
             urlBuilder_.Replace("{legacyActionId}", System.Uri.EscapeDataString(ConvertToString(legacyActionId, System.Globalization.CultureInfo.InvariantCulture)));
     
-            var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+            var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
             try
             {
                 using (var request_ = new System.Net.Http.HttpRequestMessage())

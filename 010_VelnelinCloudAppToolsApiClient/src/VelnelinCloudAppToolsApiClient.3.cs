@@ -42,7 +42,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
 			// The client is created with CancellationToken.None and waited on synchronously. The
 			// caller's token therefore cannot cancel client creation, only the send and the body
 			// reads.
-			var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+			var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
 			// This flag is never set to true here, so this method never disposes the client. The
 			// client stays owned by whoever created it.
 			var disposeClient_ = false;
@@ -230,7 +230,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
 			urlBuilder_.Replace("{name}", System.Uri.EscapeDataString(ConvertToString(name, System.Globalization.CultureInfo.InvariantCulture)));
 			
 			// As in the paged call, client creation blocks and ignores the caller's token.
-			var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+			var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
 			// This flag is never set to true here, so the client is never disposed by this method.
 			var disposeClient_ = false;
 			try

@@ -27,7 +27,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
             var urlBuilder_ = new System.Text.StringBuilder();
             urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/Users/complete/{userAccountId}");
             urlBuilder_.Replace("{userAccountId}", System.Uri.EscapeDataString(ConvertToString(userAccountId, System.Globalization.CultureInfo.InvariantCulture)));
-            var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+            var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
             var disposeClient_ = false;
             try
             {
@@ -157,7 +157,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient
             var urlBuilder_ = new System.Text.StringBuilder();
             urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/Users/legacy/{legacyUserAccountId}");
             urlBuilder_.Replace("{legacyUserAccountId}", System.Uri.EscapeDataString(ConvertToString(legacyUserAccountId, System.Globalization.CultureInfo.InvariantCulture)));
-            var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+            var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
             var disposeClient_ = false;
             try
             {

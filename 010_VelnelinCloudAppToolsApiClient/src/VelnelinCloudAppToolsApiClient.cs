@@ -57,7 +57,9 @@ namespace Velnelin.Cloud.App.Tools.ApiClient {
         }
 
         public void InitializeHttpClient(System.Net.Http.HttpClient optionalClient = null) {
-            if (_httpClient == null) {
+            if (optionalClient != null) {
+                _httpClient = optionalClient;
+            } else if (_httpClient == null) {
                 _httpClient = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
             }
         }
@@ -127,7 +129,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient {
                 throw new System.ArgumentNullException("body");
             var urlBuilder_ = new System.Text.StringBuilder();
             urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/ActivityLogs");
-            var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+            var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
             var disposeClient_ = false;
             try {
                 using (var request_ = new System.Net.Http.HttpRequestMessage()) {
@@ -246,7 +248,7 @@ namespace Velnelin.Cloud.App.Tools.ApiClient {
                 throw new System.ArgumentNullException("body");
             var urlBuilder_ = new System.Text.StringBuilder();
             urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/{tenantid}/api/ActivityLogs/noreturn");
-            var client_ = CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
+            var client_ = _httpClient ?? CreateHttpClientAsync(System.Threading.CancellationToken.None).Result;
             var disposeClient_ = false;
             try {
                 using (var request_ = new System.Net.Http.HttpRequestMessage()) {
