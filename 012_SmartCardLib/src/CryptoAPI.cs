@@ -244,9 +244,9 @@ namespace SmartCardLib
 
                     string publicKeyXml = null;
 
-                    // A container whose key cannot be opened, or a certificate whose key cannot be
-                    // exported as RSA XML, is skipped silently so that one bad entry does not
-                    // abort the whole listing.
+                    // A container whose key cannot be opened is skipped silently, and a certificate
+                    // without an RSA key is passed over, so that one bad entry does not abort the
+                    // whole listing.
                     try
                     {
                         // определить публичный ключ, связанный с контейнером
@@ -259,7 +259,7 @@ namespace SmartCardLib
                         foreach (X509Certificate2 cert in storeUser.Certificates)
                         {
                             // если публичные ключи совпадают и у сертификата есть секретный ключ
-                            if (cert.PublicKey.Key.ToXmlString(false) == publicKeyXml && cert.HasPrivateKey)
+                            if (cert.GetRSAPublicKey()?.ToXmlString(false) == publicKeyXml && cert.HasPrivateKey)
                             {
                                 lstCert.Add(cert);
 
@@ -897,9 +897,9 @@ namespace SmartCardLib
                             try
                             {
                                 // A logout is done first so that the SO login does not fail
-                                // because a session is already logged in. Whether a logout error
-                                // is raised when nobody is logged in depends on the module.
-                                session.Logout();
+                                // because a session is already logged in. The error that a module
+                                // may raise when nobody is logged in is ignored.
+                                try { session.Logout(); } catch (Net.Pkcs11Interop.Common.Pkcs11Exception e) when (e.RV == Net.Pkcs11Interop.Common.CKR.CKR_USER_NOT_LOGGED_IN) { }
 
                                 // Входим в сесиию с PIN для СО
                                 session.Login(Net.Pkcs11Interop.Common.CKU.CKU_SO, oldSoPIN);
