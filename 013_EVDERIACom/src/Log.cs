@@ -38,12 +38,12 @@ namespace EVDERIA.Com
 
 		public void LogAction(string action)
 		{
-			_log.Write(action);
+			if (_log != null) _log.Write(action);
 		}
 
 		public void LogError(string error)
 		{
-			_log.Write("ERROR - " + error);
+			if (_log != null) _log.Write("ERROR - " + error);
 		}
 
         public void LogException(string error, Exception e)
@@ -53,12 +53,12 @@ namespace EVDERIA.Com
 
 		internal void Write(string error)
 		{
-			_log.Write(error);
+			if (_log != null) _log.Write(error);
 		}
 
 		internal void Write(string error, Exception e)
 		{
-			_log.Write(error, e);
+			if (_log != null) _log.Write(error, e);
 		}
 
 		public static Log Instance
