@@ -201,10 +201,23 @@ namespace EVDERIA.Com
 			sql = sql.Replace("@PARAMS", _params);
 			cmd.CommandText = sql;
 
-			cmd.Prepare();
-			int retsql = cmd.ExecuteNonQuery();
-			// Commit is reached only if the command ran without throwing.
-			tran.Commit();
+			int retsql;
+			try
+			{
+				cmd.Prepare();
+				retsql = cmd.ExecuteNonQuery();
+				// Commit is reached only if the command ran without throwing.
+				tran.Commit();
+			}
+			catch
+			{
+				tran.Rollback();
+				throw;
+			}
+			finally
+			{
+				tran.Dispose();
+			}
 
 			return retsql;
 		}
