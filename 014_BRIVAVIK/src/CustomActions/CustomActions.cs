@@ -75,9 +75,10 @@ namespace BRIVAVIK.CustomActions {
 
             try {
                 using (Process p = Process.Start (psi)) {
+                    string stdErr = p.StandardError.ReadToEnd ();
                     p.WaitForExit ();
                     if (p.ExitCode != 0) {
-                        throw new OperationCanceledException ("Process cancelled or finished with errors " + p.ExitCode + ".\n" + p.StandardError.ReadToEnd ());
+                        throw new OperationCanceledException ("Process cancelled or finished with errors " + p.ExitCode + ".\n" + stdErr);
                     }
                 }
             } catch (Win32Exception ex) {
