@@ -287,13 +287,12 @@ namespace BRIVAVIK.DbLayer
                     case AlertAssignee.Shared: retArr = col.Find(x => x.AssigneeUserID == null || x.AssigneeUserID == 0).ToArray(); break;
                 }
 
-                // These filters replace the earlier result instead of narrowing it. A patient GUID
-                // makes the assignee filter irrelevant, and an IsRead value overrides both.
+                // These filters narrow the earlier result.
                 if (patientGUID != default(Guid))
-                    retArr = col.Find(x => x.PatientGUID == patientGUID).ToArray();
+                    retArr = (retArr ?? col.FindAll().ToArray()).Where(x => x.PatientGUID == patientGUID).ToArray();
 
                 if (searchOptions.IsRead != null)                
-                    retArr = col.Find(x => x.IsRead == searchOptions.IsRead).ToArray();
+                    retArr = (retArr ?? col.FindAll().ToArray()).Where(x => x.IsRead == searchOptions.IsRead).ToArray();
                 
             }            
             return retArr;
