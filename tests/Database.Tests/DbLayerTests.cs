@@ -199,10 +199,9 @@ namespace Database.Tests
                 Patient patient = db.PutPatient(new Patient { LastName = "Muster" }, null);
                 Guid group = Guid.NewGuid();
                 DashboardAlert alert = new DashboardAlert { AlertGUID = Guid.NewGuid(), PatientGUID = patient.PatientGUID, ActionID = 5, Group = group, Description = "check" };
-                // Creating through the Noah interface files the alert in the archive.
                 db.CreateDashboardAlert(alert, null);
-                Assert.Null(db.RetrieveDashboardAlert(alert.AlertGUID, null));
-                Assert.Equal("check", db.RetrieveArchivedDashboardAlert(alert.AlertGUID, null).Description);
+                Assert.Equal("check", db.RetrieveDashboardAlert(alert.AlertGUID, null).Description);
+                Assert.Null(db.RetrieveArchivedDashboardAlert(alert.AlertGUID, null));
                 db.UpdateDashboardAlert(alert, null);
                 Assert.Equal(alert.AlertGUID, db.GetDashboardAlerts(new DashboardAlertSearchOptions { Assignee = AlertAssignee.Any, PatientID = patient.ID }, null).Single().AlertGUID);
                 Assert.Equal(new[] { 5 }, db.GetActionIDsFromDashboardGroup(group, null));

@@ -418,12 +418,12 @@ namespace BRIVAVIK.MDB.DbLayer
         }
 
         /// <summary>
-        /// Alert creation is sent to the embedded store's archived-alert method, the same method
-        /// the call below uses.
+        /// Alert creation is sent to the embedded store's live-alert method, next to the update,
+        /// retrieve and delete calls below.
         /// </summary>
         public void CreateDashboardAlert(DashboardAlert DashboardAlert, object callContext)
         {
-            _liteDb.CreateArchivedDashboardAlert(DashboardAlert, callContext);
+            _liteDb.CreateDashboardAlert(DashboardAlert, callContext);
         }
 
         public void UpdateDashboardAlert(DashboardAlert DashboardAlert, object callContext)
