@@ -75,10 +75,10 @@ namespace ValvaVex.BusinessSytem.Localization
                     {
                         if (stream == null)
                         {
-                            // Stops the whole sequence at the first resource that is not found. If
-                            // the locale-specific file is missing, the general-language file is
-                            // never read and every lookup returns an empty string.
-                            break;
+                            // Skips a resource that is not found and moves on to the next one, so
+                            // a missing locale-specific file still lets the general-language file
+                            // be read.
+                            continue;
                         }
 
                         using (StreamReader reader = new StreamReader(stream))
