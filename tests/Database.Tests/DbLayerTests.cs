@@ -204,6 +204,9 @@ namespace Database.Tests
                 Assert.Null(db.RetrieveArchivedDashboardAlert(alert.AlertGUID, null));
                 db.UpdateDashboardAlert(alert, null);
                 Assert.Equal(alert.AlertGUID, db.GetDashboardAlerts(new DashboardAlertSearchOptions { Assignee = AlertAssignee.Any, PatientID = patient.ID }, null).Single().AlertGUID);
+                // Each filter narrows the search: an unread alert without the patient is left out.
+                db.CreateDashboardAlert(new DashboardAlert { AlertGUID = Guid.NewGuid(), ActionID = 6 }, null);
+                Assert.Equal(alert.AlertGUID, db.GetDashboardAlerts(new DashboardAlertSearchOptions { Assignee = AlertAssignee.Shared, PatientID = patient.ID, IsRead = false }, null).Single().AlertGUID);
                 Assert.Equal(new[] { 5 }, db.GetActionIDsFromDashboardGroup(group, null));
                 db.DeleteDashboardAlert(alert.AlertGUID, null);
                 db.DeleteArchivedDashboardAlert(alert.AlertGUID, null);

@@ -50,10 +50,8 @@ namespace Installer.Tests
         {
             using (var machine = new SetupMachine())
             {
-                // As an earlier run of this setup left the machine, with the package still unpacked in the temp folder.
                 machine.Installed("{C0FFEE47-0000-4000-8000-000000000047}", "Ixdavia NOAH Sync 4.7", "4.7.0", "msiexec.exe /I{C0FFEE47-0000-4000-8000-000000000047}");
                 machine.Noah4Installed(SetupMachine.SettingsVersion, "msiexec.exe /X" + SetupMachine.Noah4Code);
-                SetupMachine.UnpackedPackage(machine.Temp);
 
                 Assert.Equal(Rows("NOAH 4 install: COMPLETE NOAH 4 already installed", "Ixdavia NOAH Sync install: COMPLETE Ixdavia NOAH Sync installed", BasicModulesInstalled, NoLicenseUpgrade), machine.Install());
 

@@ -19,6 +19,7 @@ namespace Licensing.Tests
 
             Assert.Equal("Error wrong # args: should be \"licensing option ?arg ...?\"", host.Eval("licensing"));
             Assert.Equal("Ok True", host.Eval("licensing haveEnv PATH"));
+            Assert.Equal("Ok False", host.Eval("licensing isDebuggerPresentOrAttached"));
             Assert.StartsWith("Error bad option \"nosuch\": must be continueWithNow, ", host.Eval("licensing nosuch"));
             Assert.Equal("Error invalid command name \"haveEnvironment\"", host.Eval("haveEnvironment PATH"));
         }
@@ -70,6 +71,7 @@ namespace Licensing.Tests
             Assert.Equal("Ok True", host.Eval("licensing evaluateWithCleanup {demoMode 1} {}"));
             Assert.Equal("Error invalid cleanup script, must be empty", host.Eval("licensing evaluateWithCleanup {demoMode} x"));
             Assert.Equal("Ok Error {invalid command name \"nosuch\"}", host.Eval("licensing evaluateWithoutError nosuch"));
+            Assert.Equal("Ok Error {invalid command name \"nosuch\"} Ok True", host.Eval("licensing evaluateWithoutError nosuch {demoMode 1}"));
             Assert.Equal(Refused, host.Eval("licensing evaluateWithScope demoMode"));
 
             // The sandbox's interpreter has the add-on's commands: its script fails into the error
