@@ -1,4 +1,4 @@
-// Example for the cloud app tools API client (010): signs in with client credentials and makes
+// Example for the cloud app tools API client (Velnelin.Cloud.App.Tools.ApiClient): signs in with client credentials and makes
 // each call once. Start the stand-in server stubs/VelnelinCloudServer first (see README).
 using System;
 using System.Linq;

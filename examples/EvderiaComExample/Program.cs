@@ -1,4 +1,4 @@
-// Example host of the EVDERIA tools (013): what the main application, which is not in this tree,
+// Example host of the EVDERIA tools (EVDERIA.Com): what the main application, which is not in this tree,
 // does with them when it opens a client from a downloaded SCL file and closes it again. It first
 // does the installer's part: the empty database and the offline template go into the EVDERIA folder.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the programs that the setup's install Worker (003) starts and that are not part of this code:
+// Stand-in for the programs that the setup's install Worker (BRIVAVIK.Installer) starts and that are not part of this code:
 // Windows Installer (msiexec.exe, through the msiexec.exe script beside this file) and, as copies of this
 // program under their names, the Noah 4 package's Setup.exe and Installation\BasicModules\Setup.exe,
 // Module_migrater_for_Noah4.exe, Noah 4's NoahLicenseUpgrade.exe and the sync's

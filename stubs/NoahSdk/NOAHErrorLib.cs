@@ -1,5 +1,5 @@
 // Stand-in for the Noah SDK's NOAHErrorLib (the SDK is not served by any registry): the database
-// error that the LiteDB store (015) raises.
+// error that the LiteDB store (BRIVAVIK.MDB.DbLayer) raises.
 using System;
 
 namespace NOAHErrorLib

@@ -1,13 +1,13 @@
 // Stand-in for the Noah SDK's NoahDataInterfaces (the SDK is not served by any registry): the
-// database interface that 015 implements, with the calls 016 makes, and what the calls of 015 pass.
+// database interface that BRIVAVIK.MDB.DbLayer implements, with the calls BRIVAVIK.Migrations.Noah4 makes, and what the calls of BRIVAVIK.MDB.DbLayer pass.
 using NoahDataObjects;
 using Action = NoahDataObjects.Action;
 
 namespace NoahDataInterfaces
 {
     /// <summary>
-    /// The Noah 4 database interface that the database layer (015) implements: the calls that the Noah 4
-    /// export (016) makes through it.
+    /// The Noah 4 database interface that the database layer (BRIVAVIK.MDB.DbLayer) implements: the calls that the Noah 4
+    /// export (BRIVAVIK.Migrations.Noah4) makes through it.
     /// </summary>
     public interface INoah4Database
     {

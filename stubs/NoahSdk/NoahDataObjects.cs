@@ -1,7 +1,7 @@
 // Stand-in for the Noah SDK's NoahDataObjects (the SDK is not served by any registry): the data
-// objects that the EVDERIA tools (013), the database layer (015) and the Noah 4 export (016) use, with
+// objects that the EVDERIA tools (EVDERIA.Com), the database layer (BRIVAVIK.MDB.DbLayer) and the Noah 4 export (BRIVAVIK.Migrations.Noah4) use, with
 // the members they call. The patient, action, session and setup objects carry the columns of the local
-// database that the Noah 4 data layer (015 IxdaviaOleDB) reads and writes.
+// database that the Noah 4 data layer (IxdaviaOleDB of BRIVAVIK.MDB.DbLayer) reads and writes.
 using System;
 
 namespace NoahDataObjects

@@ -1,4 +1,4 @@
-// Stand-in for the upload server of the sync service (019), which cannot be had here. Takes the
+// Stand-in for the upload server of the sync service (BRIVAVIK.SyncService), which cannot be had here. Takes the
 // gzipped XML files that SyncWorker posts, keeps each one, unzipped, in a folder, and answers by the
 // last segment of the request path: a number is answered with that HTTP status, anything else with "ok".
 using System;

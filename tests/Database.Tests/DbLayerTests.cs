@@ -13,7 +13,7 @@ using Action = NoahDataObjects.Action;
 namespace Database.Tests
 {
     /// <summary>
-    /// The Noah 4 database layer (015) and export (016) as the Noah 4 server and a migration call them, on the
+    /// The Noah 4 database layer (BRIVAVIK.MDB.DbLayer) and export (BRIVAVIK.Migrations.Noah4) as the Noah 4 server and a migration call them, on the
     /// working database that the EVDERIA tools make from the empty one.
     /// </summary>
     [Collection("IXDAVIA_FOLDER")]

@@ -12,7 +12,7 @@ namespace NoahClient.Tests
     /// </summary>
     public sealed class StartTests : IDisposable
     {
-        static readonly string Build = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../005_PrivevexNoahClientService/bin/Debug"));
+        static readonly string Build = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../NoahClient/bin/Debug"));
         readonly string dir = Path.Combine(Path.GetTempPath(), "NoahClient.Tests." + Guid.NewGuid().ToString("N"));
 
         public StartTests()

@@ -1,6 +1,6 @@
 // The Noah 4 data layer over the MDB that BrivavikAccessDb forwards to: patients (table Client), their
 // sessions, actions with their data, references, fast views and archived copies, setups, preferences and
-// users, with SQL on the schema of 013_EVDERIACom/data/EVDERIA.Empty.sql. Values go in as parameters.
+// users, with SQL on the schema of EVDERIA.Com/data/EVDERIA.Empty.sql. Values go in as parameters.
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
