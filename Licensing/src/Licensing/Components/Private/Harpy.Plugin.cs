@@ -24,14 +24,14 @@ namespace Licensing.Components.Private
     {
         #region Private Constants
         /// <summary>
-        /// The ensemble that the usage texts of its sub-commands name (Callbacks.11). Its
+        /// The ensemble that the usage texts of its sub-commands name (Callbacks.ContextAndSettings). Its
         /// sub-commands read their name at index 1 and their operands from index 2.
         /// </summary>
         private const string EnsembleName = "licensing";
 
         /// <summary>
-        /// The handlers (and command classes) of the ensemble: those of Callbacks.6, .10, .11 and
-        /// .14.
+        /// The handlers (and command classes) of the ensemble: those of Callbacks.EvaluateAndHave,
+        /// .Requirements, .ContextAndSettings and .LicenseRequests.
         /// </summary>
         private static readonly string[] EnsembleHandlerNames = {
             "ContinueWithNow", "EnableExtractAndApply", "EvaluateWithCleanup",
