@@ -33,6 +33,26 @@ namespace CloudApi.Tests
 
             Assert.Equal("1.0", version.ApiVersion);
             Assert.Equal("1.0.0.0", version.Version);
+
+            // A client the caller hands in carries the requests.
+            var handler = new CountingHandler();
+            var own = new VelnelinCloudAppToolsApiClient(fixture.BaseUrl, true, fixture.BaseUrl + "token", "tools-example", "example-secret", "tools", CloudServerFixture.TenantId);
+            own.InitializeHttpClient(new HttpClient(handler));
+            Assert.Equal("1.0", (await own.GetVersionInfoAsync()).Result.ApiVersion);
+            Assert.Equal(1, handler.Count);
+        }
+
+        private sealed class CountingHandler : DelegatingHandler
+        {
+            public int Count;
+
+            public CountingHandler() : base(new HttpClientHandler()) { }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)
+            {
+                Count++;
+                return base.SendAsync(request, cancellationToken);
+            }
         }
 
         [Fact]
