@@ -841,7 +841,7 @@ namespace EVDERIA.Com
             {
                 // Root element carries locale and postURL, the same attributes GetLocale and
                 // GetPostURL read back on a later run.
-                string xmlold = string.Format("<EVDERIA locale='{0}' postURL='{1}'/>", GetLocale(), GetPostURL());
+                string xmlold = string.Format("<EVDERIA locale='{0}' postURL='{1}'/>", System.Security.SecurityElement.Escape(GetLocale()), System.Security.SecurityElement.Escape(GetPostURL()));
 
                 XmlDocument xml1 = new XmlDocument();
                 xml1.LoadXml(xmlold);
@@ -1433,18 +1433,18 @@ namespace EVDERIA.Com
                         alert.LastModifiedUtc = DateTime.Parse(node.SelectSingleNode("LastModifiedUtc").InnerText);
                         alert.ReceivedUtc = DateTime.Parse(node.SelectSingleNode("ReceivedUtc").InnerText);
                         alert.AppModuleID = int.Parse(node.SelectSingleNode("AppModuleId").InnerText);
-                        alert.IconUrl = node.SelectSingleNode("IconUrl").InnerText;
+                        alert.IconUrl = Util.UnescapeXML(node.SelectSingleNode("IconUrl").InnerText);
                         alert.AlertGUID = Guid.Parse(node.SelectSingleNode("Guid").InnerText);
-                        alert.ModuleParameter = node.SelectSingleNode("ModuleParameter").InnerText;
+                        alert.ModuleParameter = Util.UnescapeXML(node.SelectSingleNode("ModuleParameter").InnerText);
                         alert.ModuleID = int.Parse(node.SelectSingleNode("ModuleId").InnerText);
-                        alert.Url = node.SelectSingleNode("Url").InnerText;
+                        alert.Url = Util.UnescapeXML(node.SelectSingleNode("Url").InnerText);
                         // Empty ActionId, NotificationActionId, AssigneeUserId and Group mean "not
                         // set" and become null. Every listed child element must still exist, or
                         // the read throws.
                         alert.ActionID = string.IsNullOrEmpty(node.SelectSingleNode("ActionId").InnerText) ? (int?)null : int.Parse(node.SelectSingleNode("ActionId").InnerText);
                         alert.PatientGUID = Guid.Parse(node.SelectSingleNode("PatientGuid").InnerText);
-                        alert.Description = node.SelectSingleNode("Description").InnerText;
-                        alert.Category = node.SelectSingleNode("Category").InnerText;
+                        alert.Description = Util.UnescapeXML(node.SelectSingleNode("Description").InnerText);
+                        alert.Category = Util.UnescapeXML(node.SelectSingleNode("Category").InnerText);
                         alert.NotificationActionID = string.IsNullOrEmpty(node.SelectSingleNode("NotificationActionId").InnerText) ? (int?)null : int.Parse(node.SelectSingleNode("NotificationActionId").InnerText);
                         alert.AssigneeUserID = string.IsNullOrEmpty(node.SelectSingleNode("AssigneeUserId").InnerText) ? (int?)null : int.Parse(node.SelectSingleNode("AssigneeUserId").InnerText);
                         // IsRead is true only for the exact text "T".
@@ -1976,7 +1976,7 @@ namespace EVDERIA.Com
         {
             try
             {
-                string sql = "Update [Client] set FirstName=? , LastName=?,MiddleName= ?,Sex= ?,BirthDate= ?,Address1=?,Address2= ?,State= ?,Zip= ?,City= ?,PhoneHome= ?,PhoneWork= ?, [Alpha 3]= ?, [Alpha 4]= ? , [Alpha 5]= ? , [Alpha 6]= ? where ClientID=?";
+                string sql = "Update [Client] set FirstName=? , LastName=?,MiddleName= ?,Sex= ?,BirthDate= ?,Address1=?,Address2= ?,State= ?,Zip= ?,City= ?,PhoneHome= ?,PhoneWork= ?, [Alpha 1]= ?, [Alpha 2]= ? , [Alpha 3]= ? , [Alpha 4]= ? where ClientID=?";
 
                 OleDbParameter[] param = 
                 {
@@ -1992,10 +1992,10 @@ namespace EVDERIA.Com
                     MDBUtil.GetParameter("?City", city, DbType.String),
                     MDBUtil.GetParameter("?PhoneHome", ph, DbType.String),
                     MDBUtil.GetParameter("?PhoneWork", pw, DbType.String),
-                    MDBUtil.GetParameter("?Alpha3", ins1, DbType.String),
-                    MDBUtil.GetParameter("?Alpha4", ins2, DbType.String),
-                    MDBUtil.GetParameter("?Alpha5", rfr, DbType.String),
-                    MDBUtil.GetParameter("?Alpha6", phi, DbType.String),
+                    MDBUtil.GetParameter("?Alpha1", ins1, DbType.String),
+                    MDBUtil.GetParameter("?Alpha2", ins2, DbType.String),
+                    MDBUtil.GetParameter("?Alpha3", phi, DbType.String),
+                    MDBUtil.GetParameter("?Alpha4", rfr, DbType.String),
                     MDBUtil.GetParameter("?ClientID", clientNo, DbType.Int32)
                 };
 

@@ -14,11 +14,11 @@ namespace Database.Tests
     [Collection("IXDAVIA_FOLDER")]
     public class EvderiaToolsTests
     {
-        // A download as the server writes it: text escaped once more inside the XML, Base64 binaries,
-        // placeholder rows with a Dummy child, an unknown birth date, an action that is the edit (10) of
-        // an archived one (9), and a reference from 11 to 10.
+        // A download as the server writes it: text escaped once more inside the XML (a dashboard alert's too), a
+        // post URL with a query, Base64 binaries, placeholder rows with a Dummy child, an unknown birth date, an
+        // action that is the edit (10) of an archived one (9), and a reference from 11 to 10.
         const string Download = @"<?xml version='1.0' encoding='utf-8'?>
-<EVDERIA locale='fr-CA' postURL='http://127.0.0.1:9/scl'>
+<EVDERIA locale='fr-CA' postURL='http://127.0.0.1:9/scl?id=1&amp;k=2'>
 <User><UserID>7</UserID><Initials>ABCD</Initials><Name>Anna</Name><Password>pw</Password><parentco_id>PC-100</parentco_id><clinic_id>CL-7</clinic_id><CreateDate>2020-01-15 09:30:00</CreateDate><Rights>255</Rights></User>
 <AllowImplantableHearingDialog>1</AllowImplantableHearingDialog>
 <UserSetups><UserSetup><Dummy>1</Dummy></UserSetup><UserSetup><UserID>7</UserID><ModuleID>3</ModuleID><SetupData>AQID</SetupData></UserSetup></UserSetups>
@@ -29,7 +29,7 @@ namespace Database.Tests
 <Action><ActionID>11</ActionID><CreateDate>2021-02-03 11:09:00</CreateDate><ModuleID>4</ModuleID><Description>fitting</Description><Removed>False</Removed><Hidden>True</Hidden><Archived>False</Archived><OriginalActionID></OriginalActionID></Action>
 <Action><ActionID>9</ActionID><CreateDate>2021-02-03 11:05:00</CreateDate><ModuleID>3</ModuleID><Description>audiogram</Description><PublicData>CgsM</PublicData><Removed>False</Removed><Hidden>False</Hidden><Archived>True</Archived><OriginalActionID></OriginalActionID></Action>
 </Actions></Session></Sessions>
-<DashBoards><DashBoard><LastModifiedUtc>2021-02-04 08:00:00</LastModifiedUtc><ReceivedUtc>2021-02-04 07:59:00</ReceivedUtc><AppModuleId>3</AppModuleId><Guid>0c9d8e7f-1a2b-4c3d-8e9f-a0b1c2d3e4f5</Guid><IconUrl></IconUrl><ModuleParameter></ModuleParameter><ModuleId>3</ModuleId><Url></Url><ActionId>10</ActionId><PatientGuid>3f2b6c1e-0d4a-4e7b-9a51-2c8e7f1d0b93</PatientGuid><Description>check</Description><Category>task</Category><NotificationActionId></NotificationActionId><AssigneeUserId>7</AssigneeUserId><IsRead>T</IsRead><Group></Group><Priority>2</Priority></DashBoard></DashBoards>
+<DashBoards><DashBoard><LastModifiedUtc>2021-02-04 08:00:00</LastModifiedUtc><ReceivedUtc>2021-02-04 07:59:00</ReceivedUtc><AppModuleId>3</AppModuleId><Guid>0c9d8e7f-1a2b-4c3d-8e9f-a0b1c2d3e4f5</Guid><IconUrl></IconUrl><ModuleParameter></ModuleParameter><ModuleId>3</ModuleId><Url></Url><ActionId>10</ActionId><PatientGuid>3f2b6c1e-0d4a-4e7b-9a51-2c8e7f1d0b93</PatientGuid><Description>check &amp;amp; call</Description><Category>task</Category><NotificationActionId></NotificationActionId><AssigneeUserId>7</AssigneeUserId><IsRead>T</IsRead><Group></Group><Priority>2</Priority></DashBoard></DashBoards>
 </Client>
 <ClientSetups><ClientSetup><ModuleID>3</ModuleID><SetupData>BwgJ</SetupData></ClientSetup></ClientSetups>
 <PatientIdentifications><PatientIdentification><ManufacturerID>12</ManufacturerID><Identification>HA-778</Identification></PatientIdentification></PatientIdentifications>
@@ -76,7 +76,7 @@ namespace Database.Tests
                 Assert.Equal("Muster & Sohn", IxdaviaRoot.Sql(mdb, "select LastName from Client"));
 
                 XElement xml = Export("1234");
-                Assert.Equal("fr-CA http://127.0.0.1:9/scl", xml.Attribute("locale").Value + " " + xml.Attribute("postURL").Value);
+                Assert.Equal("fr-CA http://127.0.0.1:9/scl?id=1&k=2", xml.Attribute("locale").Value + " " + xml.Attribute("postURL").Value);
                 XElement user = xml.Element("User");
                 Assert.Equal("7 PC-100 CL-7 SN-1", string.Join(" ", new[] { "UserID", "parentco_id", "clinic_id", "SNNID" }.Select(n => user.Element(n).Value)));
                 Assert.Equal("AQID", xml.Element("UserSetups").Elements().Last().Element("SetupData").Value);
@@ -95,7 +95,7 @@ namespace Database.Tests
                 Assert.Equal("3 2", reference.Element("ActionID").Value + " " + reference.Element("Reference").Value);
 
                 XElement dashboard = client.Element("DashBoards").Element("DashBoard");
-                Assert.Equal("check T 2", dashboard.Element("Description").Value + " " + dashboard.Element("IsRead").Value + " " + dashboard.Element("Priority").Value);
+                Assert.Equal("check & call T 2", Util.UnescapeXML(dashboard.Element("Description").Value) + " " + dashboard.Element("IsRead").Value + " " + dashboard.Element("Priority").Value);
             }
         }
 
@@ -122,7 +122,7 @@ namespace Database.Tests
                     AppDomain.CurrentDomain.SetData("result", read + " " + tools.GetLocale() + " " + tools.GetPostURL());
                 });
 
-                Assert.Equal("no SCL es-ES es-ES http://127.0.0.1:9/scl PC-100 True True en-US http://127.0.0.1:9/cfg", result);
+                Assert.Equal("no SCL es-ES es-ES http://127.0.0.1:9/scl?id=1&k=2 PC-100 True True en-US http://127.0.0.1:9/cfg", result);
             }
         }
 
@@ -209,7 +209,8 @@ namespace Database.Tests
                 Assert.Equal("3", IxdaviaRoot.Sql(mdb, "select (select count(*) from pragma_table_info('Action') where name in ('isArchived', 'OriginalActionID'))"
                     + " + (select count(*) from pragma_table_info('Client') where name = 'Comments')"));
                 XElement client = Export("77").Element("Client");
-                Assert.Equal("Eva Lind 2 1956-03-24 12:00:00 Ottawa", string.Join(" ", new[] { "FirstName", "LastName", "Gender", "BirthDate", "City" }.Select(n => client.Element(n).Value)));
+                Assert.Equal("Eva Lind 2 1956-03-24 12:00:00 Ottawa INS1 INS2 DOC REF ", string.Join(" ", new[] { "FirstName", "LastName", "Gender", "BirthDate", "City",
+                    "Insurance1", "Insurance2", "Physician", "Referral", "CreatedBy" }.Select(n => client.Element(n).Value)));
                 Assert.Equal("legacy audiogram", client.Descendants("Action").Last().Element("Description").Value);
             }
         }
