@@ -82,22 +82,15 @@ namespace BRIVAVIK.Sync
         private bool _useUrlFromFile = true;
 
         /// <summary>
-        /// Any failure here is swallowed, so _log can stay null and later logging calls would then
-        /// throw.
+        /// A failure here (the log cannot be opened, the settings cannot be read) is thrown to the
+        /// caller, so no worker runs without its log.
         /// </summary>
         public SyncWorker(bool useRawCompress)
         {
-            try
-            {
-
-                _rawCompress = useRawCompress;
-                this.UseProxy = false;
-                _verbose = (ConfigurationManager.AppSettings["verbose"] == "1");
-                this.InitializeLog();
-            }
-            catch
-            {
-            }
+            _rawCompress = useRawCompress;
+            this.UseProxy = false;
+            _verbose = (ConfigurationManager.AppSettings["verbose"] == "1");
+            this.InitializeLog();
         }
 
         public bool UseProxy { get; set; }
@@ -245,7 +238,7 @@ namespace BRIVAVIK.Sync
                             ms.Position = 0;
                             // Once one address has accepted the file, later addresses still
                             // receive it but their result cannot turn success back to failure.
-                            _ret = _ret || this.PostToServer(ms, _url);
+                            _ret = this.PostToServer(ms, _url) || _ret;
                         }
                     }
                 }
@@ -331,8 +324,9 @@ namespace BRIVAVIK.Sync
             }
             catch (Exception ex)
             {
-                // Non-web failures become a PostException with a null inner WebException.
-                throw new PostException("Can't connect to url", ex as WebException);
+                // Non-web failures are wrapped in a WebException without a response, so they count
+                // as connectivity errors.
+                throw new PostException("Can't connect to url", ex as WebException ?? new WebException(ex.Message, ex));
             }
 
             try
@@ -394,9 +388,9 @@ namespace BRIVAVIK.Sync
             using (XmlReader reader = XmlReader.Create(file))
             {
                 reader.MoveToContent();
-                // MoveToContent does not advance while on content, so if the first element is not
-                // EVDERIA this loop never ends.
-                while (reader.Name != "EVDERIA")
+                // Read advances past the current node; a file without an EVDERIA element ends the
+                // loop at its end, with no postURL.
+                while (reader.Name != "EVDERIA" && reader.Read())
                 {
                     reader.MoveToContent();
                 }

@@ -79,12 +79,13 @@ namespace Database.Tests
         {
             using (var root = new IxdaviaRoot())
             {
-                // A file without a postURL goes to the configured IxdaviaUrl.
+                // A file without a postURL, or without an EVDERIA element, goes to the configured IxdaviaUrl.
                 File.WriteAllText(Config.ConfigFilePath, "<configuration><appSettings><add key='IxdaviaUrl' value='" + Url("config") + "'/></appSettings></configuration>");
                 string text = Upload("1234.xml", Url("sync"));
                 Upload("77.xml", null);
+                File.WriteAllText(Path.Combine(Config.SyncServiceWorkingFolderFullPath, "other.xml"), "<Other><Client/></Other>");
 
-                Assert.Equal(new[] { "config.xml", "sync.xml" }, Synchronize(root));
+                Assert.Equal(new[] { "config.xml", "config.xml", "sync.xml" }, Synchronize(root));
                 string received = Directory.GetFiles(Path.Combine(root.Path, "received"), "*_sync.xml").Single();
                 Assert.Equal(text, File.ReadAllText(received));
                 Assert.Empty(Files(Config.SyncServiceWorkingFolderFullPath));
@@ -113,12 +114,12 @@ namespace Database.Tests
         }
 
         [Fact]
-        public void SeveralPostUrlsAreTriedInTurnUntilOneAnswersOk()
+        public void SeveralPostUrlsAreEachPostedAndOneOkIsEnough()
         {
             using (var root = new IxdaviaRoot())
             {
                 Upload("5.xml", Url("first/503") + "," + Url("second") + "," + Url("third"));
-                Assert.Equal(new[] { "0001_first_503.xml", "0002_second.xml" }, Synchronize(root, true));
+                Assert.Equal(new[] { "0001_first_503.xml", "0002_second.xml", "0003_third.xml" }, Synchronize(root, true));
                 Assert.Empty(Files(Config.SyncServiceWorkingFolderFullPath));
 
                 // When none answers ok, the last one's error decides: 503 keeps the file after a 500.
@@ -126,6 +127,16 @@ namespace Database.Tests
                 Synchronize(root);
                 Assert.Equal(new[] { "6.xml" }, Files(Config.SyncServiceWorkingFolderFullPath));
                 Assert.Empty(Files(Config.SyncServiceBackupFolderFullPath));
+            }
+        }
+
+        [Fact]
+        public void TheServiceDoesNotStartWithoutItsLog()
+        {
+            using (var root = new IxdaviaRoot())
+            {
+                File.WriteAllText(Path.Combine(root.Path, "Logs"), "not a folder");
+                Assert.Throws<IOException>(() => new SyncService());
             }
         }
     }
