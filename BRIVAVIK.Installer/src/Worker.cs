@@ -120,7 +120,7 @@ namespace BRIVAVIK.Installer
         /// Steps run in a fixed order: detect or remove older systems, remove the core system
         /// unless a 4.x sync is present, install or upgrade the core system, install the sync
         /// add-on, migrate modules if a legacy system was found, then install basic modules. Any
-        /// step that returns false stops the sequence without an error event.
+        /// step that returns false stops the sequence, after the events that step raised.
         /// </summary>
         public void DoInstall(out bool canLaunchLicenseUpgrade)
         {
@@ -318,8 +318,8 @@ namespace BRIVAVIK.Installer
         }
 
         /// <summary>
-        /// Any exception other than cancellation returns false without raising a completion event,
-        /// so listeners see only the Installing status.
+        /// Any exception other than cancellation is reported as a completed error event and returns
+        /// false.
         /// </summary>
         private bool InstallBRIVAVIK4()
         { 
@@ -334,8 +334,9 @@ namespace BRIVAVIK.Installer
             catch (OperationCanceledException ex)
             {
                 RaiseStatusChanges(LocalizedStringTable.Installer_Status_BRIVAVIK_Install_Component, true, LocalizedStringTable.Installer_Status_BRIVAVIK_Install_Aborted, ex);
-            }catch (Exception)
+            }catch (Exception ex)
             {
+                RaiseStatusChanges(LocalizedStringTable.Installer_Status_BRIVAVIK_Install_Component, true, LocalizedStringTable.Installer_Error_Ocurred, ex);
             }
             return false;
         }
